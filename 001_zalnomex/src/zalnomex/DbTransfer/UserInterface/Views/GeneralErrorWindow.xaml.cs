@@ -1,0 +1,135 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using zalnomex.DbTransfer.Shared.Exceptions;
+using zalnomex.DbTransfer.Shared.Model;
+using zalnomex.DbTransfer.Transfer;
+
+namespace zalnomex.DbTransfer.UserInterface.Views
+{
+  /// <summary>
+  /// Interaction logic for GeneralErrorWindow.xaml
+  /// </summary>
+  public partial class GeneralErrorWindow : Window
+  {
+    private TransferSettings m_transferSettings;
+    private Exception        m_exception;
+    private TransferTable    m_transferTable;
+
+    public GeneralErrorWindow()
+    {
+      InitializeComponent();
+    }
+
+    /// <summary>
+    /// Owner is set so CenterOwner places the dialog over the main window. Any failure is logged
+    /// with the original exception and settings, then rethrown; w is still null if construction
+    /// failed.
+    /// </summary>
+    public static void ShowDialog(Exception exception, TransferSettings transferSettings)
+    {
+      GeneralErrorWindow w = null;
+      try
+      {
+        w = new GeneralErrorWindow
+        {
+          Owner         = Application.Current.MainWindow,
+          m_exception   = exception,
+          m_transferSettings = transferSettings
+        };
+        w.ShowDialog();
+      }
+      catch (Exception e)
+      {
+        LoggingService.LogException(e, exception, transferSettings, w);
+        throw;
+      }
+    }
+
+    private void GeneralErrorWindow_OnLoaded(object sender, RoutedEventArgs e)
+    {
+      try
+      {
+        // Get the failed write row or the transfer table containing at least one failed conversion row.
+        if (m_exception is DataWriteException)
+          m_transferTable = DataWriteException.GetFailedDataWriteRowTable((DataWriteException)m_exception);
+
+        // Neither type matches for other exceptions, so m_transferTable stays null and the grid
+        // and insert statement box stay empty.
+        if (m_exception is DataConversionException)
+          m_transferTable = DataConversionException.GetTransferTableWithAtLeastOneFailedConversion((DataConversionException)m_exception);
+
+        // transferSettings must not be null. Failed rows are only shown when running
+        // interactively.
+        detailsPanel.Visibility = m_transferSettings.IsUserInterface ? Visibility.Visible : Visibility.Collapsed;
+
+        messageTextBox.Text = m_exception.Message;
+        // ToString gives the type, message, inner exceptions and stack trace, not just the
+        // message.
+        stackTraceTextBox.Text = m_exception.ToString();
+
+        if (m_transferTable != null)
+        {
+          rowsInErrorGrid.ItemsSource = m_transferTable;
+          tableNameTextBox.Text = m_transferTable.TargetInsertSql;
+        }
+      }
+      catch (Exception ex)
+      {
+        LoggingService.LogException(ex, this, sender, e);
+        throw;
+      }
+    }
+
+    private void CloseButton_OnClick(object sender, RoutedEventArgs e)
+    {
+      try
+      {
+        Close();
+      }
+      catch (Exception ex)
+      {
+        LoggingService.LogException(ex, this, sender, e);
+        throw;
+      }
+    }
+
+    private void RowsInErrorDataGrid_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
+    {
+      try
+      {
+        ViewDataRowValueDetails();
+      }
+      catch (Exception ex)
+      {
+        LoggingService.LogException(ex, this, sender, e);
+        throw;
+      }
+    }
+
+    private void ViewDataRowValueDetails()
+    {
+      TransferRow rowInError = null;
+      try
+      {
+        // Matches the collapsed details panel, so no detail window opens in non-interactive runs.
+        if (!m_transferSettings.IsUserInterface)
+          return;
+
+        // Null when nothing is selected, so a double-click on empty space opens nothing.
+        rowInError = rowsInErrorGrid.SelectedItem as TransferRow;
+
+        if (rowInError != null)
+        {
+          DataRowValueDetailsWindow.Show(m_transferTable, rowInError);
+        }
+      }
+      catch (Exception ex)
+      {
+        LoggingService.LogException(ex, this, rowInError);
+        throw;
+      }
+    }
+  }
+}
