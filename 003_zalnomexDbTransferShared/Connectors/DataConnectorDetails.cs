@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using zalnomex.DbTransfer.Shared.Localization;
+
+namespace zalnomex.DbTransfer.Shared.Connectors
+{
+    /// <summary>Identifies a connector class independently of its name (Guid = the class's GUID).</summary>
+    public class DataConnectorReference
+    {
+        public DataConnectorReference(Guid guid)
+        {
+            Guid = guid;
+        }
+
+        public Guid Guid { get; }
+    }
+
+    /// <summary>
+    /// A registered connector class: its names, its parameters (the properties that carry a
+    /// DataConnectorParameterAttribute) and a factory for new instances.
+    /// </summary>
+    public class DataConnectorDetails
+    {
+        public DataConnectorDetails(Type connectorType, DefaultAssemblyLocalizer localizer)
+        {
+            ConnectorType = connectorType;
+            Reference = new DataConnectorReference(connectorType.GUID);
+            Parameters = ReadParameters(connectorType);
+
+            // A translation keyed by the class name wins; without one the connector's own name is used.
+            string translated = localizer == null ? null : localizer.GetDisplayName(connectorType);
+            DisplayName = !string.IsNullOrEmpty(translated) && translated != connectorType.Name
+                ? translated
+                : CreateConnector().DisplayName;
+        }
+
+        /// <summary>The class name, e.g. "MsSqlDataConnector" (what a command line names).</summary>
+        public string Name
+        {
+            get { return ConnectorType.Name; }
+        }
+
+        /// <summary>The name shown to the user, e.g. "SQL Server".</summary>
+        public string DisplayName { get; }
+
+        public string TypeName
+        {
+            get { return ConnectorType.FullName; }
+        }
+
+        public Type ConnectorType { get; }
+
+        public DataConnectorReference Reference { get; }
+
+        public IList<DataConnectorParameterDetails> Parameters { get; }
+
+        /// <summary>A new, unconfigured instance at each call.</summary>
+        public DataConnector DataConnector
+        {
+            get { return CreateConnector(); }
+        }
+
+        /// <summary>
+        /// Sets the connector's parameters from text values keyed by parameter name. Text is
+        /// converted to the property's type: a Boolean accepts true/false (any case) and an empty
+        /// value means true; an enum takes a member name (any case); numbers are read in the
+        /// invariant culture. An unknown name or an unreadable value throws ArgumentException.
+        /// </summary>
+        public void ApplyParameters(DataConnector connector, IDictionary<string, string> parameters)
+        {
+            foreach (KeyValuePair<string, string> parameter in parameters)
+            {
+                DataConnectorParameterDetails details = Parameters.FirstOrDefault(p => p.Name == parameter.Key);
+                if (details == null)
+                    throw new ArgumentException(string.Format("Unknown parameter {0}", parameter.Key));
+
+                details.Property.SetValue(connector, ConvertValue(parameter.Key, parameter.Value, details.Property.PropertyType), null);
+            }
+        }
+
+        internal static object ConvertValue(string name, string text, Type type)
+        {
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            try
+            {
+                if (target == typeof(string))
+                    return text;
+                if (target == typeof(bool))
+                    return string.IsNullOrEmpty(text) || bool.Parse(text.Trim());
+                if (target.IsEnum)
+                    return Enum.Parse(target, text.Trim(), true);
+                return Convert.ChangeType(text.Trim(), target, CultureInfo.InvariantCulture);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException || ex is OverflowException)
+            {
+                throw new ArgumentException(string.Format("Invalid value \"{0}\" for parameter {1}", text, name), ex);
+            }
+        }
+
+        internal static IList<DataConnectorParameterDetails> ReadParameters(Type connectorType)
+        {
+            return connectorType.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Select(p => new { Property = p, Attribute = p.GetCustomAttributes(typeof(DataConnectorParameterAttribute), true).OfType<DataConnectorParameterAttribute>().FirstOrDefault() })
+                .Where(p => p.Attribute != null)
+                .Select(p => new DataConnectorParameterDetails(p.Property, p.Attribute, p.Attribute.DisplayName ?? p.Attribute.Name ?? p.Property.Name))
+                .OrderBy(p => p.Order)
+                .ToList();
+        }
+
+        private DataConnector CreateConnector()
+        {
+            return (DataConnector)Activator.CreateInstance(ConnectorType);
+        }
+    }
+}
