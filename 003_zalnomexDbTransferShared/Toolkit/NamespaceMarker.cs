@@ -1,0 +1,8 @@
+namespace zalnomex.DbTransfer.Shared.Toolkit
+{
+    // UpdateWindow imports this namespace but uses no type from it; a namespace exists only
+    // through a type declared in it.
+    internal static class NamespaceMarker
+    {
+    }
+}
