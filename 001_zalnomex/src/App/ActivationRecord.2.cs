@@ -15,7 +15,7 @@ namespace App {
             // throws, the logged value is 0, not a partial result.
             short remaining = 0;
             try {
-                remaining = ((short)(get_PeriodLimit() - get_PeriodUsed()));
+                remaining = ((short)(get_TrialDayLimit() - get_UsageRecord().TrialLimitRemaining));
                 // A result below the threshold read from BlobReader is replaced by a second
                 // BlobReader value, and callers get that value instead of the computed one.
                 if ((remaining < BlobReader.ReadInt32(((int)8836)))) {
@@ -156,7 +156,7 @@ namespace App {
                 if ((((int)(((uint)(Flags)) 
                                 & BlobReader.ReadInt32(((int)8892)))) 
                                 != BlobReader.ReadInt32(((int)8896)))) {
-                    return ((short)(get_UsageRecord().get_GraceDaysUsed()));
+                    return ((short)(get_UsageRecord().TrialLimit));
                 }
                 return ((short)(BlobReader.ReadInt32(((int)8900))));
             } catch (System.Exception ex) {
@@ -177,7 +177,7 @@ namespace App {
                                 & BlobReader.ReadInt32(((int)8904)))) 
                                 != BlobReader.ReadInt32(((int)8908)))) {
                     // The value is passed through as is, and the usage record holds the count.
-                    get_UsageRecord().set_GraceDaysUsed(value);
+                    get_UsageRecord().TrialLimit = value;
                 }
             } catch (System.Exception ex) {
                 ExceptionLogger.LogWithArgs(((System.Exception)(ex)), ((object)(this)), new object[] {
@@ -272,7 +272,7 @@ namespace App {
                 if ((((int)(((uint)(Flags)) 
                                 & BlobReader.ReadInt32(((int)8944)))) 
                                 != BlobReader.ReadInt32(((int)8948)))) {
-                    return ((short)(get_UsageRecord().get_DepthUsed()));
+                    return ((short)(get_UsageRecord().PerpetualLimit));
                 }
                 return ((short)(BlobReader.ReadInt32(((int)8952))));
             } catch (System.Exception ex) {
@@ -291,7 +291,7 @@ namespace App {
                 if ((((int)(((uint)(Flags)) 
                                 & BlobReader.ReadInt32(((int)8956)))) 
                                 != BlobReader.ReadInt32(((int)8960)))) {
-                    get_UsageRecord().set_DepthUsed(value);
+                    get_UsageRecord().PerpetualLimit = value;
                 }
             } catch (System.Exception ex) {
                 ExceptionLogger.LogWithArgs(((System.Exception)(ex)), ((object)(this)), new object[] {
@@ -381,7 +381,7 @@ namespace App {
                 if ((((int)(((uint)(Flags)) 
                                 & BlobReader.ReadInt32(((int)8996)))) 
                                 != BlobReader.ReadInt32(((int)9000)))) {
-                    return ((short)(get_UsageRecord().get_VersionsUsed()));
+                    return ((short)(get_UsageRecord().OfflineLimit));
                 }
                 return ((short)(BlobReader.ReadInt32(((int)9004))));
             } catch (System.Exception ex) {
@@ -400,7 +400,7 @@ namespace App {
                 if ((((int)(((uint)(Flags)) 
                                 & BlobReader.ReadInt32(((int)9008)))) 
                                 != BlobReader.ReadInt32(((int)9012)))) {
-                    get_UsageRecord().set_VersionsUsed(value);
+                    get_UsageRecord().OfflineLimit = value;
                 }
             } catch (System.Exception ex) {
                 ExceptionLogger.LogWithArgs(((System.Exception)(ex)), ((object)(this)), new object[] {
@@ -597,6 +597,18 @@ namespace App {
                 ExceptionLogger.Log(((System.Exception)(ex)), ((object)(this)));
                 throw;
             }
+        }
+        
+        /// <summary>
+        /// The usage kept for this record (days, grace days, depth and versions used), created on
+        /// first use. The LicenseCode setter and Refresh2 drop it, so it is read again.
+        /// </summary>
+        [SpecialName]
+        public TrialState get_UsageRecord() {
+            if ((cache == null)) {
+                cache = new TrialState(this);
+            }
+            return cache;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace App
           string[] strArray2 = new string[3]
           {
             this.EncryptString(this.Endpoint),
-            Convert.ToString(this.GetRawData()),
+            StaticHolder140.Call(this.Serialize()),
             this.Identifier
           };
           this.SendRequest(StringResources.ReadString(18740), strArray1, strArray2);
@@ -47,7 +47,7 @@ namespace App
     {
       try
       {
-        if (!this.CheckKeyPath(p))
+        if (!CheckKeyPath(p))
           return StateKind2.InvalidKey;
         // Names and values are paired by index, so both arrays must keep the same order and
         // length.
@@ -61,7 +61,7 @@ namespace App
         string[] strArray2 = new string[4]
         {
           this.EncryptString(p),
-          Convert.ToString(this.GetRawData()),
+          StaticHolder140.Call(this.Serialize()),
           this.EncryptString(ver),
           this.Identifier
         };
@@ -70,7 +70,7 @@ namespace App
         // A null or empty decrypted reply counts as failure, and Payload keeps its previous value.
         if (xml != null && xml.Length > 0)
         {
-          this.Payload = xml;
+          this.Payload = Encoding.UTF8.GetBytes(xml);
           return StateKind2.Success;
         }
       }

@@ -96,7 +96,7 @@ namespace App
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Refresh()
 		{
-			this.Owner.Refresh();
+			this.get_UsageRecord().Refresh();
 		}
 
 		[MethodImpl(MethodImplOptions.PreserveSig)]
@@ -114,7 +114,7 @@ namespace App
 		[MethodImpl(MethodImplOptions.PreserveSig)]
 		public bool IsPersistent()
 		{
-			if ((int)this.ErrorCode != 0)
+			if ((int)this.Details != 0)
 			{
 				return BlobReader.ReadInt32(12220) != 0;
 			}
@@ -308,7 +308,7 @@ namespace App
 				// leaves the earlier licence state in place.
 				this.Details = (ActivationError)BlobReader.ReadInt32(12188);
 				this.LicenseInfo = (StepKind)BlobReader.ReadInt32(12192);
-				this.ResetState();
+				this.Refresh2();
 				try
 				{
 					if (value == null)
@@ -392,7 +392,7 @@ namespace App
 		[MethodImpl(MethodImplOptions.PreserveSig)]
 		public bool CheckFlags(int value)
 		{
-			return this.CheckFlags(value, BlobReader.ReadInt32(12324) != 0);
+			return this.CheckAccess((Options)value, BlobReader.ReadInt32(12324) != 0);
 		}
 	}
 }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.IO;
+using System.Xml;
 using Microsoft.Win32;
 
 namespace App;
@@ -44,7 +47,7 @@ internal sealed partial class ActivationRecord
 			key = CodecUtilities.TakeEvenIndexedBytes(key);
 			if (CodecUtilities.SegmentsEqual(checksum, 0, key, 0, checksum.Length))
 			{
-				ApplyPayload(payload);
+				Payload = payload;
 				Endpoint = string.Empty;
 				Details = ActivationError.None;
 				LicenseInfo = StepKind.Registered;
@@ -67,7 +70,7 @@ internal sealed partial class ActivationRecord
 		Nonce = CodecUtilities.ComputeHashString(Endpoint, true);
 	}
 
-	internal bool IsRegistered()
+	internal bool IsRegisteredInRegistry()
 	{
 		EnsureInitialized();
 		try
@@ -205,7 +208,7 @@ internal sealed partial class ActivationRecord
 			values = new string[3]
 			{
 				EncryptString(Endpoint),
-				StaticHolder140.Call(GetRawData()),
+				StaticHolder140.Call(Serialize()),
 				Identifier
 			};
 			response = SendRequest(StringResources.ReadString(19898), names, values);
@@ -240,7 +243,7 @@ internal sealed partial class ActivationRecord
 			values = new string[3]
 			{
 				EncryptString(Endpoint),
-				StaticHolder140.Call(GetRawData()),
+				StaticHolder140.Call(Serialize()),
 				Identifier
 			};
 			response = SendRequest(StringResources.ReadString(19925), names, values);
@@ -344,5 +347,95 @@ internal sealed partial class ActivationRecord
 				SharedHolder71.Invoke(registryKey);
 			}
 		}
+	}
+
+	/// <summary>
+	/// Opens the registry key that StorageKey names; name receives the value name that ends the
+	/// path. Null when the path cannot be opened.
+	/// </summary>
+	private RegistryKey OpenStorageKey(bool create, ref string name)
+	{
+		RegistryKey root = null;
+		if (TrySplitRegistryPath(ref root, ref name, StorageKey, create))
+		{
+			return root;
+		}
+		return null;
+	}
+
+	private RegistryKey OpenStorageKey(bool create)
+	{
+		string name = null;
+		return OpenStorageKey(create, ref name);
+	}
+
+	/// <summary>
+	/// Stores the licence code under the value that StorageKey names (the usage bytes of
+	/// WriteStoredBytes use the key's default value).
+	/// </summary>
+	public bool Save()
+	{
+		string name = null;
+		RegistryKey registryKey = OpenStorageKey(true, ref name);
+		if (registryKey == null)
+		{
+			return false;
+		}
+		try
+		{
+			StaticHolder075.Invoke(registryKey, name, Endpoint ?? string.Empty);
+			return true;
+		}
+		finally
+		{
+			SharedHolder71.Invoke(registryKey);
+		}
+	}
+
+	/// <summary>
+	/// Reads back the licence code that Save stored and sets it, which validates it. False when
+	/// nothing is stored.
+	/// </summary>
+	public bool Load()
+	{
+		string name = null;
+		string code = null;
+		RegistryKey registryKey = OpenStorageKey(false, ref name);
+		if (registryKey == null)
+		{
+			return false;
+		}
+		try
+		{
+			code = StaticHolder1403.Invoke(registryKey, name) as string;
+		}
+		finally
+		{
+			SharedHolder71.Invoke(registryKey);
+		}
+		if (code == null)
+		{
+			return false;
+		}
+		LicenseCode = code;
+		return true;
+	}
+
+	/// <summary>
+	/// The attributes of the first element named section in the XML that Payload holds.
+	/// </summary>
+	internal Hashtable ReadProperties(string section)
+	{
+		XmlNode document = XmlNode.ReadNode(XmlReader.Create(new MemoryStream(Payload)));
+		ArrayList nodes = document.GetChildrenNamed(section);
+		if (nodes.Count == 0 && document.ChildByName != null)
+		{
+			nodes = document.ChildByName.GetChildrenNamed(section);
+		}
+		if (nodes.Count == 0)
+		{
+			return new Hashtable();
+		}
+		return ((XmlNode)nodes[0]).EnsureAttributes;
 	}
 }

@@ -33,7 +33,7 @@ namespace App
                     {
                         break;
                     }
-                    if (!CheckActivation())
+                    if (!TryActivate2())
                     {
                         // A failed check is thrown so the catch block records it in the same way
                         // as any other failure.
@@ -195,6 +195,18 @@ namespace App
         {
             // This is already true at the exact expiry instant and compares against local time.
             return Expiration <= DateTime.Now;
+        }
+
+        /// <summary>
+        /// Raised by RunLoop when the outcome of the activation check changes.
+        /// </summary>
+        private void OnStateChanged(ErrorEventArgs args)
+        {
+            EventHandler eventHandler = changedHandler;
+            if (eventHandler != null)
+            {
+                eventHandler(this, args);
+            }
         }
     }
 }

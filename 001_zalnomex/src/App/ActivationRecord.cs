@@ -28,7 +28,7 @@ namespace App
         /// defaults, and if no kind matches, j is dropped.
         /// </summary>
         public ActivationRecord(StateKind e, string j, string k): this() {
-            State=e;
+            Kind=e;
             if((int)e==BlobReader.ReadInt32(13204)) {
                 RegistryLocation=j;
             }
@@ -134,7 +134,7 @@ namespace App
                     LicenseInfo=(StepKind)BlobReader.ReadInt32(8700);
                     cache=null;
                     consumer=null;
-                    Release();
+                    ReleaseWorker(true);
                     // Validation runs right away. On failure Reset restores the defaults, but
                     // Reset does nothing once Initialized is true, so an initialised record keeps
                     // its limits even with a failing code.
@@ -151,12 +151,12 @@ namespace App
     
         /// <summary>
         /// This clears the same cached state as the LicenseCode setter but keeps the code and does
-        /// not validate. The next TryActivate2 re-runs CheckLicense only if the value read here is
+        /// not validate. The next TryActivate2 re-runs VerifyChecksum only if the value read here is
         /// zero.
         /// </summary>
         public void Refresh2() {
             try {
-                Release();
+                ReleaseWorker(true);
                 Nonce=null;
                 Details=(ActivationError)BlobReader.ReadInt32(8704);
                 LicenseInfo=(StepKind)BlobReader.ReadInt32(8708);
@@ -202,7 +202,7 @@ namespace App
         }
     
         /// <summary>
-        /// The outcome is cached in LicenseInfo. CheckLicense runs only while LicenseInfo is zero,
+        /// The outcome is cached in LicenseInfo. VerifyChecksum runs only while LicenseInfo is zero,
         /// and later calls just compare the cached value.
         /// </summary>
         internal bool TryActivate2() {
@@ -210,7 +210,7 @@ namespace App
             try {
                 if(LicenseInfo==0) {
                     try {
-                        LicenseInfo=(StepKind)(CheckLicense()?BlobReader.ReadInt32(8716):BlobReader.ReadInt32(8712));
+                        LicenseInfo=(StepKind)(VerifyChecksum(Endpoint)?BlobReader.ReadInt32(8716):BlobReader.ReadInt32(8712));
                     }
                     catch(Exception ex) {
                         error=ex;
@@ -440,9 +440,27 @@ namespace App
             }
         }
 
+        /// <summary>
+        /// The live item counter behind CurrentItems, created on first use; the LicenseCode setter
+        /// and Refresh2 drop it.
+        /// </summary>
+        internal LicenseConsumer UsageCounter {
+            get {
+                if(consumer==null) {
+                    consumer=new LicenseConsumer();
+                }
+                return consumer;
+            }
+        }
+
         private const string PropertyWriteErrorMessage="Setting a license property is not allowed.";
         internal const int Version=37;
         internal string Endpoint;
+        internal string StorageKey;
+        internal string RegistryLocation;
+        internal string FileLocation;
+        internal string CustomLocation;
+        internal long SerialNumber;
         internal string BaseUrl;
         internal byte[] Entropy;
         internal byte[] SignatureBytes;
@@ -492,7 +510,7 @@ namespace App
         internal string Nonce;
         internal string Identifier;
         internal string Alias;
-        private ItemChangedHandler loader;
+        private ItemChangedHandler2 loader;
         internal int AttemptCount;
         private System.Threading.ManualResetEvent stopEvent;
         private System.Threading.Thread primaryThread;

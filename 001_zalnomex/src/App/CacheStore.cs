@@ -537,11 +537,11 @@ namespace App
                             Sentinel017.Call(writer, StringResources.ReadString(25704), StaticHolder047.Invoke(ref ticks, Sentinel135.Call(TabHolder.Invoke())));
 
 
-                            if (entry.HasValues)
+                            if (entry.ResultsHaveBeenCached)
                             {
                                 // dictionaryEnumerator is reused here. The metadata loop has
                                 // already finished, so nothing still depends on its old position.
-                                dictionaryEnumerator = SharedHolder130.Call(entry.Properties);
+                                dictionaryEnumerator = SharedHolder130.Call(entry.Results);
                                 while (StaticHolder0392.Call(dictionaryEnumerator))
                                 {
                                     valueEntry = (System.Collections.DictionaryEntry)StaticHolder012.Call(dictionaryEnumerator);
@@ -652,7 +652,7 @@ namespace App
 
                     document = XmlNode.ReadNode(reader);
 
-                    root = document.Root;
+                    root = document.ChildByName;
 
                     store.machineName = root.GetAttribute(StringResources.ReadString(25628), string.Empty);
                     store.location = root.GetAttribute(StringResources.ReadString(25641), string.Empty);
@@ -668,7 +668,7 @@ namespace App
                     store.assemblyVersion = root.GetAttribute(StringResources.ReadString(25777), BlobReader.ReadSingle(17444));
                     store.platformVersion = root.GetAttribute(StringResources.ReadString(25798), BlobReader.ReadSingle(17448));
 
-                    childEnumerator = StaticHolder0682.Call(root.Children);
+                    childEnumerator = StaticHolder0682.Call(root.EnsureChildren);
                     try
                     {
                         while (StaticHolder0392.Call(childEnumerator))
@@ -685,7 +685,7 @@ namespace App
                         }
                     }
 
-                    childEnumerator = StaticHolder0682.Call(root.Children);
+                    childEnumerator = StaticHolder0682.Call(root.EnsureChildren);
                     try
                     {
                         while (StaticHolder0392.Call(childEnumerator))
@@ -705,7 +705,7 @@ namespace App
 
                                 if (child.HasChildren)
                                 {
-                                    valueEnumerator = StaticHolder0682.Call(child.Children);
+                                    valueEnumerator = StaticHolder0682.Call(child.EnsureChildren);
                                     try
                                     {
                                         while (StaticHolder0392.Call(valueEnumerator))
@@ -718,7 +718,7 @@ namespace App
                                             if (key != null)
                                             {
                                                 value = valueNode.GetAttribute(StringResources.ReadString(25837), (string)null);
-                                                Holder020.Call(entry.Properties, key, value);
+                                                Holder020.Call(entry.Results, key, value);
                                             }
                                         }
                                     }
@@ -1105,7 +1105,7 @@ namespace App
                     throw StaticHolder94.Invoke(StringResources.ReadString(25876));
                 }
 
-                if (CodecUtilities.IsNullOrEmpty(Source.KeyData))
+                if (CodecUtilities.IsNullOrEmpty(Source.Entropy))
                 {
                     throw StaticHolder94.Invoke(StringResources.ReadString(25947));
                 }

@@ -42,9 +42,9 @@ namespace App {
         internal static void InitializeTrial() {
             try {
                 var record = new ActivationRecord((StateKind)BlobReader.ReadInt32(572), StringResources.ReadString(4033));
-                record.LicenseKey = StringResources.ReadString(4403);
+                record.LicenseCode = StringResources.ReadString(4403);
                 // The day count is taken before Save, so a failing Save still leaves it updated.
-                remainingDays = record.RemainingDays;
+                remainingDays = record.get_RemainingPeriod();
                 record.Save();
             }
             catch (Exception) {
@@ -60,10 +60,10 @@ namespace App {
                 if (record.Load()) {
                     // A loaded record with zero days left counts the same as one with a nonzero
                     // status.
-                    if (record.Status != 0 || record.RemainingDays == 0) {
+                    if (record.Details != 0 || record.get_RemainingPeriod() == 0) {
                         return (LookupMode)BlobReader.ReadInt32(584);
                     }
-                    remainingDays = record.RemainingDays;
+                    remainingDays = record.get_RemainingPeriod();
                     return (LookupMode)BlobReader.ReadInt32(588);
                 }
                 return (LookupMode)BlobReader.ReadInt32(592);
@@ -78,7 +78,7 @@ namespace App {
             try {
                 var record = new ActivationRecord((StateKind)BlobReader.ReadInt32(604), StringResources.ReadString(4033));
                 if (record.Load()) {
-                    if (IsLicenseValid(record.LicenseKey)) {
+                    if (IsLicenseValid(record.LicenseCode)) {
                         License license = License.ParseLicense(record);
                         // licenseText changes only on this path, so a failed activation leaves the
                         // earlier text in place.
@@ -96,7 +96,7 @@ namespace App {
         internal static bool ValidateLicense(string key) {
             try {
                 var record = new ActivationRecord((StateKind)BlobReader.ReadInt32(620), StringResources.ReadString(4033));
-                record.LicenseKey = key;
+                record.LicenseCode = key;
                 // The key is saved only after it validates, and the result is then whatever Save
                 // reports.
                 if (IsLicenseValid(key)) {
@@ -117,12 +117,12 @@ namespace App {
         internal static bool IsLicenseValid(string key) {
             try {
                 var record = new ActivationRecord(StringResources.ReadString(4033));
-                record.LicenseKey = key;
-                if (record.Status == 0) {
+                record.LicenseCode = key;
+                if (record.Details == 0) {
                     License license = License.ParseLicense(record);
                     if (LicenseAccessor.Invoke(license) == StringResources.ReadString(5021)) {
                         if (StaticHolder1163.Invoke(license) == StringResources.ReadString(5050)) {
-                            if (!record.IsMachineLocked || record.MachineId == SingletonHolder048.Call()) {
+                            if (!record.IsMachineScope() || record.Identifier == DashboardHolder.Invoke()) {
                                 return BlobReader.ReadInt32(632) != 0;
                             }
                         }
@@ -146,7 +146,7 @@ namespace App {
                 // The record is rebuilt because the single-argument overload returns only a bool,
                 // not the parsed licence.
                 var record = new ActivationRecord(StringResources.ReadString(4033));
-                record.LicenseKey = key;
+                record.LicenseCode = key;
                 License license = License.ParseLicense(record);
                 if (StaticHolder85.Call(StaticHolder064.Invoke(license), edition)) {
                     return BlobReader.ReadInt32(656) != 0;
@@ -212,7 +212,7 @@ namespace App {
         internal static License ParseLicense(ActivationRecord record) {
             var license = new License();
             // Rejects the record before any property is read.
-            if (!record.IsSignatureValid) {
+            if (!record.Validate()) {
                 throw new Exception(StringResources.ReadString(5059));
             }
             Hashtable properties = record.ReadProperties(StringResources.ReadString(5110));

@@ -301,7 +301,7 @@ namespace App
                 // A null buffer means nothing is written, yet the same result is still returned.
                 if (e != null)
                 {
-                    Storage.Save(e);
+                    Storage.WriteStoredBytes(e);
                 }
                 return BlobReader.ReadInt32(13488) != 0;
             }
@@ -321,7 +321,7 @@ namespace App
                 // can reach EnsureLoaded through IsClockRolledBack and would otherwise see the
                 // pre-load flag.
                 isLoaded = BlobReader.ReadInt32(13492) != 0;
-                e = Storage.Load();
+                e = Storage.ReadStoredBytes();
                 if (e != null)
                 {
                     Deserialize(e);
@@ -447,7 +447,7 @@ namespace App
                 EnsureLoaded();
                 // Without time stamps in storage the stored times are not compared and a fixed
                 // answer is returned.
-                if (!Storage.IsTimeStamp)
+                if (!Storage.IsLimited)
                 {
                     return BlobReader.ReadInt32(13572) != 0;
                 }

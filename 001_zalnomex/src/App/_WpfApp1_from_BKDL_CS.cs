@@ -306,6 +306,34 @@ namespace zalnomex.DbTransfer
 		/// rebuilt.
 		/// </summary>
 		public const string ApplicationIdentifier = "zalnomex.DbTransfer";
+
+		/// <summary>
+		/// The application name that UpdateManager looks for in the update-check records.
+		/// </summary>
+		public const string ApplicationTypeName = ApplicationIdentifier;
+
+		/// <summary>
+		/// Separates the versions in the stored list of ignored updates.
+		/// </summary>
+		public const string ValueSeparator = ";";
+
+		/// <summary>
+		/// Separate the records of the update-check file and the name, version and date in each.
+		/// </summary>
+		public const string RecordSeparator = "\n";
+
+		public const string ItemSeparator = "|";
+
+		public static System.IFormatProvider CurrentCulture
+		{
+			get { return System.Globalization.CultureInfo.CurrentCulture; }
+		}
+
+#if DEBUG
+		public const bool DEBUG = true;
+#else
+		public const bool DEBUG = false;
+#endif
 	}
 }
 namespace zalnomex.DbTransfer.Tools

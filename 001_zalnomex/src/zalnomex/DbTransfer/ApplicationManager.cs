@@ -1,8 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
+using System.Xml.Linq;
 using App;
+using zalnomex.DbTransfer.Executors;
+using zalnomex.DbTransfer.Tools;
+using zalnomex.DbTransfer.UserInterface.Views;
 using zalnomex.DbTransfer.Shared.Connectors;
 using zalnomex.DbTransfer.Shared.Localization;
 using zalnomex.DbTransfer.Shared.Mapping;
@@ -104,6 +111,17 @@ namespace zalnomex.DbTransfer
                 return;
             }
 
+            if (settings.ContainsKey("Quiet"))
+                _startParameters.Quiet = true;
+
+            // Like help, the about and settings windows are shown and nothing else.
+            if (settings.ContainsKey("ShowAboutWindow") || settings.ContainsKey("ShowSettingsWindow"))
+            {
+                _startParameters.ShowAboutWindow = settings.ContainsKey("ShowAboutWindow");
+                _startParameters.ShowSettingsWindow = settings.ContainsKey("ShowSettingsWindow");
+                return;
+            }
+
             // Despite its name, this list collects every key that was recognised and consumed. The
             // final check compares it with all supplied keys.
             var errors = new List<string>();
@@ -127,6 +145,27 @@ namespace zalnomex.DbTransfer
             {
                 _startParameters.Debug = true;
                 errors.Add("Debug");
+            }
+
+            if (settings.ContainsKey("Quiet"))
+                errors.Add("Quiet");
+
+            if (settings.ContainsKey("AutoCloseGui"))
+            {
+                _startParameters.AutoCloseGui = true;
+                errors.Add("AutoCloseGui");
+            }
+
+            if (settings.ContainsKey("MappingFilePath"))
+            {
+                _startParameters.MappingFilePath = settings["MappingFilePath"];
+                errors.Add("MappingFilePath");
+            }
+
+            if (settings.ContainsKey("LogFilePath"))
+            {
+                _startParameters.LogFilePath = settings["LogFilePath"];
+                errors.Add("LogFilePath");
             }
 
             if (settings.ContainsKey("SourceTable"))
@@ -167,13 +206,13 @@ namespace zalnomex.DbTransfer
 
             // The match is on the connector class name and is case-sensitive, so the value must
             // be, for example, "MsSqlDataConnector".
-            _transferSettings.SourceProvider = DataConnectorRegistry.Instance.Connectors.FirstOrDefault(e => e.ConnectorType.Name == sourceProviderName);
-            if (_transferSettings.SourceProvider == null)
+            _transferSettings.InConnectorDetails = DataConnectorRegistry.Instance.Connectors.FirstOrDefault(e => e.ConnectorType.Name == sourceProviderName);
+            if (_transferSettings.InConnectorDetails == null)
                 throw new ArgumentException(string.Format(StringResources.ReadString(861), sourceProviderName));
             errors.Add("SourceProvider");
 
-            _transferSettings.TargetProvider = DataConnectorRegistry.Instance.Connectors.FirstOrDefault(e => e.ConnectorType.Name == targetProviderName);
-            if (_transferSettings.TargetProvider == null)
+            _transferSettings.OutConnectorDetails = DataConnectorRegistry.Instance.Connectors.FirstOrDefault(e => e.ConnectorType.Name == targetProviderName);
+            if (_transferSettings.OutConnectorDetails == null)
                 throw new ArgumentException(string.Format(StringResources.ReadString(978), targetProviderName));
             errors.Add("TargetProvider");
 
@@ -185,28 +224,28 @@ namespace zalnomex.DbTransfer
             {
                 // Each name must be a parameter the chosen connector declares. Checking this
                 // before ApplyParameters means unknown names fail with a clear message.
-                if (!_transferSettings.SourceProvider.Parameters.Any(e => e.Name == param.Key))
+                if (!_transferSettings.InConnectorDetails.Parameters.Any(e => e.Name == param.Key))
                     throw new ArgumentException(string.Format(StringResources.ReadString(1097), "SourceConnection." + param.Key));
 
                 errors.Add("SourceConnection." + param.Key);
-                _transferSettings.SourceConnectionParameters[param.Key] = param.Value;
+                _transferSettings.InConnectorArguments[param.Key] = param.Value;
             }
 
             var targetConnParams = settings.Where(e => e.Key.StartsWith("TargetConnection."))
                 .ToDictionary(e => e.Key.Replace("TargetConnection.", ""), e => e.Value);
             foreach (var param in targetConnParams)
             {
-                if (!_transferSettings.TargetProvider.Parameters.Any(e => e.Name == param.Key))
+                if (!_transferSettings.OutConnectorDetails.Parameters.Any(e => e.Name == param.Key))
                     throw new ArgumentException(string.Format(StringResources.ReadString(1097), "TargetConnection." + param.Key));
 
                 errors.Add("TargetConnection." + param.Key);
-                _transferSettings.TargetConnectionParameters[param.Key] = param.Value;
+                _transferSettings.OutConnectorArguments[param.Key] = param.Value;
             }
 
             // Parameters are applied before Validate because validation inspects the configured
             // connector. A missing required value therefore fails here, not during the transfer.
-            var source = _transferSettings.SourceProvider.DataConnector;
-            _transferSettings.SourceProvider.ApplyParameters(source, sourceConnParams);
+            var source = _transferSettings.InConnectorDetails.DataConnector;
+            _transferSettings.InConnectorDetails.ApplyParameters(source, sourceConnParams);
             var validationResult = source.Validate(DataConnectorUsage.DbTransferLight);
             if (validationResult.ContainsErrors)
             {
@@ -217,14 +256,14 @@ namespace zalnomex.DbTransfer
                     // Every reported PropertyName must belong to a declared parameter, or First
                     // throws InvalidOperationException instead of building the message.
                     message = message + "SourceConnection."
-                        + _transferSettings.SourceProvider.Parameters.First(e => e.Property.Name == validationError.PropertyName).Name
+                        + _transferSettings.InConnectorDetails.Parameters.First(e => e.Property.Name == validationError.PropertyName).Name
                         + StringResources.ReadString(1280) + validationError.Message;
                 }
                 throw new ArgumentException(message);
             }
 
-            var target = _transferSettings.TargetProvider.DataConnector;
-            _transferSettings.TargetProvider.ApplyParameters(target, targetConnParams);
+            var target = _transferSettings.OutConnectorDetails.DataConnector;
+            _transferSettings.OutConnectorDetails.ApplyParameters(target, targetConnParams);
             validationResult = target.Validate(DataConnectorUsage.DbTransferLight);
             if (validationResult.ContainsErrors)
             {
@@ -233,7 +272,7 @@ namespace zalnomex.DbTransfer
                 {
                     message += StringResources.ReadString(1277);
                     message = message + "TargetConnection."
-                        + _transferSettings.TargetProvider.Parameters.First(e => e.Property.Name == validationError.PropertyName).Name
+                        + _transferSettings.OutConnectorDetails.Parameters.First(e => e.Property.Name == validationError.PropertyName).Name
                         + StringResources.ReadString(1280) + validationError.Message;
                 }
                 throw new ArgumentException(message);
@@ -244,6 +283,168 @@ namespace zalnomex.DbTransfer
             var ignoredSettings = settings.Keys.Except(errors);
             if (ignoredSettings.Any())
                 throw new ArgumentException(string.Format("Unknown parameter {0}", ignoredSettings.First()));
+        }
+
+        /// <summary>
+        /// The one entry: runs the start steps in order, acts on the start parameters and returns
+        /// the exit code (0 success, 1 failed transfer or error, 2 argument error).
+        /// </summary>
+        public int Run(string[] args, bool useGui)
+        {
+            _startParameters.UseGui = useGui;
+            try
+            {
+                if (useGui)
+                    SplashScreenWindow.ShowSplashScreen();
+
+                // Before anything loads the native SQLite engine.
+                SQLiteHelper.Initialize();
+                RegisterConnectors();
+                InitializeLocalization();
+                ApplySettings(ParseArguments(args));
+                return Execute();
+            }
+            catch (ArgumentException ex)
+            {
+                Report(ex.Message, true);
+                return 2;
+            }
+            catch (Exception ex)
+            {
+                Report(_startParameters.Debug ? ex.ToString() : ex.Message, true);
+                return 1;
+            }
+        }
+
+        public Shared.Settings.ApplicationSettings GetCurrentApplicationSettings()
+        {
+            return Shared.Settings.SettingsManager.ActiveApplicationSettings;
+        }
+
+        public void SaveCurrentApplicationSettings()
+        {
+            Shared.Settings.SettingsManager.ActiveApplicationSettings.Save();
+        }
+
+        /// <summary>
+        /// Each argument is Key=Value, split at the first '='; a bare Key has an empty value.
+        /// </summary>
+        private static Dictionary<string, string> ParseArguments(string[] args)
+        {
+            var settings = new Dictionary<string, string>();
+            foreach (var arg in args)
+            {
+                var i = arg.IndexOf('=');
+                if (i < 0)
+                    settings[arg] = "";
+                else
+                    settings[arg.Substring(0, i)] = arg.Substring(i + 1);
+            }
+            return settings;
+        }
+
+        private int Execute()
+        {
+            var parameters = _startParameters;
+            if (!string.IsNullOrEmpty(parameters.LogFilePath))
+            {
+                Trace.Listeners.Add(new TextWriterTraceListener(parameters.LogFilePath));
+                Trace.AutoFlush = true;
+            }
+
+            if (parameters.Verbose && !parameters.UseGui)
+                Trace.Listeners.Add(new ConsoleTraceListener());
+
+            // Without arguments the console has no window to open, so it shows the help.
+            if (parameters.ShowHelp || (parameters.ShowMainWindow && !parameters.UseGui))
+            {
+                Report(BuildHelpText(), false);
+                return parameters.ShowHelp ? 0 : 2;
+            }
+
+            if (parameters.UseGui)
+            {
+                InitializeApplication();
+                UpdateManager.Current.CheckForUpdateAtStartup();
+                SplashScreenWindow.CloseSplashScreen();
+            }
+
+            if (parameters.ShowAboutWindow)
+            {
+                InitializeApplication();
+                AboutWindow.Show();
+                return 0;
+            }
+
+            if (parameters.ShowMainWindow || parameters.ShowSettingsWindow)
+            {
+                InitializeApplication();
+                return _application.Run(new SettingsWindow());
+            }
+
+            if (!string.IsNullOrEmpty(parameters.MappingFilePath))
+                _transferSettings.Mapping = TransferMapping.Deserialize(XElement.Load(parameters.MappingFilePath));
+
+            if (parameters.Pattern != null)
+            {
+                _transferSettings.PatternMode = parameters.PatternMode;
+                _transferSettings.Pattern = parameters.Pattern;
+            }
+
+            // SourceTable narrows the transfer to that one table (matched whole, in any case),
+            // written under TargetTable when one is given.
+            if (!string.IsNullOrEmpty(parameters.SourceObject))
+            {
+                _transferSettings.PatternMode = PatternMode.RawSqlMode;
+                _transferSettings.Pattern = "^" + Regex.Escape(parameters.SourceObject) + "$";
+                var table = _transferSettings.Mapping.Table(parameters.SourceObject);
+                if (table == null)
+                    _transferSettings.Mapping.Tables.Add(table = new TableMapping(parameters.SourceObject));
+                table.IsSelected = true;
+                if (!string.IsNullOrEmpty(parameters.TargetTable))
+                    table.TargetName = parameters.TargetTable;
+            }
+
+            ITransferExecutor executor = parameters.UseGui
+                ? new GUITransferExecutor { AutoClose = parameters.AutoCloseGui }
+                : (ITransferExecutor)new ConsoleTransferExecutor();
+            return executor.Execute(_transferSettings) ? 0 : 1;
+        }
+
+        private string BuildHelpText()
+        {
+            var text = new StringBuilder();
+            text.AppendLine("Arguments: Key=Value ... (a bare Key has an empty value)");
+            text.AppendLine("  SourceProvider=<connector> TargetProvider=<connector> (required)");
+            text.AppendLine("  SourceConnection.<parameter>=<value> TargetConnection.<parameter>=<value>");
+            text.AppendLine("  SourceTable=<table> TargetTable=<name>");
+            text.AppendLine("  " + StringResources.ReadString(751) + "=" + StringResources.ReadString(766) + "<pattern> | "
+                + StringResources.ReadString(751) + "=" + StringResources.ReadString(783) + "<pattern>");
+            text.AppendLine("  MappingFilePath=<file> LogFilePath=<file> AutoCloseGui Quiet Verbose Debug");
+            text.AppendLine("  ShowAboutWindow ShowSettingsWindow " + StringResources.ReadString(545));
+            text.AppendLine("Connectors and their parameters:");
+            foreach (var connector in DataConnectorRegistry.Instance.Connectors)
+                text.AppendLine("  " + connector.ConnectorType.Name + ": " + string.Join(" ", connector.Parameters.Select(e => e.Name)));
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// In the GUI through ShowMessage, otherwise on the console; Quiet silences errors.
+        /// </summary>
+        private void Report(string message, bool isError)
+        {
+            if (isError && _startParameters.Quiet)
+                return;
+
+            if (_startParameters.UseGui)
+            {
+                SplashScreenWindow.CloseSplashScreen();
+                ShowMessage(message);
+            }
+            else if (isError)
+                Console.Error.WriteLine(message);
+            else
+                Console.Out.WriteLine(message);
         }
 
         private void ShowMessage(string message)

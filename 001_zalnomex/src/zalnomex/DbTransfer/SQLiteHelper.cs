@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace zalnomex.DbTransfer
 {
-    public static class SQLiteHelper
+    public static partial class SQLiteHelper
     {
         public enum MachineType : ushort
         {

@@ -108,5 +108,41 @@ namespace zalnomex.DbTransfer
         /// Gets or sets the pattern the mapping file needs to match
         /// </summary>
         public string Pattern { get => this._pattern; set => this._pattern = value; }
+
+        /// <summary>
+        /// Gets or sets whether the interactive main (settings) window should be shown; set when
+        /// no arguments are given
+        /// </summary>
+        public bool ShowMainWindow { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the console window should be kept
+        /// </summary>
+        public bool ShowConsoleWindow { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the help text should be shown and nothing else
+        /// </summary>
+        public bool ShowHelp { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether status messages should be written to the console
+        /// </summary>
+        public bool Verbose { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether errors should be reported with their full details
+        /// </summary>
+        public bool Debug { get; set; }
+
+        /// <summary>
+        /// Gets or sets the only source table to transfer
+        /// </summary>
+        public string SourceObject { get; set; }
+
+        /// <summary>
+        /// Gets or sets the target table name of SourceObject
+        /// </summary>
+        public string TargetTable { get; set; }
     }
 }

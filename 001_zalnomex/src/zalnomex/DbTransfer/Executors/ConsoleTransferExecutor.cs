@@ -42,13 +42,13 @@ namespace zalnomex.DbTransfer.Executors
             var sw = new Stopwatch();
             sw.Start();
 
-            // Each step depends on the one before: the structure needs the connection, and the
-            // data needs the structure.
+            // Each step depends on the one before: the transfer is validated, then the source data
+            // is loaded, then it is written.
             try
             {
-                transfer.CreateDatabaseConnection();
-                transfer.CreateDatabaseStructure();
-                transfer.TransferData();
+                transfer.ValidateTransfer();
+                transfer.LoadData();
+                transfer.WriteData();
             }
             catch (DataWriteException wex)
             {
@@ -60,7 +60,7 @@ namespace zalnomex.DbTransfer.Executors
                 err.AppendFormat("Data write error: {0}", wex.Table.ToString());
                 err.AppendLine();
                 var dumper = new TransferTableDumper();
-                err.AppendLine(dumper.DumpTableWithOptions(wex.FailingData));
+                err.AppendLine(dumper.DumpTransferTable(wex.FailingData));
                 err.AppendLine("Message:");
                 err.AppendLine(wex.Message);
                 err.AppendLine();
@@ -79,8 +79,8 @@ namespace zalnomex.DbTransfer.Executors
                 err.AppendLine("Data transfer validation errors:");
                 foreach (var error in vex.ValidationResult.Errors)
                 {
-                    err.AppendLine(" Step path: " + error.Path);
-                    err.AppendLine(" Error: " + error.Error);
+                    err.AppendLine(" Step path: " + error.ErrorType);
+                    err.AppendLine(" Error: " + error.ErrorMessage);
                     err.AppendLine();
                 }
 
@@ -93,10 +93,10 @@ namespace zalnomex.DbTransfer.Executors
 
                 var err = new StringBuilder();
                 err.AppendLine();
-                err.AppendFormat("Data conversion error: {0}", dex.Table.ToString());
+                err.AppendFormat("Data conversion error: {0}", dex.RowsInError.ToString());
                 err.AppendLine();
                 var dumper = new TransferTableDumper();
-                err.AppendLine(dumper.DumpTableWithOptions(dex.FailingData));
+                err.AppendLine(dumper.DumpTransferTable(dex.RowsInError));
                 err.AppendLine("Message:");
                 err.AppendLine(dex.Message);
                 err.AppendLine();
@@ -121,21 +121,21 @@ namespace zalnomex.DbTransfer.Executors
 
                     // Only foreign key and check constraints print extra details. Other constraint
                     // types show just their name and message.
-                    if (conflict.Constraint.Type == ConstraintType.ForeignKey)
+                    if (conflict.Constraint.ConstraintType == ConstraintType.ForeignKey)
                     {
                         var fkConstraint = conflict.Constraint as ForeignKeyConstraintInfo;
-                        err.AppendLine("table: " + fkConstraint.TableName);
+                        err.AppendLine("table: " + fkConstraint.Table.Name);
                         err.AppendLine(
-                            "columns: " + string.Join(",", fkConstraint.Columns.Select(c => c.ColumnName).ToArray()));
-                        err.AppendLine("reference table: " + fkConstraint.ReferenceTable);
+                            "columns: " + string.Join(",", fkConstraint.Columns.Select(c => c.Name).ToArray()));
+                        err.AppendLine("reference table: " + fkConstraint.ReferenceTable.Name);
                         err.AppendLine(
-                            "reference columns: " + string.Join(",", fkConstraint.ReferenceColumns.Select(c => c.ColumnName).ToArray()));
+                            "reference columns: " + string.Join(",", fkConstraint.ReferenceColumns.Select(c => c.Name).ToArray()));
                     }
-                    else if (conflict.Constraint.Type == ConstraintType.Check)
+                    else if (conflict.Constraint.ConstraintType == ConstraintType.Check)
                     {
                         var checkConstraint = conflict.Constraint as CheckConstraintInfo;
                         err.AppendLine("table: " + checkConstraint.Table.Name);
-                        err.AppendLine("definition: " + checkConstraint.ConstraintExpression);
+                        err.AppendLine("definition: " + checkConstraint.Expression);
                     }
 
                     err.AppendLine();
@@ -144,7 +144,7 @@ namespace zalnomex.DbTransfer.Executors
                     err.AppendLine(" Failing SQL query:");
 
                     var dumper = new TransferTableDumper();
-                    err.AppendLine(dumper.DumpTableWithOptions(conflict.FailingSqlQuery));
+                    err.AppendLine(dumper.DumpTransferTable(conflict.FailingSqlQuery));
                     i++;
                 }
 

@@ -26,15 +26,16 @@ namespace zalnomex.DbTransfer.Executors
             MainWindow mw = new MainWindow();
             mw.ViewModel.Settings = settings;
             mw.ViewModel.Executor = this;
+            mw.ViewModel.AutoClose = this.AutoClose;
 
             // Closing the main window shuts the application down, which ends Run.
             mw.Closed += (e, s) =>
             {
-                Bootstrapper.getInstance().Application.Shutdown();
+                ApplicationManager.Current.Application.Shutdown();
             };
 
             // Run blocks until shutdown. Only exit code 0 counts as success.
-            int result = Bootstrapper.getInstance().Application.Run(mw);
+            int result = ApplicationManager.Current.Application.Run(mw);
             return result == 0;
         }
     }

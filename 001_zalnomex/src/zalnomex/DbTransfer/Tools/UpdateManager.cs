@@ -230,7 +230,7 @@ namespace zalnomex.DbTransfer.Tools
                         try
                         {
                             updateWindow = new UpdateWindow();
-                            updateWindow.Initialize(updateCheckResult);
+                            updateWindow.UpdateCheckResult = updateCheckResult;
                             updateWindow.ShowDialog();
                         }
                         catch (Exception ex)
@@ -258,10 +258,10 @@ namespace zalnomex.DbTransfer.Tools
             try
             {
                 // The current version is taken from the assembly that contains ApplicationManager.
-                currentAppBuildInfo = AssemblyUtils.GetBuildInfo(typeof(ApplicationManager));
+                currentAppBuildInfo = AssemblyBuildInfo.GetBuildInfo(typeof(ApplicationManager));
                 // application info
                 string currentAppName = Constants.ApplicationTypeName;
-                Version currentAppVersion = currentAppBuildInfo.Version;
+                Version currentAppVersion = currentAppBuildInfo.BuildVersion;
                 // location of the update-check service
                 Uri checkUrl = Constants.Url_UpdateCheck;
 
@@ -302,10 +302,10 @@ namespace zalnomex.DbTransfer.Tools
             UpdateCheckResult checkResult = null;
             try
             {
-                currentAppBuildInfo = AssemblyUtils.GetBuildInfo(typeof(ApplicationManager));
+                currentAppBuildInfo = AssemblyBuildInfo.GetBuildInfo(typeof(ApplicationManager));
                 // application info
                 string currentAppName = Constants.ApplicationTypeName;
-                Version currentAppVersion = currentAppBuildInfo.Version;
+                Version currentAppVersion = currentAppBuildInfo.BuildVersion;
                 // location of the update-check service
                 Uri checkUrl = Constants.Url_UpdateCheck;
 

@@ -24,17 +24,19 @@ namespace zalnomex.DbTransfer.Transfer
 
 			// Both connectors are created and configured here, before they are registered for
 			// progress below.
-			this._Settings.SourceConnector = this._Settings.Source.CreateConnector();
-			this._Settings.Source.Configure(this._Settings.SourceConnector, this._Settings.SourceConfig);
+			this._Settings.InConnector = this._Settings.InConnectorDetails.DataConnector;
+			this._Settings.InConnectorDetails.ApplyParameters(this._Settings.InConnector, this._Settings.InConnectorArguments);
 
-			this._Settings.DestinationConnector = this._Settings.Destination.CreateConnector();
-			this._Settings.Destination.Configure(this._Settings.DestinationConnector, this._Settings.DestinationConfig);
+			this._Settings.OutConnector = this._Settings.OutConnectorDetails.DataConnector;
+			this._Settings.OutConnectorDetails.ApplyParameters(this._Settings.OutConnector, this._Settings.OutConnectorArguments);
 
 			MainApplication.MainWindow.RegisterProgress(this, BlobReader.ReadDouble(1120));
-			MainApplication.MainWindow.RegisterProgress(this._Settings.SourceConnector, BlobReader.ReadDouble(1128));
-			MainApplication.MainWindow.RegisterProgress(this._Settings.DestinationConnector, BlobReader.ReadDouble(1136));
+			MainApplication.MainWindow.RegisterProgress(this._Settings.InConnector, BlobReader.ReadDouble(1128));
+			MainApplication.MainWindow.RegisterProgress(this._Settings.OutConnector, BlobReader.ReadDouble(1136));
 
-			Telerik.Windows.Controls.ZalnomexWindow.Alert(this._Settings.Mapping.Notice);
+			// A mapping without a notice (null) shows nothing.
+			if (!string.IsNullOrEmpty(this._Settings.Mapping.Notice))
+				Telerik.Windows.Controls.ZalnomexWindow.Alert(this._Settings.Mapping.Notice);
 		}
 
 		public bool IsCancelled
@@ -46,26 +48,20 @@ namespace zalnomex.DbTransfer.Transfer
 		}
 
 		/// <summary>
-		/// The flag is never reset. Only tasks that exist are stopped, so cancelling before any
-		/// task starts just sets the flag.
+		/// The flag is never reset. A step that is running finishes; LoadData and WriteData do
+		/// nothing once the flag is set.
 		/// </summary>
 		public void Cancel()
 		{
 			this._Cancelled = true;
-
-			if (this._Settings.Source.Task != null)
-				this._Settings.Source.Task.Cancel();
-
-			if (this._Settings.Destination.Task != null)
-				this._Settings.Destination.Task.Cancel();
 		}
 
 		public void LoadData()
 		{
 			if (this._Cancelled) return;
 
-			MainApplication.ShowStatusMessage(string.Format(Messages.UI_Transfer_LoadDataSource, this._Settings.Source.ConnectorInfo.Name));
-			this._TransferSet = this._Settings.SourceConnector.LoadData(this._Settings.Mapping);
+			MainApplication.ShowStatusMessage(string.Format(Messages.UI_Transfer_LoadDataSource, this._Settings.InConnectorDetails.DisplayName));
+			this._TransferSet = this._Settings.InConnector.LoadData(this._Settings.Mapping);
 			MainApplication.ShowStatusMessage("");
 		}
 
@@ -85,15 +81,15 @@ namespace zalnomex.DbTransfer.Transfer
 
 			MainApplication.MainWindow.SwitchProgressView(progress);
 
-			// If validation reports any error, it throws and the progress status is not set to Ok.
-			result = this._Settings.DestinationConnector.Validate(this._Settings.SourceConnector, this._Settings.Mapping);
+			// If validation reports any error, it throws and the progress status is not set to Success.
+			result = this._Settings.OutConnector.Validate(this._Settings.InConnector, this._Settings.Mapping);
 
 			if (result.HasErrors)
 			{
-				throw new zalnomex.DbTransfer.Shared.Exceptions.TransferValidationResultException(result);
+				throw new zalnomex.DbTransfer.Shared.Exceptions.TransferValidationException(result);
 			}
 
-			progress.Status = TaskStatus.Ok;
+			progress.Status = TaskStatus.Success;
 		}
 
 		public void WriteData()
@@ -101,11 +97,11 @@ namespace zalnomex.DbTransfer.Transfer
 			if (this._Cancelled) return;
 
 			// The mapping is applied to the loaded set in place before it is written.
-			this._Settings.Mapping.Apply(this._TransferSet, this._Settings.SourceOptions, this._Settings.DestinationOptions);
+			this._Settings.Mapping.Apply(this._TransferSet, this._Settings.InConnector.DisplayName, this._Settings.OutConnector.DisplayName);
 
-			MainApplication.ShowStatusMessage(string.Format(Messages.UI_Transfer_WriteDataDestination, this._Settings.Destination.ConnectorInfo.Name));
+			MainApplication.ShowStatusMessage(string.Format(Messages.UI_Transfer_WriteDataDestination, this._Settings.OutConnectorDetails.DisplayName));
 			
-			this._Settings.DestinationConnector.WriteData(this._TransferSet);
+			this._Settings.OutConnector.WriteData(this._TransferSet);
 			
 			MainApplication.ShowStatusMessage("");
 		}

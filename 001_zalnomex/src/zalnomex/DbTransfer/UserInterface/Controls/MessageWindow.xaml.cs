@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -221,6 +222,50 @@ namespace zalnomex.DbTransfer.UserInterface.Controls
 			// Runs after the button visibilities are set, and again on every confirmation toggle,
 			// so button states follow the checkbox.
 			this.UpdateButtonStates();
+		}
+
+		/// <summary>
+		/// Keeps the don't-show-again choice, however the window is closed.
+		/// </summary>
+		private void OnClosing(object sender, CancelEventArgs e)
+		{
+			this.dontShowAgain = this.DontShowAgainCheckBox.IsChecked;
+		}
+
+		private void CancelButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			this.CloseWith(MessageBoxResult.Cancel);
+		}
+
+		private void OkayButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			this.CloseWith(MessageBoxResult.OK);
+		}
+
+		private void NoButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			this.CloseWith(MessageBoxResult.No);
+		}
+
+		private void YesButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			this.CloseWith(MessageBoxResult.Yes);
+		}
+
+		private void CloseWith(MessageBoxResult buttonResult)
+		{
+			this.result = buttonResult;
+			this.Close();
+		}
+
+		/// <summary>
+		/// With a confirmation text, OK and Yes stay disabled until its box is checked.
+		/// </summary>
+		private void UpdateButtonStates()
+		{
+			bool confirmed = string.IsNullOrWhiteSpace(this.Confirmation) || this.ConfirmationCheckBox.IsChecked == true;
+			this.OkButton.IsEnabled = confirmed;
+			this.YesButton.IsEnabled = confirmed;
 		}
 
 		#endregion

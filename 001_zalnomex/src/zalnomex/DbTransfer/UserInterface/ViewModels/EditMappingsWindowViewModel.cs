@@ -35,13 +35,13 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 {
                     if (DestinationDatabaseInfo != null)
                     {
-                        destinationTable = DestinationDatabaseInfo.Table(_selectedTable.DestinationTable);
-                        if (destinationTable != null) (left).AddRange(destinationTable.Columns.Select(e => e.ColumnName));
+                        destinationTable = DestinationDatabaseInfo.Table(_selectedTable.DestinationName);
+                        if (destinationTable != null) (left).AddRange(destinationTable.Columns.Select(e => e.Name));
                     }
                     if (SourceDatabaseInfo != null)
                     {
-                        sourceTable = SourceDatabaseInfo.Table(_selectedTable.DestinationTable);
-                        if (sourceTable != null) (left).AddRange(sourceTable.Columns.Select(e => e.ColumnName));
+                        sourceTable = SourceDatabaseInfo.Table(_selectedTable.SourceName);
+                        if (sourceTable != null) (left).AddRange(sourceTable.Columns.Select(e => e.Name));
                     }
                 }
                 // Names found in both tables appear once, and OrderBy uses the current culture's
@@ -59,11 +59,11 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
 
                 if (DestinationDatabaseInfo != null)
                 {
-                    (left).AddRange(DestinationDatabaseInfo.Tables().Select(e => e.TableName));
+                    (left).AddRange(DestinationDatabaseInfo.Tables.Select(e => e.Name));
                 }
                 if (SourceDatabaseInfo != null)
                 {
-                    (left).AddRange(SourceDatabaseInfo.Tables().Select(e => e.TableName));
+                    (left).AddRange(SourceDatabaseInfo.Tables.Select(e => e.Name));
                 }
                 // Every read builds a new list, so callers never share one. With neither database
                 // info set, it is empty.
@@ -102,5 +102,14 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
         
         public DatabaseInfo SourceDatabaseInfo
         { get { return _sourceDatabaseInfo; } set { _sourceDatabaseInfo = value; } }
+
+        /// <summary>
+        /// The setters above raise no change notification, so a view reads them again through
+        /// this once they are all set.
+        /// </summary>
+        public void Reset()
+        {
+            NotifyChanges();
+        }
     }
 }

@@ -14,6 +14,7 @@ using zalnomex.DbTransfer.Shared.Tools;
 using zalnomex.DbTransfer.Shared.Tools.Tasks;
 using zalnomex.DbTransfer.Transfer;
 using zalnomex.DbTransfer.Tools;
+using zalnomex.DbTransfer.UserInterface.Mvvm;
 
 
 namespace zalnomex.DbTransfer.UserInterface.ViewModels
@@ -35,13 +36,14 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
         private TransferManager _transferManager;
         private bool _autoClose;
         private TransferSettings _settings;
+        private Executors.GUITransferExecutor _executor;
 
         public MainWindowViewModel()
         {
             _taskProgresses = new ObservableCollection<TaskProgress>();
 
             _redirectTraceListener = new RedirectTraceListener();
-            _redirectTraceListener.Trace += _redirectTraceListener_Trace;
+            _redirectTraceListener.TraceWritten += _redirectTraceListener_Trace;
             // Debug.Listeners and Trace.Listeners are the same collection, so every
             // Trace.WriteLine in Transfer reaches _redirectTraceListener_Trace and ends up in
             // Logs.
@@ -66,6 +68,21 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 
                 _autoClose = value;
                 
+            }
+        }
+
+        /// <summary>
+        /// The executor that shows this view model.
+        /// </summary>
+        public Executors.GUITransferExecutor Executor
+        {
+            get
+            {
+                return _executor;
+            }
+            set
+            {
+                _executor = value;
             }
         }
 
@@ -280,7 +297,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 {
                     Trace.WriteLine("Task is cancelling...");
                     CurrentAction = "Task is cancelling...";
-                    DispatcherHelper.Invoke(CommandManager.InvalidateRequerySuggested);
+                    UITools.InvokeOnUiThread(CommandManager.InvalidateRequerySuggested);
                     _transferManager.Cancel();
                 }
             }
@@ -294,8 +311,8 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
         public override void Initialize()
         {
             
-            InConnectorDisplayName = Settings.InConnector.DisplayName;
-            OutConnectorDisplayName = Settings.OutConnector.DisplayName;
+            InConnectorDisplayName = Settings.InConnectorDetails.DisplayName;
+            OutConnectorDisplayName = Settings.OutConnectorDetails.DisplayName;
             
         }
 
@@ -329,13 +346,13 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
             // A new manager is made for each run. Before the first run _transferManager is null,
             // so Cancel does nothing.
             _transferManager = new TransferManager(Settings);
-            InConnectorDisplayName = string.Format("{0} ({1})", Settings.InConnector.DisplayName, Settings.InConnectionOptions.Description);
-            OutConnectorDisplayName = string.Format("{0} ({1})", Settings.OutConnector.DisplayName, Settings.OutConnectionOptions.Description);
+            InConnectorDisplayName = string.Format("{0} ({1})", Settings.InConnector.DisplayName, Settings.InConnector.ConnectionName);
+            OutConnectorDisplayName = string.Format("{0} ({1})", Settings.OutConnector.DisplayName, Settings.OutConnector.ConnectionName);
             Status = TaskStatus.Running;
             // CommandManager re-queries CanExecute only on UI input. Invalidating here, and again
             // when the run ends, lets the cancel command follow Status. The call must go through
             // the dispatcher.
-            DispatcherHelper.Invoke(CommandManager.InvalidateRequerySuggested);
+            UITools.InvokeOnUiThread(CommandManager.InvalidateRequerySuggested);
             sw.Start();
             try
             {
@@ -344,17 +361,17 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 if (!_transferManager.IsCancelled)
                 {
                     CurrentAction = "Mapping data schema...";
-                    _transferManager.TransferDataSchemaMapping();
+                    _transferManager.ValidateTransfer();
                 }
                 if (!_transferManager.IsCancelled)
                 {
                     CurrentAction = string.Format("Converting data from {0}...", Settings.InConnector.DisplayName);
-                    _transferManager.TransferDataConversion();
+                    _transferManager.LoadData();
                 }
                 if (!_transferManager.IsCancelled)
                 {
                     CurrentAction = string.Format("Writing data to {0}...", Settings.OutConnector.DisplayName);
-                    _transferManager.TransferDataWrite();
+                    _transferManager.WriteData();
                 }
                 // A step that saw the cancel may still show Running. The last such entry is marked
                 // Cancelled, and if none is running nothing is changed.
@@ -395,7 +412,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                     TaskProgress taskProgress = lastTaskProgress;
                     Action action = delegate
                     {
-                        ExceptionHandler.Show(ex.ValidationErrors);
+                        ExceptionHandler.Show(ex.ValidationResult);
                     };
                     // Hands the step a handler that shows the validation errors. ex is captured,
                     // so that failure stays reachable from the entry after the run ends.
@@ -403,7 +420,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 }
                 this.Error = ex;
                 Trace.WriteLine("Task failed the validation checks before executing any action. No data has been modified in the destination.");
-                foreach (TransferValidationError item in ex.ValidationErrors.ToList())
+                foreach (TransferValidationError item in ex.ValidationResult.Errors.ToList())
                 {
                     Trace.WriteLine($"Error Type: {item.ErrorType}");
                     Trace.WriteLine($"Error Message: {item.ErrorMessage}");
@@ -432,7 +449,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 this.Error = ex2;
                 Trace.WriteLine(string.Empty);
                 string message = "Error: {0}";
-                object[] args = new object[1] { ex2.Details };
+                object[] args = new object[1] { ex2.RowsInError };
                 Trace.WriteLine(string.Format(message, args));
                 Trace.WriteLine(string.Empty);
                 Trace.WriteLine("Message:");
@@ -463,7 +480,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 this.Error = ex3;
                 Trace.WriteLine(string.Empty);
                 string message2 = "Error: {0}";
-                object[] args = new object[1] { ex3.Details };
+                object[] args = new object[1] { ex3.Table };
                 Trace.WriteLine(string.Format(message2, args));
                 Trace.WriteLine(string.Empty);
                 Trace.WriteLine("Message:");
@@ -487,7 +504,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 {
                     Trace.WriteLine(string.Format("Conflict #{0}...", num));
                     Trace.WriteLine(string.Format("Error Constraint: {0}", conflict.Constraint.Name));
-                    Trace.WriteLine(string.Format("Error Message: {0}", conflict.ErrorMessage));
+                    Trace.WriteLine(string.Format("Error Message: {0}", conflict.Message));
                     // ConstraintType decides which subtype the `as` cast expects. Constraint types
                     // other than ForeignKey and Check log only the name and message.
                     if (conflict.Constraint.ConstraintType == ConstraintType.ForeignKey)
@@ -558,7 +575,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
             sw.Stop();
             // Elapsed covers all three steps, any failure handling and Dispose.
             Trace.WriteLine(string.Format("Schema mapping completed in {0}", sw.Elapsed));
-            DispatcherHelper.Invoke(CommandManager.InvalidateRequerySuggested);
+            UITools.InvokeOnUiThread(CommandManager.InvalidateRequerySuggested);
             Notify("TransferCompleted");
             // A cancelled run leaves HasError false, so with AutoClose on it closes the window
             // just like a successful run. Every other outcome plays the completion sound.
@@ -584,7 +601,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
             // WPF in .NET Framework 4.0 accepts ObservableCollection changes only on the
             // dispatcher thread. TaskStarted can fire on the worker, so the Add is marshalled here
             // and not done directly.
-            DispatcherHelper.Invoke(() =>
+            UITools.InvokeOnUiThread(() =>
             {
                 _taskProgresses.Add(taskProgress);
             }, DispatcherPriority.Normal);

@@ -93,7 +93,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
             // StartTransfer. It is set on the field rather than the property, so no mapping
             // validation runs before a destination connector exists.
             this._mapping = new TransferMappingModel();
-            this._mapping.AcceptChanges();
+            this._mapping.ResetHasChanges();
         }
 
         #endregion
@@ -259,7 +259,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
             set {
                 if (value != this._noGUI) {
                     this._noGUI = value;
-                    this.OnPropertyChanged("NoGUI");
+                    this.OnPropertyChanged("NoGui");
                 }
             }
         }
@@ -450,7 +450,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
             // connector is missing. With no connectors both selections stay null, and the
             // Connectors step does not validate.
             this.Connectors =
-                    DataConnectorManager.Instance.GetDataConnectors().OrderBy(c => c.TypeName).ThenBy(
+                    DataConnectorRegistry.Instance.Connectors.OrderBy(c => c.TypeName).ThenBy(
                     c => c.Name).ToList();
 
             // Default pair: SQL Server as source and SQLite as destination, matched by exact
@@ -538,48 +538,50 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
                 // file. Any other proposal is marked unchanged and is only saved if it has changes
                 // by then.
                 if (!result.IsRecommended) {
-                    this._mapping.AcceptChanges();
+                    this._mapping.ResetHasChanges();
                 }
                 // Only reached when nothing above throws.
-                progress.Status = TaskStatus.Complete;
+                progress.Status = TaskStatus.Success;
             }
         }
 
         private void LoadMapping() {
             // A loaded mapping is rebuilt against the live source database and marked unchanged,
             // so StartTransfer does not rewrite the file unless it was edited. The Mapping setter
-            // validates it before AcceptChanges runs.
+            // validates it before ResetHasChanges runs.
             XElement element = XElement.Load(this._mappingPath);
             TransferMapping transferMapping = TransferMapping.Deserialize(element);
             DatabaseInfo databaseInfo = this._currentInDataConnector.GetDatabaseInfo();
             this.Mapping = this.CreateMappingModel(databaseInfo, transferMapping);
-            this.Mapping.AcceptChanges();
+            this.Mapping.ResetHasChanges();
         }
 
         private String BuildParameterListFromSource() {
             StringBuilder parameterList = new StringBuilder();
-            // For a string parameter X holding a"b, a true boolean Y and a mapping path, this
-            // produces -i:"SQL Server" -o:"SQLite" -ci:X:="a\"b" -co:Y -m:"New Mapping.xml".
-            // Strings are quoted with inner quotes escaped as \". Empty strings are left out.
-            // Booleans become a bare flag only when true. Enums are always passed by name.
-            parameterList.AppendFormat("-i:\"{0}\" -o:\"{1}\"", this._inConnectorDetails.DisplayName, this._outConnectorDetails.DisplayName);
+            // Writes the Key=Value arguments that ApplicationManager reads, e.g. for a string
+            // parameter X holding a"b, a true boolean Y and a mapping path:
+            // SourceProvider=MsSqlDataConnector TargetProvider=SQLiteDataConnector "SourceConnection.X=a\"b"
+            // TargetConnection.Y "MappingFilePath=New Mapping.xml". Empty strings are left out.
+            // Booleans become a bare key (an empty value means true) only when true. Enums are
+            // always passed by name.
+            parameterList.AppendFormat("SourceProvider={0} TargetProvider={1}", this._inConnectorDetails.ConnectorType.Name, this._outConnectorDetails.ConnectorType.Name);
             foreach (ParameterValue inParameter in this._inConnectorParameterValues) {
                 switch (inParameter.Details.Attribute.Type) {
                     case DataConnectorParameterType.String:
                         String stringValue = inParameter.Value as String;
                         if (!String.IsNullOrEmpty(stringValue)) {
-                            parameterList.AppendFormat(" -ci:{0}:=\"{1}\"", inParameter.Name, stringValue.Replace("\"", "\\\""));
+                            parameterList.Append(" " + QuoteArgument("SourceConnection." + inParameter.Name + "=" + stringValue));
                         }
                         break;
                     case DataConnectorParameterType.Boolean:
                         Boolean booleanValue = (Boolean)inParameter.Value;
                         if (booleanValue) {
-                            parameterList.AppendFormat(" -ci:{0}", inParameter.Name);
+                            parameterList.AppendFormat(" SourceConnection.{0}", inParameter.Name);
                         }
                         break;
                     case DataConnectorParameterType.Enum:
                         Enum enumValue = (Enum)inParameter.Value;
-                        parameterList.AppendFormat(" -ci:{0}:={1}", inParameter.Name, enumValue.ToString());
+                        parameterList.AppendFormat(" SourceConnection.{0}={1}", inParameter.Name, enumValue.ToString());
                         break;
                     default:
                         // Any other parameter type throws NotSupportedException, so a new type
@@ -593,44 +595,54 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
                     case DataConnectorParameterType.String:
                         String stringValue = outParameter.Value as String;
                         if (!String.IsNullOrEmpty(stringValue)) {
-                            parameterList.AppendFormat(" -co:{0}:=\"{1}\"", outParameter.Name, stringValue.Replace("\"", "\\\""));
+                            parameterList.Append(" " + QuoteArgument("TargetConnection." + outParameter.Name + "=" + stringValue));
                         }
                         break;
                     case DataConnectorParameterType.Boolean:
                         Boolean booleanValue = (Boolean)outParameter.Value;
                         if (booleanValue) {
-                            parameterList.AppendFormat(" -co:{0}", outParameter.Name);
+                            parameterList.AppendFormat(" TargetConnection.{0}", outParameter.Name);
                         }
                         break;
                     case DataConnectorParameterType.Enum:
                         Enum enumValue = (Enum)outParameter.Value;
-                        parameterList.AppendFormat(" -co:{0}:={1}", outParameter.Name, enumValue.ToString());
+                        parameterList.AppendFormat(" TargetConnection.{0}={1}", outParameter.Name, enumValue.ToString());
                         break;
                     default:
                         throw new NotSupportedException();
                 }
             }
             if (!String.IsNullOrEmpty(this._mappingPath)) {
-                parameterList.AppendFormat(" -m:\"{0}\"", this._mappingPath);
+                parameterList.Append(" " + QuoteArgument("MappingFilePath=" + this._mappingPath));
             }
             if (!String.IsNullOrEmpty(this._logFilePath)) {
-                parameterList.AppendFormat(" -l:\"{0}\"", this._logFilePath);
+                parameterList.Append(" " + QuoteArgument("LogFilePath=" + this._logFilePath));
             }
-            // Pattern arguments need both a non-empty pattern and a mode other than None. The mode
-            // is passed in lowercase, so RawSqlMode becomes rawsqlmode.
-            if (!String.IsNullOrEmpty(this._pattern) && this._patternMode != PatternMode.None) {
-                parameterList.AppendFormat(" -pt:{0} -p:\"{1}\"", this._patternMode.ToString().ToLower(), this._pattern.Replace("\"", "\\\""));
+            // The command line carries only Include and Exclude patterns, each as the pattern key
+            // with the mode's prefix before the pattern.
+            if (!String.IsNullOrEmpty(this._pattern) && (this._patternMode == PatternMode.Include || this._patternMode == PatternMode.Exclude)) {
+                String prefix = global::App.StringResources.ReadString(this._patternMode == PatternMode.Include ? 766 : 783);
+                parameterList.Append(" " + QuoteArgument(global::App.StringResources.ReadString(751) + "=" + prefix + this._pattern));
             }
             if (this._autoClose) {
-                parameterList.Append(" -ac");
+                parameterList.Append(" AutoCloseGui");
             }
             return parameterList.ToString();
         }
 
+        /// <summary>
+        /// Quotes one argument by the Windows command-line rules: inner quotes become \" and
+        /// backslashes are doubled where they precede a quote or the closing quote.
+        /// </summary>
+        private static String QuoteArgument(String argument) {
+            String escaped = System.Text.RegularExpressions.Regex.Replace(argument, "(\\\\*)\"", "$1$1\\\"");
+            return "\"" + System.Text.RegularExpressions.Regex.Replace(escaped, "(\\\\+)$", "$1$1") + "\"";
+        }
+
         private String GetLauncherName() {
-            // NoGui selects Execute.exe, otherwise DbTransfer.exe. Both are looked up in the
-            // startup folder.
-            return (this._noGUI ? "Execute.exe" : "DbTransfer.exe");
+            // NoGui selects the console program Execute.exe, otherwise the windowed
+            // zalnomex.DbTransfer.exe. Both are looked up in the startup folder.
+            return (this._noGUI ? "Execute.exe" : "zalnomex.DbTransfer.exe");
         }
 
         /// <summary>
@@ -658,9 +670,9 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
 
             foreach (TableInfo originTableInfo in originDatabaseInfo.Tables) {
                 TableMappingModel tableMappingModel = new TableMappingModel();
-                tableMappingModel.IsSelected = transferMapping.IsTableSelected(this._outConnectorDetails.DisplayName, originTableInfo.Name);
+                tableMappingModel.IncludeInTransfer = transferMapping.IsTableSelected(this._outConnectorDetails.DisplayName, originTableInfo.Name);
                 tableMappingModel.SourceName = originTableInfo.Name;
-                tableMappingModel.TargetName = transferMapping.GetTargetTableName(this._inConnectorDetails.DisplayName, this._outConnectorDetails.DisplayName, originTableInfo.Name);
+                tableMappingModel.DestinationName = transferMapping.GetTargetTableName(this._inConnectorDetails.DisplayName, this._outConnectorDetails.DisplayName, originTableInfo.Name);
                 // Source scripts and filters are keyed by the source connector name, and target
                 // ones by the destination connector name.
                 tableMappingModel.SourcePreScript = transferMapping.GetPreScript(this._inConnectorDetails.DisplayName, originTableInfo.Name);
@@ -669,15 +681,15 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
                 tableMappingModel.TargetPreScript = transferMapping.GetPreScript(this._outConnectorDetails.DisplayName, originTableInfo.Name);
                 tableMappingModel.TargetPostScript = transferMapping.GetPostScript(this._outConnectorDetails.DisplayName, originTableInfo.Name);
                 tableMappingModel.TargetFilter = transferMapping.GetFilter(this._outConnectorDetails.DisplayName, originTableInfo.Name);
-                transferMappingModel.AddTableMapping(tableMappingModel);
+                transferMappingModel.AddTable(tableMappingModel);
 
                 foreach (ColumnInfo originColumnInfo in originTableInfo.Columns) {
                     ColumnMappingModel columnMappingModel = new ColumnMappingModel();
-                    columnMappingModel.IsSelected = transferMapping.IsColumnSelected(this._inConnectorDetails.DisplayName, originTableInfo.Name, originColumnInfo.Name);
+                    columnMappingModel.Include = transferMapping.IsColumnSelected(this._inConnectorDetails.DisplayName, originTableInfo.Name, originColumnInfo.Name);
                     columnMappingModel.DefaultValue = transferMapping.GetDefaultValue(this._inConnectorDetails.DisplayName, originTableInfo.Name, originColumnInfo.Name);
                     columnMappingModel.SourceName = originColumnInfo.Name;
-                    columnMappingModel.TargetName = transferMapping.GetTargetColumnName(this._inConnectorDetails.DisplayName, this._outConnectorDetails.DisplayName, originTableInfo.Name, originColumnInfo.Name);
-                    tableMappingModel.AddColumnMapping(columnMappingModel);
+                    columnMappingModel.DestinationName = transferMapping.GetTargetColumnName(this._inConnectorDetails.DisplayName, this._outConnectorDetails.DisplayName, originTableInfo.Name, originColumnInfo.Name);
+                    tableMappingModel.AddColumn(columnMappingModel);
                 }
             }
             return transferMappingModel;
@@ -799,7 +811,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         private void OnMappingChange() {
             this.MappingValidationErrors.Clear();
             ValidationResult validationResult = this._currentOutDataConnector.ValidateMapping(this.CreateTransferMapping(this.Mapping));
-            this.MappingValidationErrors.AddRange(validationResult.ValidationErrors);
+            this.MappingValidationErrors.AddRange(validationResult.Errors);
         }
 
         private void OnOutConnectorDetailsChanged() {
@@ -878,7 +890,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
 
             foreach (ParameterValue inConnectorParameterValue in this._inConnectorParameterValues) {
                 foreach (ValidationError validationError in inConnectorParameterValue.ValidationErrors) {
-                    this._inConnectorValidationErrors.Add(new ValidationError(inConnectorParameterValue.DisplayName, validationError.ErrorMessage));
+                    this._inConnectorValidationErrors.Add(new ValidationError(inConnectorParameterValue.DisplayName, validationError.Message));
                 }
             }
         }
@@ -892,7 +904,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
 
             foreach (ParameterValue outConnectorParameterValue in this._outConnectorParameterValues) {
                 foreach (ValidationError validationError in outConnectorParameterValue.ValidationErrors) {
-                    this._outConnectorValidationErrors.Add(new ValidationError(outConnectorParameterValue.DisplayName, validationError.ErrorMessage));
+                    this._outConnectorValidationErrors.Add(new ValidationError(outConnectorParameterValue.DisplayName, validationError.Message));
                 }
             }
         }

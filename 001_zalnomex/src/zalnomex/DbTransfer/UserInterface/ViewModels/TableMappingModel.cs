@@ -21,6 +21,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         private String _sourceName;
         private String _sourceSelectStatement;
         private String _sourceUpdateStatement;
+        private Boolean _includeInTransfer = true;
         public TableMappingModel() {
             _columns = new ObservableCollection<ColumnMappingModel>();
             // Adding or removing columns only re-raises HasChanges; it sets no flag, so the value
@@ -177,6 +178,43 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
                 }
             }
         }
+
+        public Boolean IncludeInTransfer {
+            get { return _includeInTransfer; }
+            set {
+                if (value == _includeInTransfer)
+                    return;
+                _includeInTransfer = value;
+                OnPropertyChanged("IncludeInTransfer");
+                _hasChanges = true;
+                OnPropertyChanged("HasChanges");
+            }
+        }
+
+        /// <summary>
+        /// Scripts and row filter of the table, on the source and on the target side.
+        /// </summary>
+        public String SourcePreScript { get; set; }
+
+        public String SourcePostScript { get; set; }
+
+        public String SourceFilter { get; set; }
+
+        public String TargetPreScript { get; set; }
+
+        public String TargetPostScript { get; set; }
+
+        public String TargetFilter { get; set; }
+
+        public String SourceOrderBy { get; set; }
+
+        public Int32? RowLimit { get; set; }
+
+        public Boolean SecondaryEncryption { get; set; }
+
+        public Boolean TruncateBeforeTransfer { get; set; }
+
+        public Boolean FormatFullRowBeforeHashing { get; set; }
 
         public void AddColumn(ColumnMappingModel model) {
             _columns.Add(model);

@@ -139,6 +139,11 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
 			}
 		}
 
+		/// <summary>
+		/// How the destination writes the mapped tables.
+		/// </summary>
+		public zalnomex.DbTransfer.Shared.Mapping.TransferMappingOptions Options { get; set; } = new zalnomex.DbTransfer.Shared.Mapping.TransferMappingOptions();
+
 		public ObservableCollection<TableMappingModel> Tables
 		{
 			get
@@ -175,7 +180,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
 				newTable.SecondaryEncryption = table.SecondaryEncryption;
 				newTable.RowLimit = table.RowLimit;
 				newTable.SourceName = table.SourceName;
-				newTable.SourceWhere = table.SourceWhere;
+				newTable.SourceFilter = table.SourceFilter;
 				newTable.SourceOrderBy = table.SourceOrderBy;
 				newTable.TruncateBeforeTransfer = table.TruncateBeforeTransfer;
 				newTable.FormatFullRowBeforeHashing = table.FormatFullRowBeforeHashing;

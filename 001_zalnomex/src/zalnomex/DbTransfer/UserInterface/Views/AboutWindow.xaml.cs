@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Navigation;
+using zalnomex.DbTransfer.Shared.Settings;
 using zalnomex.DbTransfer.Shared.UI.Controls;
 using zalnomex.DbTransfer.Tools;
 
@@ -17,21 +18,30 @@ namespace zalnomex.DbTransfer.UserInterface.Views
 
     private void AboutWindow_OnLoaded(object sender, RoutedEventArgs e)
     {
-      var assemblyBuildInfo = new AssemblyBuildInfo(typeof(Program));
-      var buildDate            = assemblyBuildInfo.GetBuildDate();
+      var assemblyBuildInfo = AssemblyBuildInfo.GetBuildInfo(typeof(Program));
+      var buildDate            = assemblyBuildInfo.BuildDate;
       var localBuildDateString = buildDate.ToString();
 
-      VersionTextBlock.Text     = assemblyBuildInfo.GetBuildVersion().ToString();
+      VersionTextBlock.Text     = assemblyBuildInfo.BuildVersion.ToString();
       BuildDateTextBlock.Text   = localBuildDateString;
       // Braces in the resource are read as format placeholders; literal ones must be doubled.
       DescriptionTextBlock.Text = string.Format(Properties.Resources.Description);
       CopyrightTextBlock.Text   = Properties.Resources.Copyright;
-      ShowDetailsCheckBox.IsChecked = UserSettings.Current.Display.ShowDetails.Value;
+      ShowDetailsCheckBox.IsChecked = SettingsManager.ActiveApplicationSettings.Display.ShowDetails;
     }
 
     private void CloseButton_OnClick(object sender, RoutedEventArgs e)
     {
       Close();
+    }
+
+    /// <summary>
+    /// Keeps the Show details choice in the application settings.
+    /// </summary>
+    private void AboutWindow_OnClosing(object sender, CancelEventArgs e)
+    {
+      SettingsManager.ActiveApplicationSettings.Display.ShowDetails = ShowDetailsCheckBox.IsChecked == true;
+      SettingsManager.ActiveApplicationSettings.Save();
     }
 
     public static void Show()

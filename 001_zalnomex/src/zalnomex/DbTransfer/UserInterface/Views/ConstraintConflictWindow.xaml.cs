@@ -56,17 +56,15 @@ namespace zalnomex.DbTransfer.UserInterface.Views
             {
                 // Table and column settings are attached to each conflict before the grid is
                 // bound, so every row already carries its settings when it is shown.
-                conflict.Table.Settings = TransferMethods.GetTableSettings(_transferSettings.SourceConnection,
-                    _transferSettings.DestinationConnection, _transferSettings.DataTransferType, conflict.Table.FullName);
+                conflict.FailingSqlQuery.Settings = TransferMethods.GetTableSettings(_transferSettings.Mapping, conflict.FailingSqlQuery.FullName);
 
-                foreach (var column in conflict.Table.Columns)
-                    column.Settings = TransferMethods.GetColumnSettings(_transferSettings.SourceConnection, _transferSettings.DestinationConnection,
-                        _transferSettings.DataTransferType, conflict.Table.FullName, column.Name);
+                foreach (var column in conflict.FailingSqlQuery.Columns)
+                    column.Settings = TransferMethods.GetColumnSettings(_transferSettings.Mapping, conflict.FailingSqlQuery.FullName, column.Name);
             }
 
-            // When the database supports FK cascade, this panel is hidden. Otherwise it stays
+            // When the transfer writes the foreign keys, this panel is hidden. Otherwise it stays
             // visible, and the double-click handler does nothing.
-            ConflictPanel.Visibility = _transferSettings.Database.SupportsFkCascade ? Visibility.Hidden : Visibility.Visible;
+            ConflictPanel.Visibility = _transferSettings.Mapping.Options.TransferForeignKeys ? Visibility.Hidden : Visibility.Visible;
 
             RowsInConflictDataGrid.ItemsSource = _conflicts;
 
@@ -91,9 +89,9 @@ namespace zalnomex.DbTransfer.UserInterface.Views
         /// </param>
         private void RowsInConflictDataGrid_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            // Resolving only happens when the database supports FK cascade, the reverse of the
+            // Resolving only happens when the transfer writes the foreign keys, the reverse of the
             // ConflictPanel visibility.
-            if (!_transferSettings.Database.SupportsFkCascade)
+            if (!_transferSettings.Mapping.Options.TransferForeignKeys)
                 return;
 
             var conflict = RowsInConflictDataGrid.SelectedItem as ConstraintConflict;
@@ -106,41 +104,43 @@ namespace zalnomex.DbTransfer.UserInterface.Views
             if (selectedRow == null)
                 return;
 
-            if (conflict.ConstraintInfo.ConstraintType == zalnomex.DbTransfer.Shared.Model.Database.ConstraintType.ForeignKey)
+            if (conflict.Constraint.ConstraintType == zalnomex.DbTransfer.Shared.Model.Database.ConstraintType.ForeignKey)
             {
-                var constraint = conflict.ConstraintInfo as ForeignKeyConstraintInfo;
-                var parentTable = constraint.ParentTable.FullName;
-                var refTable = constraint.ReferencedTable.FullName;
+                var constraint = conflict.Constraint as ForeignKeyConstraintInfo;
+                var parentTable = constraint.Table.Name;
+                var refTable = constraint.ReferenceTable.Name;
                 // Only the first parent and referenced column are used, so for a multi-column key
                 // the other columns play no part here.
-                var parentColumn = constraint.ParentColumns.First().Name;
-                var refColumn = constraint.ReferencedColumns.First().Name;
+                var parentColumn = constraint.Columns.First().Name;
+                var refColumn = constraint.ReferenceColumns.First().Name;
 
                 TransferColumn column = null;
-                if (string.Equals(conflict.Table.FullName, parentTable))
+                if (string.Equals(conflict.FailingSqlQuery.FullName, parentTable))
                 {
-                    if (conflict.Table.Columns.ContainsKey(parentColumn))
+                    if (conflict.FailingSqlQuery.Columns.ContainsKey(parentColumn))
                     {
-                        column = conflict.Table.Columns[parentColumn];
+                        column = conflict.FailingSqlQuery.Columns[parentColumn];
                     }
                 }
                 // For a self-referencing key both checks match, and the referenced column
                 // overwrites the parent column. If neither matches, column stays null when passed
                 // on.
-                if (string.Equals(conflict.Table.FullName, refTable))
+                if (string.Equals(conflict.FailingSqlQuery.FullName, refTable))
                 {
-                    if (conflict.Table.Columns.ContainsKey(refColumn))
+                    if (conflict.FailingSqlQuery.Columns.ContainsKey(refColumn))
                     {
-                        column = conflict.Table.Columns[refColumn];
+                        column = conflict.FailingSqlQuery.Columns[refColumn];
                     }
                 }
 
-                TransferMethods.ProcessForeignKeyConstraint(_transferSettings.Database, conflict.Table, selectedRow, column);
+                TransferMethods.ProcessForeignKeyConstraint(conflict.FailingSqlQuery, selectedRow, column);
+                TransferTableView.Items.Refresh();
                 return;
             }
 
             // Every constraint type other than ForeignKey is handled as user-defined.
-            TransferMethods.ProcessUserDefinedConstraint(_transferSettings.Database, conflict.Table, selectedRow);
+            TransferMethods.ProcessUserDefinedConstraint(conflict.FailingSqlQuery, selectedRow);
+            TransferTableView.Items.Refresh();
         }
 
 
@@ -161,14 +161,14 @@ namespace zalnomex.DbTransfer.UserInterface.Views
             if (constraint == null)
                 return;
 
-            if (constraint.ConstraintInfo.ConstraintType != zalnomex.DbTransfer.Shared.Model.Database.ConstraintType.ForeignKey)
+            if (constraint.Constraint.ConstraintType != zalnomex.DbTransfer.Shared.Model.Database.ConstraintType.ForeignKey)
             {
                 return;
             }
 
-            var keyConstraint = constraint.ConstraintInfo as ForeignKeyConstraintInfo;
-            if (string.Equals(keyConstraint.ParentTable.FullName, constraint.Table.FullName) &&
-                keyConstraint.ParentColumns.Any(q => string.Equals(q.Name, e.Column.Header.ToString())))
+            var keyConstraint = constraint.Constraint as ForeignKeyConstraintInfo;
+            if (string.Equals(keyConstraint.Table.Name, constraint.FailingSqlQuery.FullName) &&
+                keyConstraint.Columns.Any(q => string.Equals(q.Name, e.Column.Header.ToString())))
             {
                 // TryFindResource returns null for a missing key, which leaves the default cell
                 // style.
@@ -176,8 +176,8 @@ namespace zalnomex.DbTransfer.UserInterface.Views
                 return;
             }
 
-            if (string.Equals(keyConstraint.ReferencedTable.FullName, constraint.Table.FullName) &&
-                keyConstraint.ReferencedColumns.Any(q => string.Equals(q.Name, e.Column.Header.ToString())))
+            if (string.Equals(keyConstraint.ReferenceTable.Name, constraint.FailingSqlQuery.FullName) &&
+                keyConstraint.ReferenceColumns.Any(q => string.Equals(q.Name, e.Column.Header.ToString())))
                 e.Column.CellStyle = (Style)TryFindResource("Gruvbox.GridViewCell.IntegrityDependant");
         }
         #endregion

@@ -34,15 +34,16 @@ namespace zalnomex.DbTransfer.UserInterface.Views
 
       private void DataConversionErrorWindow_OnLoaded(object sender, System.Windows.RoutedEventArgs e)
       {
-         // Hidden rather than Collapsed, so the panel keeps its layout space.
-         DetailsPanel.Visibility = _transferSettings.DestinationSchemaInfo.UseDestinationDefinition ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
+         // Hidden rather than Collapsed, so the panel keeps its layout space. Shown while the
+         // destination column's definition is unknown.
+         DetailsPanel.Visibility = _exception.DestinationTableDefinition != null ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
 
          MessageTextBox.Text = _exception.SourceValue;
-         SourceTextBox.Text = _exception.SourceTableDefinition.ColumName;
+         SourceTextBox.Text = _exception.SourceTableDefinition.Name;
          ColumnNameTextBox.Text = _exception.ColumnName;
 
          // The destination definition may be null, and "unknown" is shown then.
-         InnerExceptionTextBox.Text = _exception.DestinationTableDefinition == null ? "unknown" : _exception.DestinationTableDefinition.ColumName;
+         InnerExceptionTextBox.Text = _exception.DestinationTableDefinition == null ? "unknown" : _exception.DestinationTableDefinition.Name;
          ValueTextBox.Text = GetSourceColumnTypeDescription();
 
          if (_exception.RowsInError != null)
@@ -163,9 +164,9 @@ namespace zalnomex.DbTransfer.UserInterface.Views
 
       private void DestinationValueTextBox_GotFocus()
       {
-         // Retrying applies only when the destination definition is used; otherwise a double-click
-         // does nothing.
-         if (!_transferSettings.DestinationSchemaInfo.UseDestinationDefinition)
+         // Retrying applies only when the destination column's definition is known; otherwise a
+         // double-click does nothing.
+         if (_exception.DestinationTableDefinition == null)
          {
             return;
          }
@@ -174,7 +175,8 @@ namespace zalnomex.DbTransfer.UserInterface.Views
          // Nothing happens when no row is selected or the selection is not a TransferRow.
          if (selectedRow != null)
          {
-            bool result = Conversion.RetryConversion(_transferSettings.DestinationSchemaInfo, _exception.RowsInError, selectedRow, _exception.RowsInError.Columns[_exception.ColumnName]);
+            bool result = Conversion.RetryConversion(_exception.DestinationTableDefinition, _exception.RowsInError, selectedRow, _exception.RowsInError.Columns[_exception.ColumnName]);
+            RowsInErrorGrid.Items.Refresh();
          }
       }
    }

@@ -53,16 +53,15 @@ namespace zalnomex.DbTransfer.UserInterface.Views
       {
         // Get the failed write row or the transfer table containing at least one failed conversion row.
         if (m_exception is DataWriteException)
-          m_transferTable = DataWriteException.GetFailedDataWriteRowTable((DataWriteException)m_exception);
+          m_transferTable = ((DataWriteException)m_exception).FailingData;
 
         // Neither type matches for other exceptions, so m_transferTable stays null and the grid
         // and insert statement box stay empty.
         if (m_exception is DataConversionException)
-          m_transferTable = DataConversionException.GetTransferTableWithAtLeastOneFailedConversion((DataConversionException)m_exception);
+          m_transferTable = ((DataConversionException)m_exception).RowsInError;
 
-        // transferSettings must not be null. Failed rows are only shown when running
-        // interactively.
-        detailsPanel.Visibility = m_transferSettings.IsUserInterface ? Visibility.Visible : Visibility.Collapsed;
+        // Failed rows are only shown when running interactively.
+        detailsPanel.Visibility = Environment.UserInteractive ? Visibility.Visible : Visibility.Collapsed;
 
         messageTextBox.Text = m_exception.Message;
         // ToString gives the type, message, inner exceptions and stack trace, not just the
@@ -114,7 +113,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
       try
       {
         // Matches the collapsed details panel, so no detail window opens in non-interactive runs.
-        if (!m_transferSettings.IsUserInterface)
+        if (!Environment.UserInteractive)
           return;
 
         // Null when nothing is selected, so a double-click on empty space opens nothing.

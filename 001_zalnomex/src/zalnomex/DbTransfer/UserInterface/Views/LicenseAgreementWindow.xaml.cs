@@ -87,6 +87,14 @@ namespace zalnomex.DbTransfer.UserInterface.Views
       }
     }
 
+    /// <summary>
+    /// OK is enabled only while the agreement is accepted.
+    /// </summary>
+    private void EnableOkay()
+    {
+      okayButton.IsEnabled = acceptRadioButton.IsChecked == true;
+    }
+
     private void AcceptLicenseAgreementRadioButton_OnUnchecked(object sender, RoutedEventArgs e)
     {
       try

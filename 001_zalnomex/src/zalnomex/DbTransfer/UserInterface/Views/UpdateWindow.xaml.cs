@@ -33,7 +33,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
 
         private void IgnoreUpdateButton_OnClick(object sender, RoutedEventArgs e)
         {
-            SettingsManager.WriteIgnoredUpdateVersion(Application.Current, UpdateCheckResult.LatestUpdateVersion.ToString());
+            UpdateManager.Current.IgnoreUpdate(UpdateCheckResult.OfficialVersion);
 
             // Setting DialogResult closes the window only under ShowDialog. Every button sets
             // true, so the result does not tell the caller which button was pressed.
@@ -51,7 +51,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            if (UpdateCheckResult.IsDebugBuild)
+            if (ViewModels.AppContext.IsDebugVersion)
             {
                 this.StatusText.Text = string.Format(
                     "You are running a debug build.\r\n" +
@@ -63,7 +63,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
                 this.OpenWebsiteButton.Visibility = Visibility.Collapsed;
                 this.IgnoreUpdateButton.Visibility = Visibility.Collapsed;
             }
-            else if (UpdateCheckResult.HasAvailableUpdate)
+            else if (UpdateCheckResult.IsNewVersionAvailable)
             {
                 var text = this.StatusText;
 
@@ -73,8 +73,8 @@ namespace zalnomex.DbTransfer.UserInterface.Views
                 text.Text = string.Format(
                     "You are running version {1}.\r\n\r\n" +
                     "An update is available (version {0})!",
-                    UpdateCheckResult.LatestUpdateVersion,
-                    UpdateCheckResult.CurrentVersion);
+                    UpdateCheckResult.OfficialVersion,
+                    AssemblyBuildInfo.GetBuildInfo(typeof(ApplicationManager)).BuildVersion);
 
                 // Configure buttons
                 this.OpenWebsiteButton.Visibility = Visibility.Collapsed;
@@ -82,7 +82,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
 
                 // If the version is already ignored, Ignore stays Collapsed as declared in the
                 // XAML, leaving only Okay.
-                if (SettingsManager.IsUpdateVersionNotIgnored(Application.Current, UpdateCheckResult.LatestUpdateVersion))
+                if (!UpdateManager.Current.IsUpdateIgnored(UpdateCheckResult.OfficialVersion))
                 {
                     this.IgnoreUpdateButton.Visibility = Visibility.Visible;
                     return;
@@ -104,7 +104,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
             // With .NET Framework's default UseShellExecute, the URL opens in the default browser.
             Process.Start(
                 new ProcessStartInfo(
-                    Constants.Url_Update
+                    Constants.Url_Update.ToString()
                 )
             );
             DialogResult = true;
@@ -114,7 +114,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
         {
             Process.Start(
                 new ProcessStartInfo(
-                    Constants.Url_Update
+                    Constants.Url_Update.ToString()
                 )
             );
             DialogResult = true;

@@ -1,0 +1,5 @@
+// Namespaces that UpdateWindow.xaml.cs and SettingsWindow.xaml.cs import and that hold no type.
+namespace zalnomex.DbTransfer.UserInterface.Models { }
+namespace zalnomex.DbTransfer.UserInterface.Services { }
+namespace zalnomex.DbTransfer.UserInterface.Topology { }
+namespace zalnomex.DbTransfer.Models { }

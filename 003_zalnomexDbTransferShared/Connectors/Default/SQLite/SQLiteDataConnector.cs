@@ -1,0 +1,61 @@
+using System.Data.Common;
+using System.Data.SQLite;
+using zalnomex.DbTransfer.Shared.Connectors;
+
+namespace zalnomex.DbTransfer.Connectors.Default.SQLite
+{
+    /// <summary>
+    /// An SQLite database file through System.Data.SQLite (the native library is put in place
+    /// by SQLiteHelper.Initialize at the program's start). Writing creates a missing file.
+    /// </summary>
+    public class SQLiteDataConnector : AdoNetDataConnector
+    {
+        [DataConnectorParameter(ConnectorTools.AnyUsage, DataConnectorParameterType.String, Order = 1, IsRequired = true)]
+        public string FilePath { get; set; }
+
+        public override string DisplayName
+        {
+            get { return "SQLite"; }
+        }
+
+        public override string ConnectionName
+        {
+            get { return FilePath; }
+        }
+
+        protected override DbConnection CreateConnection()
+        {
+            var builder = new SQLiteConnectionStringBuilder { DataSource = FilePath, ForeignKeys = true };
+            return new SQLiteConnection(builder.ConnectionString);
+        }
+
+        protected override string[] TypeNames
+        {
+            get { return new[] { "BOOLEAN", "SMALLINT", "INTEGER", "BIGINT", "NUMERIC", "REAL", "DOUBLE", "DATETIME", "GUID", "BLOB", "TEXT" }; }
+        }
+
+        protected override string TablesSql
+        {
+            get { return "SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%' ORDER BY name"; }
+        }
+
+        /// <summary>SQLite's foreign keys have no names.</summary>
+        protected override string ForeignKeysSql
+        {
+            get
+            {
+                return "SELECT NULL, m.name, p.\"from\", p.\"table\", p.\"to\", p.id FROM sqlite_master m JOIN pragma_foreign_key_list(m.name) p"
+                    + " WHERE m.type = 'table' ORDER BY m.name, p.id, p.seq";
+            }
+        }
+
+        protected override FailureKind Classify(DbException ex)
+        {
+            var sqliteException = ex as SQLiteException;
+            int code = sqliteException == null ? 0 : (int)sqliteException.ResultCode & 0xff;
+            if (code == (int)SQLiteErrorCode.Constraint)
+                return ConstraintKindOf(ex.Message);
+            return code == (int)SQLiteErrorCode.Mismatch || code == (int)SQLiteErrorCode.TooBig ? FailureKind.Conversion : FailureKind.Write;
+        }
+    }
+}
