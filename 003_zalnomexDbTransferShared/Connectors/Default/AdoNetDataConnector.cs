@@ -419,6 +419,18 @@ namespace zalnomex.DbTransfer.Connectors.Default
             }
         }
 
+        /// <summary>The parameter for the index-th value (null: a typed NULL for the column).</summary>
+        protected virtual DbParameter CreateParameter(DbCommand command, int index, object value, ColumnInfo column)
+        {
+            DbParameter parameter = command.CreateParameter();
+            parameter.ParameterName = ParameterName(index);
+            DbType? type = value == null ? DbTypeOf(column.DataType) : null;
+            if (type.HasValue)
+                parameter.DbType = type.Value;
+            parameter.Value = value ?? DBNull.Value;
+            return parameter;
+        }
+
         private void WriteTable(DbConnection connection, DbTransaction transaction, TransferTable table, TableInfo target, TransferMapping mapping)
         {
             TransferMappingOptions options = mapping.Options;
@@ -453,13 +465,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
                             for (int i = 0; i < columns.Length; i++)
                             {
                                 object value = ConnectorTools.ConvertCell(table, row, i, columns[i].DataType, columns[i]);
-                                DbParameter parameter = command.CreateParameter();
-                                parameter.ParameterName = ParameterName(i);
-                                DbType? type = value == null ? DbTypeOf(columns[i].DataType) : null;
-                                if (type.HasValue)
-                                    parameter.DbType = type.Value;
-                                parameter.Value = value ?? DBNull.Value;
-                                command.Parameters.Add(parameter);
+                                command.Parameters.Add(CreateParameter(command, i, value, columns[i]));
                             }
                             command.ExecuteNonQuery();
 
@@ -479,11 +485,13 @@ namespace zalnomex.DbTransfer.Connectors.Default
                 if (transaction == null)
                     batch.Commit();
             }
-            catch (DbException ex)
+            catch (Exception ex) when (ex is DbException || (current != null && ConnectorTools.IsConversionError(ex)))
             {
+                // A provider that cannot bind a value throws a cast, format or argument error.
                 if (transaction == null)
                     Rollback(batch);
-                throw Failure(ex, table, target, current);
+                var dbException = ex as DbException;
+                throw dbException != null ? Failure(dbException, table, target, current) : ConnectorTools.ConversionFailure(table, current, -1, null, ex);
             }
             catch
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Data.Common;
 using System.Data.OleDb;
 using zalnomex.DbTransfer.Connectors.Default.Odbc;
@@ -55,7 +56,9 @@ namespace zalnomex.DbTransfer.Connectors.Default.OleDb
         {
             var oleDbException = ex as OleDbException;
             string state = oleDbException == null || oleDbException.Errors.Count == 0 ? "" : oleDbException.Errors[0].SQLState ?? "";
-            if (state.StartsWith("23") || state.Length == 0)
+            // Jet/ACE report violations without a standard state: "... would create duplicate values ...".
+            if (state.StartsWith("23") || ex.Message.IndexOf("constraint", StringComparison.OrdinalIgnoreCase) >= 0
+                || ex.Message.IndexOf("duplicate", StringComparison.OrdinalIgnoreCase) >= 0)
                 return ConstraintKindOf(ex.Message);
             return state.StartsWith("22") ? FailureKind.Conversion : FailureKind.Write;
         }
