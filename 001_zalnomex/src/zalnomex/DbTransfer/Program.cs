@@ -40,12 +40,23 @@ namespace zalnomex.DbTransfer
             if (refusal != null)
             {
                 if (useGui)
-                    MessageBox.Show(refusal);
+                    ShowRefusal(refusal);
                 else
                     Console.Error.WriteLine(refusal);
                 return 3;
             }
 
+            return Run(args, useGui);
+        }
+
+        // These two are kept apart so that the check itself runs without loading WPF.
+        private static void ShowRefusal(string refusal)
+        {
+            MessageBox.Show(refusal);
+        }
+
+        private static int Run(string[] args, bool useGui)
+        {
             return ApplicationManager.Current.Run(args, useGui);
         }
     }
