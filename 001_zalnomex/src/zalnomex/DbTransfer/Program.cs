@@ -1,6 +1,8 @@
 using System;
 using System.Windows;
 using App;
+using zalnomex.DbTransfer.Shared.Settings;
+using zalnomex.DbTransfer.UserInterface;
 
 namespace zalnomex.DbTransfer
 {
@@ -21,13 +23,19 @@ namespace zalnomex.DbTransfer
             string refusal = "No valid licence and no trial days left.";
             try
             {
-                // A licensed run goes on; otherwise the trial record is initialized (or read back)
+                // A licensed run goes on; otherwise the stored trial record is read back (the
+                // trial is started only on the first run, whose settings file is then written)
                 // and the run needs days left on it.
                 if (LicenseChecker.TryActivateLicense())
                     refusal = null;
                 else
                 {
-                    LicenseChecker.InitializeTrial();
+                    LicenseChecker.GetLicenseStatus();
+                    if (LicenseChecker.RemainingDays <= 0 && FirstRunHelper.IsFirstRunInApplicationDataFolder(KnownStorages.Settings))
+                    {
+                        LicenseChecker.InitializeTrial();
+                        SettingsManager.ActiveApplicationSettings.Save();
+                    }
                     if (LicenseChecker.RemainingDays > 0)
                         refusal = null;
                 }
