@@ -34,9 +34,7 @@ namespace zalnomex.DbTransfer.Transfer
 			MainApplication.MainWindow.RegisterProgress(this._Settings.InConnector, BlobReader.ReadDouble(1128));
 			MainApplication.MainWindow.RegisterProgress(this._Settings.OutConnector, BlobReader.ReadDouble(1136));
 
-			// A mapping without a notice (null) shows nothing.
-			if (!string.IsNullOrEmpty(this._Settings.Mapping.Notice))
-				Telerik.Windows.Controls.ZalnomexWindow.Alert(this._Settings.Mapping.Notice);
+			Telerik.Windows.Controls.ZalnomexWindow.Alert(this._Settings.Mapping.Notice);
 		}
 
 		public bool IsCancelled
