@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Data.Common;
 using Npgsql;
 using zalnomex.DbTransfer.Shared.Connectors;
@@ -9,14 +10,14 @@ namespace zalnomex.DbTransfer.Connectors.Default.PostgreSQL
     {
         public PostgreSQLDataConnector()
         {
-            Port = 5432;
+            Port = "5432";
         }
 
         [DataConnectorParameter(ConnectorTools.AnyUsage, DataConnectorParameterType.String, Order = 1, IsRequired = true)]
         public string Server { get; set; }
 
         [DataConnectorParameter(ConnectorTools.AnyUsage, DataConnectorParameterType.String, Order = 2)]
-        public int Port { get; set; }
+        public string Port { get; set; }
 
         [DataConnectorParameter(ConnectorTools.AnyUsage, DataConnectorParameterType.String, Order = 3, IsRequired = true)]
         public string Database { get; set; }
@@ -39,7 +40,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.PostgreSQL
 
         protected override DbConnection CreateConnection()
         {
-            var builder = new NpgsqlConnectionStringBuilder { Host = Server, Port = Port, Database = Database, Username = User, Password = Password, IncludeErrorDetail = true };
+            var builder = new NpgsqlConnectionStringBuilder { Host = Server, Port = int.Parse(Port, CultureInfo.InvariantCulture), Database = Database, Username = User, Password = Password, IncludeErrorDetail = true };
             return new NpgsqlConnection(builder.ConnectionString);
         }
 

@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using zalnomex.DbTransfer.Connectors.Default.MsSql;
+using zalnomex.DbTransfer.Connectors.Default.PostgreSQL;
+using zalnomex.DbTransfer.Shared.Connectors;
+using zalnomex.DbTransfer.Shared.Exceptions;
+using zalnomex.DbTransfer.Shared.Mapping;
+using zalnomex.DbTransfer.Shared.Model;
+using zalnomex.DbTransfer.Shared.Model.Database;
+
+namespace zalnomex.DbTransfer.Tests
+{
+    [Collection("stores")]
+    public class ConnectorTests
+    {
+        public static IEnumerable<object[]> Runnable
+        {
+            get { return new[] { "CSV", "XML", "XLS", "PostgreSQL", "MySQL", "ODBC" }.Select(k => new object[] { k }); }
+        }
+
+        // What WriteData writes, LoadData reads back: names, values, types and nulls.
+        [Theory]
+        [MemberData(nameof(Runnable))]
+        public void WrittenRowsReadBack(string kind)
+        {
+            using (var store = new Store(kind))
+            {
+                string name = store.NewTable();
+                var set = new TransferSet { Mapping = Store.Only(name) };
+                set.Tables.Add(Store.Sample(name));
+
+                store.Connector().WriteData(set);
+                TransferSet loaded = store.Connector().LoadData(Store.Only(name));
+
+                Store.AssertRows(Store.Sample(name), Assert.Single(loaded.Tables));
+            }
+        }
+
+        // The mapping's options decide what happens to an existing target table: rows are
+        // appended, deleted first, or the table is dropped; TransferData off writes no rows; a
+        // missing table is refused when tables are not created.
+        [Theory]
+        [MemberData(nameof(Runnable))]
+        public void WriteDataFollowsTheTableOptions(string kind)
+        {
+            using (var store = new Store(kind))
+            {
+                string name = store.NewTable();
+                int Write(Action<TransferMappingOptions> options)
+                {
+                    var set = new TransferSet { Mapping = Store.Only(name) };
+                    options(set.Mapping.Options);
+                    set.Tables.Add(Store.Sample(name));
+                    store.Connector().WriteData(set);
+                    return Assert.Single(store.Connector().LoadData(Store.Only(name)).Tables).Rows.Count;
+                }
+
+                Assert.Equal(2, Write(o => { }));
+                Assert.Equal(4, Write(o => { }));
+                Assert.Equal(2, Write(o => o.DeleteData = true));
+                Assert.Equal(2, Write(o => o.DropTables = true));
+                Assert.Equal(0, Write(o => { o.DeleteData = true; o.TransferData = false; }));
+                name = store.NewTable();
+                Assert.IsType<DataWriteException>(Record.Exception(() => Write(o => o.CreateTables = false)));
+            }
+        }
+
+        // A database source reads the rows the mapping's filter lets through; each side runs its
+        // pre script before and its post script after the table, found by its connector's name.
+        [Fact]
+        public void FilterAndScriptsRunOnTheirSide()
+        {
+            using (var source = new Store("MySQL"))
+            using (var target = new Store("PostgreSQL"))
+            {
+                string table = source.NewTable(), copy = target.NewTable();
+                source.Execute("CREATE TABLE " + table + " (id int, name varchar(10))", "INSERT INTO " + table + " VALUES (1, 'a'), (2, 'b'), (3, 'c')");
+                TransferMapping mapping = Store.Only(table);
+                var tableMapping = new TableMapping(table) { TargetName = copy };
+                tableMapping.SetScripts("MySQL", "UPDATE " + table + " SET name = 'x' WHERE id = 3", "DELETE FROM " + table + " WHERE id = 1", "id > 1");
+                tableMapping.SetScripts("PostgreSQL", "INSERT INTO " + copy + " VALUES (9, 'pre')", "UPDATE " + copy + " SET name = upper(name)", "id < 0");
+                mapping.Tables.Add(tableMapping);
+
+                DataConnector reader = source.Connector(), writer = target.Connector();
+                TransferSet set = reader.LoadData(mapping);
+                mapping.Apply(set, reader.DisplayName, writer.DisplayName);
+                writer.WriteData(set);
+
+                Assert.Equal(new[] { "2|B", "3|X", "9|PRE" }, target.Connector().LoadData(Store.Only(copy)).Tables[0].Rows
+                    .Select(r => string.Join("|", r.ItemArray)).OrderBy(r => r));
+                Assert.Equal(2, source.Connector().LoadData(Store.Only(table)).Tables[0].Rows.Count);
+            }
+        }
+
+        // The executors catch these and print the failing rows: a value the destination's column
+        // cannot take, a row a NOT NULL column refuses, and a violated constraint.
+        [Theory]
+        [InlineData("v integer", "abc", typeof(DataConversionException))]
+        [InlineData("v varchar(2)", "abcd", typeof(DataConversionException))]
+        [InlineData("v integer NOT NULL", null, typeof(DataWriteException))]
+        [InlineData("v integer PRIMARY KEY", "1", null)]
+        [InlineData("v integer CHECK (v > 0)", "-1", null)]
+        [InlineData("v integer REFERENCES {0} (id)", "7", null)]
+        public void RefusedRowsRaiseTheEngineExceptions(string column, string value, Type expected)
+        {
+            using (var store = new Store("PostgreSQL"))
+            {
+                string parent = store.NewTable(), name = store.NewTable();
+                store.Execute("CREATE TABLE " + parent + " (id integer PRIMARY KEY)", "INSERT INTO " + parent + " VALUES (1)",
+                    "CREATE TABLE " + name + " (" + string.Format(column, parent) + ")",
+                    "INSERT INTO " + name + " VALUES (1)");
+                var table = new TransferTable(name);
+                table.Columns.Add(new TransferColumn("v", typeof(string)));
+                table.Rows.Add(new TransferRow(new object[] { value }));
+                var set = new TransferSet { Mapping = Store.Only(name) };
+                set.Tables.Add(table);
+
+                Exception ex = Record.Exception(() => store.Connector().WriteData(set));
+
+                Assert.IsType(expected ?? typeof(ConstraintConflictException), ex);
+                var conversion = ex as DataConversionException;
+                if (conversion != null)
+                    Assert.Equal(new object[] { value }, Assert.Single(conversion.RowsInError.Rows).ItemArray);
+                var write = ex as DataWriteException;
+                if (write != null)
+                    Assert.Equal(new object[] { value }, Assert.Single(write.FailingData.Rows).ItemArray);
+                var conflict = ex as ConstraintConflictException;
+                if (conflict != null)
+                {
+                    ConstraintConflict c = Assert.Single(conflict.Conflicts);
+                    Assert.Equal(new object[] { value }, Assert.Single(c.FailingSqlQuery.Rows).ItemArray);
+                    Assert.Equal(name, c.Constraint.Table.Name);
+                    if (column.Contains("CHECK"))
+                        Assert.IsType<CheckConstraintInfo>(c.Constraint);
+                    if (column.Contains("REFERENCES"))
+                        Assert.Equal(parent, ((ForeignKeyConstraintInfo)c.Constraint).ReferenceTable.Name);
+                }
+                // The transaction is rolled back: only the row inserted before remains.
+                Assert.Single(store.Connector().LoadData(Store.Only(name)).Tables[0].Rows);
+            }
+        }
+
+        // Command-line and wizard values are text, converted to each parameter's type.
+        [Theory]
+        [InlineData(typeof(MsSqlDataConnector), "IntegratedSecurity", "", true)]
+        [InlineData(typeof(MsSqlDataConnector), "IntegratedSecurity", " FALSE", false)]
+        [InlineData(typeof(PostgreSQLDataConnector), "Host", "db", null)]
+        public void ApplyParametersConvertsText(Type type, string parameter, string text, object expected)
+        {
+            DataConnectorRegistry.Instance.RegisterConnector(type, null);
+            DataConnectorDetails details = DataConnectorRegistry.Instance.GetDetails(type);
+            DataConnector connector = details.DataConnector;
+            var arguments = new Dictionary<string, string> { { parameter, text } };
+
+            if (expected == null)
+                Assert.Throws<ArgumentException>(() => details.ApplyParameters(connector, arguments));
+            else
+            {
+                details.ApplyParameters(connector, arguments);
+                Assert.Equal(expected, type.GetProperty(parameter).GetValue(connector, null));
+            }
+        }
+
+        // A missing required parameter is reported under its property for that usage; the
+        // wizard shows it at the parameter until a value is typed in.
+        [Fact]
+        public void ValidateReportsMissingRequiredParameters()
+        {
+            var connector = new PostgreSQLDataConnector { Server = "db", User = "u" };
+
+            ValidationResult result = connector.Validate(DataConnectorUsage.DbTransferLight);
+            Assert.Equal(new[] { "Database" }, result.Errors.Select(e => e.PropertyName));
+
+            DataConnectorRegistry.Instance.RegisterConnector(typeof(PostgreSQLDataConnector), null);
+            ParameterValue database = DataConnectorRegistry.Instance.GetDetails(typeof(PostgreSQLDataConnector)).Parameters
+                .Where(p => p.Name == "Database").Select(p => connector.CreateParameterValue(DataConnectorUsage.Source, p)).Single();
+            Assert.Single(database.ValidationErrors);
+            database.Value = "dbtransfer_test";
+            Assert.Empty(database.ValidationErrors);
+            Assert.False(connector.Validate(DataConnectorUsage.Destination).ContainsErrors);
+        }
+    }
+}

@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+using zalnomex.DbTransfer.Connectors.Default.Csv;
+using zalnomex.DbTransfer.Shared.Connectors;
+using zalnomex.DbTransfer.Shared.Localization;
+using zalnomex.DbTransfer.Shared.Mapping;
+using zalnomex.DbTransfer.Shared.Model;
+using zalnomex.DbTransfer.Shared.Model.Database;
+using zalnomex.DbTransfer.Tools;
+using zalnomex.DbTransfer.Transfer;
+using zalnomex.DbTransfer.UserInterface.ViewModels;
+
+namespace zalnomex.DbTransfer.Tests
+{
+    /// <summary>The first commit's classes that load without WPF.</summary>
+    public class ProgramTests
+    {
+        // ApplicationManager loads the mapping file into Mapping and sets the pattern after it
+        // (or before, through SourceTable): either way the mapping in use filters by it.
+        [Fact]
+        public void TransferSettingsPushPatternIntoMapping()
+        {
+            var settings = new TransferSettings { Pattern = "ord*", PatternMode = PatternMode.Include };
+            var loaded = new TransferMapping();
+            settings.Mapping = loaded;
+
+            Assert.Equal("ord*", loaded.Pattern);
+            Assert.False(loaded.IsTableSelected("CSV", "customers"));
+
+            settings.PatternMode = PatternMode.Exclude;
+            Assert.True(loaded.IsTableSelected("CSV", "customers"));
+            Assert.False(loaded.IsTableSelected("CSV", "orders"));
+        }
+
+        // The start reads the connectors' names from the translations workbook; the wizard keys
+        // a mapping's scripts by those names and each connector finds them by its own.
+        [Fact]
+        public void TranslationsNameEachConnectorAsItNamesItself()
+        {
+            var provider = new XlsTranslationsProvider(typeof(TransferManager).Assembly.GetManifestResourceStream("data/translations/translations-en-US.xls"));
+            Translator.Instance.Initialize(provider, null);
+
+            foreach (string name in new[] { "MsSql.MsSql", "Xls.Xls", "Csv.Csv", "Oracle.Oracle", "Odbc.Odbc", "OleDb.OleDb", "MySql.MySql",
+                "PostgreSQL.PostgreSQL", "SQLite.SQLite", "Xml.Xml" })
+            {
+                Type type = typeof(CsvDataConnector).Assembly.GetType("zalnomex.DbTransfer.Connectors.Default." + name + "DataConnector", true);
+                Assert.Equal(((DataConnector)Activator.CreateInstance(type)).DisplayName, new DefaultAssemblyLocalizer().GetDisplayName(type));
+            }
+        }
+
+        // The console prints the failing rows of a write or conversion error with the dumper.
+        [Fact]
+        public void DumperDrawsTheTable()
+        {
+            var table = new TransferTable("t");
+            table.Columns.Add(new TransferColumn("Id", typeof(int)));
+            table.Columns.Add(new TransferColumn("Name", typeof(string)));
+            table.Rows.Add(new TransferRow(new object[] { 1, "a\nb" }));
+            table.Rows.Add(new TransferRow(new object[] { 12345, null }));
+            table.Rows.Add(new TransferRow(new object[] { 2, new string('x', 52) }));
+
+            string text = new TransferTableDumper().DumpTransferTable(table);
+
+            string line = "+-----+" + new string('-', 52) + "+";
+            string expected = string.Join(Environment.NewLine,
+                line, "|Id   |Name" + new string(' ', 48) + "|", line,
+                "|1    |a b" + new string(' ', 49) + "|", line,
+                "|12345|" + new string(' ', 52) + "|", line,
+                "|2    |" + new string('x', 47) + "...  |", line, "");
+            Assert.Equal(expected, text);
+        }
+
+        // The about window and the update check show the build of an assembly: its name, version
+        // and the link time from its PE header (here a non-deterministic build of 2019-06-08).
+        [Fact]
+        public void BuildInfoReadsNameVersionAndLinkDate()
+        {
+            AssemblyBuildInfo info = AssemblyBuildInfo.GetBuildInfo(typeof(System.Data.SQLite.SQLiteConnection));
+
+            var linked = new DateTime(2019, 6, 8, 16, 52, 45);
+            Assert.Equal("System.Data.SQLite", info.BuildName);
+            Assert.Equal(new Version(1, 0, 111, 0), info.BuildVersion);
+            Assert.Equal(linked + TimeZone.CurrentTimeZone.GetUtcOffset(linked), info.BuildDate);
+        }
+
+        // Before SQLite is used, a SQLite.Interop.dll of the other bitness beside the program is
+        // replaced by the embedded one that fits the process (checked through the PE header).
+        [Fact]
+        public void SQLiteInitializeReplacesLibraryOfTheOtherBitness()
+        {
+            string file = Path.Combine(Path.GetDirectoryName(typeof(SQLiteHelper).Assembly.Location), "SQLite.Interop.dll");
+            bool is64 = IntPtr.Size == 8;
+            File.WriteAllBytes(file, SQLiteHelper.GetSQLiteLibrary(!is64));
+            try
+            {
+                Assert.Equal(!is64, SQLiteHelper.IsDll64Bit(file));
+
+                SQLiteHelper.Initialize();
+
+                Assert.Equal(is64, SQLiteHelper.IsDll64Bit(file));
+                Assert.Equal(SQLiteHelper.GetSQLiteLibrary(is64), File.ReadAllBytes(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Theory]
+        [InlineData(true, 0x1c0, "Unknow dll machine type")]
+        [InlineData(false, 0x8664, "Can't find PE header")]
+        public void PeHeaderReadingRejectsOtherFiles(bool peSignature, int machine, string message)
+        {
+            var bytes = new byte[0x100];
+            BitConverter.GetBytes(0x80).CopyTo(bytes, 0x3C);
+            if (peSignature)
+                new byte[] { (byte)'P', (byte)'E', 0, 0 }.CopyTo(bytes, 0x80);
+            BitConverter.GetBytes((ushort)machine).CopyTo(bytes, 0x84);
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(file, bytes);
+                Exception ex = Assert.ThrowsAny<Exception>(() => SQLiteHelper.IsDll64Bit(file));
+                Assert.StartsWith(message, ex.Message);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        // The mapping editor: edits mark the mapping changed, ResetHasChanges (after loading a
+        // mapping) clears that, and the include-all boxes follow and set their members.
+        [Fact]
+        public void MappingModelsTrackChangesAndIncludeAll()
+        {
+            var mapping = new TransferMappingModel();
+            var orders = new TableMappingModel { SourceName = "orders", DestinationName = "orders" };
+            var customers = new TableMappingModel { SourceName = "customers", DestinationName = "customers" };
+            mapping.AddTable(orders);
+            mapping.AddTable(customers);
+            var id = new ColumnMappingModel { SourceName = "id", DestinationName = "id" };
+            var name = new ColumnMappingModel { SourceName = "name", DestinationName = "name" };
+            orders.AddColumn(id);
+            orders.AddColumn(name);
+            mapping.ResetHasChanges();
+            var raised = new List<string>();
+            mapping.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            Assert.False(mapping.HasChanges);
+            Assert.Equal(true, mapping.IncludeAllTables);
+            name.Include = false;
+            Assert.Null(orders.Include);
+            Assert.True(orders.HasChanges);
+            Assert.True(mapping.HasChanges);
+            Assert.Contains("HasChanges", raised);
+
+            mapping.ResetHasChanges();
+            Assert.False(mapping.HasChanges);
+            orders.Include = true;
+            Assert.True(name.Include);
+            orders.Include = null;
+            Assert.Equal(false, orders.Include);
+
+            customers.IncludeInTransfer = false;
+            Assert.Null(mapping.IncludeAllTables);
+            Assert.Contains("IncludeAllTables", raised);
+            mapping.IncludeAllTables = false;
+            Assert.Equal(false, mapping.IncludeAllTables);
+            Assert.False(orders.IncludeInTransfer);
+        }
+
+        // The mapping editor offers the column and table names of both databases, each once.
+        [Fact]
+        public void EditMappingsOffersNamesOfBothDatabases()
+        {
+            DatabaseInfo Database(string table, params string[] columns)
+            {
+                var info = new DatabaseInfo();
+                var t = new TableInfo(table);
+                t.Columns.AddRange(columns.Select(c => new ColumnInfo(c, typeof(string))));
+                info.Tables.Add(t);
+                info.Tables.Add(new TableInfo("common"));
+                return info;
+            }
+            var model = new EditMappingsWindowViewModel
+            {
+                SourceDatabaseInfo = Database("orders", "id", "name"),
+                DestinationDatabaseInfo = Database("Bestellung", "name", "datum")
+            };
+
+            Assert.Empty(model.AvailableDestinationColumnNames);
+            model.SelectedTable = new TableMappingModel { SourceName = "orders", DestinationName = "bestellung" };
+
+            Assert.Equal(new[] { "datum", "id", "name" }, model.AvailableDestinationColumnNames);
+            Assert.Equal(new[] { "Bestellung", "common", "orders" }, model.AvailableDestinationTableNames);
+        }
+    }
+}
