@@ -29,13 +29,10 @@ namespace zalnomex.DbTransfer.Shared.Connectors
             ConnectorType = connectorType;
             Reference = new DataConnectorReference(connectorType.GUID);
             Parameters = ReadParameters(connectorType);
-
-            // A translation keyed by the class name wins; without one the connector's own name is used.
-            string translated = localizer == null ? null : localizer.GetDisplayName(connectorType);
-            DisplayName = !string.IsNullOrEmpty(translated) && translated != connectorType.Name
-                ? translated
-                : CreateConnector().DisplayName;
+            _localizer = localizer;
         }
+
+        private readonly DefaultAssemblyLocalizer _localizer;
 
         /// <summary>The class name, e.g. "MsSqlDataConnector" (what a command line names).</summary>
         public string Name
@@ -44,7 +41,18 @@ namespace zalnomex.DbTransfer.Shared.Connectors
         }
 
         /// <summary>The name shown to the user, e.g. "SQL Server".</summary>
-        public string DisplayName { get; }
+        public string DisplayName
+        {
+            get
+            {
+                // A translation keyed by the class name wins; without one the connector's own name
+                // is used. Read at each call, so translations loaded after registration count.
+                string translated = _localizer == null ? null : _localizer.GetDisplayName(ConnectorType);
+                return !string.IsNullOrEmpty(translated) && translated != ConnectorType.Name
+                    ? translated
+                    : CreateConnector().DisplayName;
+            }
+        }
 
         public string TypeName
         {
