@@ -294,8 +294,13 @@ namespace zalnomex.DbTransfer
             _startParameters.UseGui = useGui;
             try
             {
+                // The resolve handlers are hooked before any bundled library is needed.
+                AssemblyResolver.EnsureInitialized();
                 if (useGui)
+                {
+                    ExceptionHelper.Initialize();
                     SplashScreenWindow.ShowSplashScreen();
+                }
 
                 // Before anything loads the native SQLite engine.
                 SQLiteHelper.Initialize();
