@@ -66,7 +66,7 @@ namespace zalnomex.DbTransfer.Shared.Connectors
 
         /// <summary>
         /// Reports each required parameter for that usage (attribute Usage sharing a flag with it)
-        /// whose value is null or an empty string. PropertyName is the property's name.
+        /// whose value is null or an empty string. PropertyName is the parameter's (property's) name.
         /// </summary>
         public virtual ValidationResult Validate(DataConnectorUsage usage)
         {
@@ -77,7 +77,7 @@ namespace zalnomex.DbTransfer.Shared.Connectors
                     continue;
                 object value = parameter.Property.GetValue(this, null);
                 if (value == null || (value is string && ((string)value).Length == 0))
-                    result.Add(parameter.Property.Name, string.Format("{0} is required.", parameter.DisplayName));
+                    result.Add(parameter.Property.Name, string.Format("{0} is required.", parameter.Name));
             }
             return result;
         }

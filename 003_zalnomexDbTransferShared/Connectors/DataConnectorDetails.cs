@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using zalnomex.DbTransfer.Connectors.Default;
 using zalnomex.DbTransfer.Shared.Localization;
 
 namespace zalnomex.DbTransfer.Shared.Connectors
@@ -73,9 +73,8 @@ namespace zalnomex.DbTransfer.Shared.Connectors
 
         /// <summary>
         /// Sets the connector's parameters from text values keyed by parameter name. Text is
-        /// converted to the property's type: a Boolean accepts true/false (any case) and an empty
-        /// value means true; an enum takes a member name (any case); numbers are read in the
-        /// invariant culture. An unknown name or an unreadable value throws ArgumentException.
+        /// converted to the property's type as ConnectorTools.ConvertValue reads it (an empty
+        /// Boolean means true). An unknown name or an unreadable value throws ArgumentException.
         /// </summary>
         public void ApplyParameters(DataConnector connector, IDictionary<string, string> parameters)
         {
@@ -85,26 +84,16 @@ namespace zalnomex.DbTransfer.Shared.Connectors
                 if (details == null)
                     throw new ArgumentException(string.Format("Unknown parameter {0}", parameter.Key));
 
-                details.Property.SetValue(connector, ConvertValue(parameter.Key, parameter.Value, details.Property.PropertyType), null);
-            }
-        }
-
-        internal static object ConvertValue(string name, string text, Type type)
-        {
-            Type target = Nullable.GetUnderlyingType(type) ?? type;
-            try
-            {
-                if (target == typeof(string))
-                    return text;
-                if (target == typeof(bool))
-                    return string.IsNullOrEmpty(text) || bool.Parse(text.Trim());
-                if (target.IsEnum)
-                    return Enum.Parse(target, text.Trim(), true);
-                return Convert.ChangeType(text.Trim(), target, CultureInfo.InvariantCulture);
-            }
-            catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException || ex is OverflowException)
-            {
-                throw new ArgumentException(string.Format("Invalid value \"{0}\" for parameter {1}", text, name), ex);
+                Type type = details.Property.PropertyType;
+                try
+                {
+                    details.Property.SetValue(connector, type == typeof(bool) && string.IsNullOrEmpty(parameter.Value) ? true
+                        : ConnectorTools.ConvertValue(parameter.Value, type), null);
+                }
+                catch (Exception ex) when (ConnectorTools.IsConversionError(ex))
+                {
+                    throw new ArgumentException(string.Format("Invalid value \"{0}\" for parameter {1}", parameter.Value, parameter.Key), ex);
+                }
             }
         }
 
@@ -113,7 +102,7 @@ namespace zalnomex.DbTransfer.Shared.Connectors
             return connectorType.GetProperties(BindingFlags.Public | BindingFlags.Instance)
                 .Select(p => new { Property = p, Attribute = p.GetCustomAttributes(typeof(DataConnectorParameterAttribute), true).OfType<DataConnectorParameterAttribute>().FirstOrDefault() })
                 .Where(p => p.Attribute != null)
-                .Select(p => new DataConnectorParameterDetails(p.Property, p.Attribute, p.Attribute.DisplayName ?? p.Attribute.Name ?? p.Property.Name))
+                .Select(p => new DataConnectorParameterDetails(p.Property, p.Attribute))
                 .OrderBy(p => p.Order)
                 .ToList();
         }

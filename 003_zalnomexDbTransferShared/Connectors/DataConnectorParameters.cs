@@ -22,9 +22,8 @@ namespace zalnomex.DbTransfer.Shared.Connectors
     }
 
     /// <summary>
-    /// Marks a connector property as a connection parameter. Name is the parameter's name
-    /// (default: the property name); IsRequired makes Validate(usage) report it while it is null
-    /// or an empty string.
+    /// Marks a connector property as a connection parameter, named as the property. IsRequired
+    /// makes Validate(usage) report it while it is null or an empty string.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
     public sealed class DataConnectorParameterAttribute : Attribute
@@ -42,29 +41,21 @@ namespace zalnomex.DbTransfer.Shared.Connectors
         public int Order { get; set; }
 
         public bool IsRequired { get; set; }
-
-        public string Name { get; set; }
-
-        /// <summary>The text shown for the parameter (a localization key); default: its name.</summary>
-        public string DisplayName { get; set; }
     }
 
     /// <summary>A connector property carrying a DataConnectorParameterAttribute.</summary>
     public class DataConnectorParameterDetails
     {
-        public DataConnectorParameterDetails(PropertyInfo property, DataConnectorParameterAttribute attribute, string displayName)
+        public DataConnectorParameterDetails(PropertyInfo property, DataConnectorParameterAttribute attribute)
         {
             Property = property;
             Attribute = attribute;
-            DisplayName = displayName;
         }
 
         public string Name
         {
-            get { return Attribute.Name ?? Property.Name; }
+            get { return Property.Name; }
         }
-
-        public string DisplayName { get; }
 
         public PropertyInfo Property { get; }
 

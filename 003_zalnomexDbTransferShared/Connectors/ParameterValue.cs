@@ -33,7 +33,7 @@ namespace zalnomex.DbTransfer.Shared.Connectors
 
         public string DisplayName
         {
-            get { return Details.DisplayName; }
+            get { return Details.Name; }
         }
 
         public DataConnectorParameterType Type
@@ -52,9 +52,6 @@ namespace zalnomex.DbTransfer.Shared.Connectors
             get { return Details.Property.GetValue(_connector, null); }
             set
             {
-                // Text typed for a non-text property is converted as on the command line.
-                if (value is string && Details.Property.PropertyType != typeof(string))
-                    value = DataConnectorDetails.ConvertValue(Name, (string)value, Details.Property.PropertyType);
                 Details.Property.SetValue(_connector, value, null);
                 OnPropertyChanged("Value");
                 OnPropertyChanged("ValidationErrors");
@@ -73,7 +70,7 @@ namespace zalnomex.DbTransfer.Shared.Connectors
 
         public IEnumerable<ValidationError> ValidationErrors
         {
-            get { return _connector.Validate(_usage).Errors.Where(e => e.PropertyName == Details.Property.Name).ToList(); }
+            get { return _connector.Validate(_usage).Errors.Where(e => e.PropertyName == Name).ToList(); }
         }
 
         protected void OnPropertyChanged(string propertyName)

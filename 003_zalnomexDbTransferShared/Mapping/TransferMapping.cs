@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using zalnomex.DbTransfer.Connectors.Default;
 using zalnomex.DbTransfer.Shared.Model;
 
 namespace zalnomex.DbTransfer.Shared.Mapping
@@ -170,15 +171,14 @@ namespace zalnomex.DbTransfer.Shared.Mapping
             set.Mapping = this;
         }
 
+        /// <summary>The default value as the column's type; as text when it does not fit.</summary>
         private static object ConvertDefault(string text, Type type)
         {
-            if (type == null || type == typeof(string) || type == typeof(object))
-                return text;
             try
             {
-                return Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
+                return ConnectorTools.ConvertValue(text, type);
             }
-            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
+            catch (Exception ex) when (ConnectorTools.IsConversionError(ex))
             {
                 return text;
             }

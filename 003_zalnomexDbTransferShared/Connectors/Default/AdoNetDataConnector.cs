@@ -69,12 +69,6 @@ namespace zalnomex.DbTransfer.Connectors.Default
             return "@p" + index;
         }
 
-        /// <summary>The ParameterName of the index-th parameter.</summary>
-        protected virtual string ParameterName(int index)
-        {
-            return "p" + index;
-        }
-
         protected virtual FailureKind Classify(DbException ex)
         {
             return FailureKind.Write;
@@ -107,7 +101,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
             return FailureKind.Write;
         }
 
-        protected DbConnection Open()
+        private DbConnection Open()
         {
             DbConnection connection = CreateConnection();
             try
@@ -181,7 +175,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
         {
             var info = new DatabaseInfo();
             foreach (string name in ReadTableNames(connection))
-                info.Tables.Add(ReadTableInfo(connection, null, name));
+                info.Tables.Add(ReadTableInfo(connection, name));
             if (ForeignKeysSql == null)
                 return info;
 
@@ -211,10 +205,10 @@ namespace zalnomex.DbTransfer.Connectors.Default
             return info;
         }
 
-        private TableInfo ReadTableInfo(DbConnection connection, DbTransaction transaction, string name)
+        private TableInfo ReadTableInfo(DbConnection connection, string name)
         {
             var table = new TableInfo(name);
-            using (DbCommand command = Command(connection, transaction, "SELECT * FROM " + QuoteIdentifier(name) + " WHERE 1=0", 0))
+            using (DbCommand command = Command(connection, null, "SELECT * FROM " + QuoteIdentifier(name) + " WHERE 1=0", 0))
             using (DbDataReader reader = command.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
             {
                 DataTable schema = reader.GetSchemaTable();
@@ -225,7 +219,6 @@ namespace zalnomex.DbTransfer.Connectors.Default
                         continue;
                     var column = new ColumnInfo((string)row["ColumnName"], row["DataType"] as Type ?? reader.GetFieldType(i));
                     column.TypeName = reader.GetDataTypeName(i);
-                    column.IsNullable = !(row["AllowDBNull"] is bool) || (bool)row["AllowDBNull"];
                     table.Columns.Add(column);
                 }
             }
@@ -347,7 +340,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
 
                 string columns = string.Join(", ", table.Columns.Select(c => Name(c.Name, options) + " " + SqlType(c.DataType)));
                 Execute(connection, null, "CREATE TABLE " + Name(table.Name, options) + " (" + columns + ")", options.CommandTimeout);
-                return ReadTableInfo(connection, null, options.QuoteIdentifiers ? table.Name : ReadTableNames(connection)
+                return ReadTableInfo(connection, options.QuoteIdentifiers ? table.Name : ReadTableNames(connection)
                     .FirstOrDefault(n => string.Equals(n, table.Name, StringComparison.OrdinalIgnoreCase)) ?? table.Name);
             }
             catch (DbException ex)
@@ -423,7 +416,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
         protected virtual DbParameter CreateParameter(DbCommand command, int index, object value, ColumnInfo column)
         {
             DbParameter parameter = command.CreateParameter();
-            parameter.ParameterName = ParameterName(index);
+            parameter.ParameterName = "p" + index;
             DbType? type = value == null ? DbTypeOf(column.DataType) : null;
             if (type.HasValue)
                 parameter.DbType = type.Value;

@@ -17,7 +17,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
 
         /// <summary>
         /// The value as the type (null and DBNull give null; object or no type keeps it). Text is
-        /// read in the invariant culture; throws FormatException, InvalidCastException or
+        /// read and written in the invariant culture; throws FormatException, InvalidCastException or
         /// OverflowException for a value that does not fit.
         /// </summary>
         public static object ConvertValue(object value, Type type)
@@ -36,6 +36,8 @@ namespace zalnomex.DbTransfer.Connectors.Default
                     return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture).TrimEnd('.', ' ');
                 if (value is DateTimeOffset)
                     return ((DateTimeOffset)value).ToString("yyyy-MM-dd HH:mm:ss.FFFFFFFzzz", CultureInfo.InvariantCulture);
+                if (value is double || value is float)
+                    return ((IFormattable)value).ToString("R", CultureInfo.InvariantCulture); // every digit, so the text reads back equal
                 return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
 

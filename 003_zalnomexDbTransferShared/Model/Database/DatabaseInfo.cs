@@ -51,7 +51,6 @@ namespace zalnomex.DbTransfer.Shared.Model.Database
         {
             Name = name;
             DataType = dataType;
-            IsNullable = true;
         }
 
         public string Name { get; set; }
@@ -61,7 +60,5 @@ namespace zalnomex.DbTransfer.Shared.Model.Database
 
         /// <summary>The type as the data source names it (e.g. "varchar(50)"), if known.</summary>
         public string TypeName { get; set; }
-
-        public bool IsNullable { get; set; }
     }
 }

@@ -37,16 +37,6 @@ namespace zalnomex.DbTransfer.Shared.Tools.Tasks
                 _weights[owner] = weight;
         }
 
-        /// <summary>Forgets the owners and sets Progress back to 0, for a new transfer.</summary>
-        public void Reset()
-        {
-            lock (_lock)
-            {
-                _weights.Clear();
-                _progress = 0;
-            }
-        }
-
         public void StartTask(TaskProgress progress)
         {
             progress.PropertyChanged += OnTaskPropertyChanged;

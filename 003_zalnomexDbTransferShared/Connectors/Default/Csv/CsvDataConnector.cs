@@ -112,8 +112,8 @@ namespace zalnomex.DbTransfer.Connectors.Default.Csv
 
         /// <summary>
         /// Writes each table to its file: replaced when it does not exist or the mapping drops
-        /// tables or deletes data, else the rows are appended (the header stays). A file that
-        /// does not exist is written only when tables are created.
+        /// tables or deletes data, else the rows are appended under the columns of the same
+        /// names (the header stays). A file that does not exist is written only when tables are created.
         /// </summary>
         public override void WriteData(TransferSet set)
         {
@@ -125,20 +125,33 @@ namespace zalnomex.DbTransfer.Connectors.Default.Csv
                 bool exists = File.Exists(file);
                 if (!exists && !options.CreateTables)
                     throw new DataWriteException(string.Format("The file {0} does not exist, and tables are not created.", file), table, ConnectorTools.Rows(table), null);
-                bool append = exists && !options.DropTables && !options.DeleteData;
                 TransferRow current = null;
                 try
                 {
+                    // Appended rows follow the file's header: each value goes under the field of its column's name.
+                    string[] header = null;
+                    if (exists && !options.DropTables && !options.DeleteData)
+                        using (var reader = new StreamReader(file, Encoding.UTF8, true))
+                            header = ReadRecord(reader);
+                    bool append = header != null;
+                    header = header ?? table.Columns.Select(c => c.Name).ToArray();
+                    int[] positions = table.Columns.Select((c, i) => append ? Array.FindIndex(header, n => string.Equals(n, c.Name, StringComparison.OrdinalIgnoreCase)) : i).ToArray();
+                    if (positions.Contains(-1))
+                        throw new DataWriteException(string.Format("The file {0} has no column {1}.", file, table.Columns[Array.IndexOf(positions, -1)].Name), table, ConnectorTools.Rows(table), null);
+
                     using (var writer = new StreamWriter(file, append, new UTF8Encoding(!append)))
                     {
                         if (!append)
-                            WriteRecord(writer, table.Columns.Select(c => c.Name).ToArray());
+                            WriteRecord(writer, header);
                         if (!options.TransferData)
                             continue;
                         foreach (TransferRow row in table.Rows)
                         {
                             current = row;
-                            WriteRecord(writer, row.ItemArray.Select((v, i) => (string)ConnectorTools.ConvertCell(table, row, i, typeof(string), null)).ToArray());
+                            var fields = new string[header.Length];
+                            for (int i = 0; i < positions.Length; i++)
+                                fields[positions[i]] = (string)ConnectorTools.ConvertCell(table, row, i, typeof(string), null);
+                            WriteRecord(writer, fields);
                         }
                     }
                 }

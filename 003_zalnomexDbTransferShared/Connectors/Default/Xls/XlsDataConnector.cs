@@ -86,7 +86,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xls
                 return result;
             int count = Math.Max((int)header.LastCellNum, 0);
             for (int c = 0; c < count; c++)
-                result.Columns.Add(new TransferColumn(Convert.ToString(CellValue(header.GetCell(c))) ?? "", null));
+                result.Columns.Add(new TransferColumn((string)ConnectorTools.ConvertValue(CellValue(header.GetCell(c)), typeof(string)) ?? "", null));
 
             for (int r = sheet.FirstRowNum + 1; r <= sheet.LastRowNum; r++)
             {

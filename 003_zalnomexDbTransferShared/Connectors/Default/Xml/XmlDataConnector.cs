@@ -62,7 +62,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xml
             {
                 var tableInfo = new TableInfo(table.TableName);
                 foreach (DataColumn column in table.Columns)
-                    tableInfo.Columns.Add(new ColumnInfo(column.ColumnName, column.DataType) { IsNullable = column.AllowDBNull });
+                    tableInfo.Columns.Add(new ColumnInfo(column.ColumnName, column.DataType));
                 info.Tables.Add(tableInfo);
             }
             return info;
