@@ -33,6 +33,12 @@ internal sealed partial class ActivationRecord
 
 	internal bool VerifyChecksum(string encoded)
 	{
+		// Without Entropy (set only by NotesText) the checksum is keyed by nothing and any code
+		// built from a digest of its own payload would pass, so none is accepted.
+		if (CodecUtilities.IsNullOrEmpty(Entropy))
+		{
+			return false;
+		}
 		try
 		{
 			byte[] data = CodecUtilities.DecodeBase64(encoded);
