@@ -225,11 +225,13 @@ namespace zalnomex.DbTransfer.UserInterface.Controls
 		}
 
 		/// <summary>
-		/// Keeps the don't-show-again choice, however the window is closed.
+		/// Keeps the don't-show-again choice, however the window is closed; without the box it
+		/// stays null.
 		/// </summary>
 		private void OnClosing(object sender, CancelEventArgs e)
 		{
-			this.dontShowAgain = this.DontShowAgainCheckBox.IsChecked;
+			if (this.ShowDontShowAgainCheckBox)
+				this.dontShowAgain = this.DontShowAgainCheckBox.IsChecked;
 		}
 
 		private void CancelButton_OnClick(object sender, RoutedEventArgs e)

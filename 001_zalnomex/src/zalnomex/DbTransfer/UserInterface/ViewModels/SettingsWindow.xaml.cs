@@ -122,7 +122,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
                     return this.Step == SettingsWindowStep.Connectors;
                 }
                 else {
-                    return AppContext.IsDebugVersion;
+                    return Constants.DEBUG;
                 }
             }
         }
@@ -750,7 +750,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
 
         /// <summary>
         /// Saves the mapping first because this step may default _mappingPath, and both the saved
-        /// settings and the -m argument read that path afterwards. A relative path such as "New
+        /// settings and the MappingFilePath argument read that path afterwards. A relative path such as "New
         /// Mapping.xml" resolves against the current working directory. Process.Start returns
         /// without waiting for the transfer tool to exit.
         /// </summary>
@@ -844,7 +844,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         private void OnColumnsChanged() {
             this.InConnectorParameterValues.Clear();
             // Only parameters usable as a source are included, in their declared Order.
-            IEnumerable<DataConnectorParameterDetails> connectorParameters = this._inConnectorDetails.Parameters.Where(p => p.Attribute.Usage.IsSet(DataConnectorUsage.Source)).OrderBy(p => p.Order);
+            IEnumerable<DataConnectorParameterDetails> connectorParameters = this._inConnectorDetails.Parameters.Where(p => p.Attribute.Usage.IsSet(DataConnectorUsage.Source)).OrderBy(p => p.Attribute.Order);
             foreach (DataConnectorParameterDetails connectorParameter in connectorParameters) {
                 ParameterValue inParameterValue = this._currentInDataConnector.CreateParameterValue(DataConnectorUsage.Source, connectorParameter);
                 inParameterValue.PropertyChanged += new PropertyChangedEventHandler(InParameterValuePropertyChanged);
@@ -860,7 +860,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         private void OnOutColumnsChanged() {
             this._outConnectorParameterValues.Clear();
             // Only parameters usable as a destination are included, in their declared Order.
-            IEnumerable<DataConnectorParameterDetails> connectorParameters = this._outConnectorDetails.Parameters.Where(p => p.Attribute.Usage.IsSet(DataConnectorUsage.Destination)).OrderBy(p => p.Order);
+            IEnumerable<DataConnectorParameterDetails> connectorParameters = this._outConnectorDetails.Parameters.Where(p => p.Attribute.Usage.IsSet(DataConnectorUsage.Destination)).OrderBy(p => p.Attribute.Order);
             foreach (DataConnectorParameterDetails connectorParameter in connectorParameters) {
                 ParameterValue outParameterValue = this._currentOutDataConnector.CreateParameterValue(DataConnectorUsage.Destination, connectorParameter);
                 outParameterValue.PropertyChanged += new PropertyChangedEventHandler(OutParameterValuePropertyChanged);

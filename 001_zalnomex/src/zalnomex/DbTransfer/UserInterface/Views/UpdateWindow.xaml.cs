@@ -51,7 +51,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            if (ViewModels.AppContext.IsDebugVersion)
+            if (Constants.DEBUG)
             {
                 this.StatusText.Text = string.Format(
                     "You are running a debug build.\r\n" +
