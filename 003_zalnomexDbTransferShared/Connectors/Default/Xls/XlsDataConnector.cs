@@ -17,27 +17,11 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xls
     /// names. A column's type is that of its cells (number: Double, date: DateTime, Boolean)
     /// when they all agree, else text.
     /// </summary>
-    public class XlsDataConnector : DataConnector
+    public class XlsDataConnector : FileDataConnector
     {
-        [DataConnectorParameter(ConnectorTools.AnyUsage, DataConnectorParameterType.String, Order = 1, IsRequired = true)]
-        public string FilePath { get; set; }
-
         public override string DisplayName
         {
             get { return "Excel"; }
-        }
-
-        public override string ConnectionName
-        {
-            get { return FilePath; }
-        }
-
-        public override ValidationResult Validate(DataConnectorUsage usage)
-        {
-            ValidationResult result = base.Validate(usage);
-            if (usage == DataConnectorUsage.Source && !string.IsNullOrEmpty(FilePath) && !File.Exists(FilePath))
-                result.Add("FilePath", string.Format("The file {0} does not exist.", FilePath));
-            return result;
         }
 
         /// <summary>The workbook of the file; an empty one while it does not exist.</summary>

@@ -15,7 +15,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xml
     /// (so column types and nulls come back), a table per transferred table. A file without a
     /// schema is read too (its values as text).
     /// </summary>
-    public class XmlDataConnector : DataConnector
+    public class XmlDataConnector : FileDataConnector
     {
         /// <summary>The types a column keeps in the file; other values are written as text.</summary>
         private static readonly Type[] StoredTypes =
@@ -25,25 +25,9 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xml
             typeof(TimeSpan), typeof(Guid), typeof(byte[])
         };
 
-        [DataConnectorParameter(ConnectorTools.AnyUsage, DataConnectorParameterType.String, Order = 1, IsRequired = true)]
-        public string FilePath { get; set; }
-
         public override string DisplayName
         {
             get { return "XML"; }
-        }
-
-        public override string ConnectionName
-        {
-            get { return FilePath; }
-        }
-
-        public override ValidationResult Validate(DataConnectorUsage usage)
-        {
-            ValidationResult result = base.Validate(usage);
-            if (usage == DataConnectorUsage.Source && !string.IsNullOrEmpty(FilePath) && !File.Exists(FilePath))
-                result.Add("FilePath", string.Format("The file {0} does not exist.", FilePath));
-            return result;
         }
 
         /// <summary>The file's tables; none while it does not exist.</summary>
