@@ -5,6 +5,7 @@ using zalnomex.DbTransfer.Shared.Exceptions;
 using zalnomex.DbTransfer.Shared.Mapping;
 using zalnomex.DbTransfer.Shared.Model;
 using zalnomex.DbTransfer.Shared.Model.Database;
+using zalnomex.DbTransfer.Shared.Tools.Tasks;
 
 namespace zalnomex.DbTransfer.Shared.Connectors
 {
@@ -38,6 +39,19 @@ namespace zalnomex.DbTransfer.Shared.Connectors
         protected abstract TransferTable ReadTable(TableInfo table, TransferMapping mapping);
 
         public abstract void WriteData(TransferSet set);
+
+        /// <summary>
+        /// The task of the step that runs, set by its caller. Once it is cancelled, reading and
+        /// writing stop before the next row (ThrowIfCancelled) and what is not committed is rolled back.
+        /// </summary>
+        public TaskProgress Task { get; set; }
+
+        /// <summary>Throws OperationCanceledException once the task is cancelled.</summary>
+        protected void ThrowIfCancelled()
+        {
+            if (Task != null && Task.Status == TaskStatus.Cancelled)
+                throw new OperationCanceledException();
+        }
 
         public virtual bool SupportsSelectStatement
         {
@@ -93,6 +107,7 @@ namespace zalnomex.DbTransfer.Shared.Connectors
             var set = new TransferSet { Mapping = mapping };
             foreach (TableInfo table in GetDatabaseInfo().Tables)
             {
+                ThrowIfCancelled();
                 if (mapping.IsTableSelected(DisplayName, table.Name))
                     set.Tables.Add(ReadTable(table, mapping));
             }

@@ -29,12 +29,19 @@ namespace zalnomex.DbTransfer.Tests
             {
                 string name = store.NewTable();
                 var set = new TransferSet { Mapping = Store.Only(name) };
-                set.Tables.Add(Store.Sample(name));
+                TransferTable sample = Store.Sample(name);
+                // The first DateTime: before Excel's first day, and Npgsql's -infinity.
+                sample.Rows.Add(new TransferRow(new object[] { 3, "x", 0m, DateTime.MinValue, false }));
+                set.Tables.Add(sample);
 
                 store.Connector().WriteData(set);
-                TransferSet loaded = store.Connector().LoadData(Store.Only(name));
+                TransferMapping mapping = Store.Only(name);
+                var finite = new TableMapping(name);
+                finite.SetScripts("PostgreSQL", null, null, "day IS NULL OR isfinite(day)"); // -infinity reads back as the first DateTime too
+                mapping.Tables.Add(finite);
+                TransferSet loaded = store.Connector().LoadData(mapping);
 
-                Store.AssertRows(Store.Sample(name), Assert.Single(loaded.Tables));
+                Store.AssertRows(sample, Assert.Single(loaded.Tables));
             }
         }
 
@@ -103,7 +110,8 @@ namespace zalnomex.DbTransfer.Tests
         [InlineData("v integer PRIMARY KEY", "1", null)]
         [InlineData("v integer CHECK (v > 0)", "-1", null)]
         [InlineData("v integer REFERENCES {0} (id)", "7", null)]
-        public void RefusedRowsRaiseTheEngineExceptions(string column, string value, Type expected)
+        [InlineData("v integer PRIMARY KEY", "2", typeof(DataWriteException), "SELECT 1/0")]
+        public void RefusedRowsRaiseTheEngineExceptions(string column, string value, Type expected, string failingPostScript = null)
         {
             using (var store = new Store("PostgreSQL"))
             {
@@ -116,6 +124,14 @@ namespace zalnomex.DbTransfer.Tests
                 table.Rows.Add(new TransferRow(new object[] { value }));
                 var set = new TransferSet { Mapping = Store.Only(name) };
                 set.Tables.Add(table);
+                if (failingPostScript != null)
+                {
+                    // The dropped and created table is rolled back too: the old one stays.
+                    set.Mapping.Options.DropTables = true;
+                    var scripts = new TableMapping(name);
+                    scripts.SetScripts("PostgreSQL", null, failingPostScript, null);
+                    set.Mapping.Tables.Add(scripts);
+                }
 
                 Exception ex = Record.Exception(() => store.Connector().WriteData(set));
 
@@ -124,7 +140,7 @@ namespace zalnomex.DbTransfer.Tests
                 if (conversion != null)
                     Assert.Equal(new object[] { value }, Assert.Single(conversion.RowsInError.Rows).ItemArray);
                 var write = ex as DataWriteException;
-                if (write != null)
+                if (write != null && failingPostScript == null)
                     Assert.Equal(new object[] { value }, Assert.Single(write.FailingData.Rows).ItemArray);
                 var conflict = ex as ConstraintConflictException;
                 if (conflict != null)

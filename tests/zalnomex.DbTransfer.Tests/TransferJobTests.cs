@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -9,6 +10,7 @@ using Xunit;
 using zalnomex.DbTransfer.Shared.Exceptions;
 using zalnomex.DbTransfer.Shared.Mapping;
 using zalnomex.DbTransfer.Shared.Model;
+using zalnomex.DbTransfer.Shared.Tools.Tasks;
 using zalnomex.DbTransfer.Transfer;
 
 namespace zalnomex.DbTransfer.Tests
@@ -25,6 +27,14 @@ namespace zalnomex.DbTransfer.Tests
     {
         private static void Run(TransferSettings settings)
         {
+            TransferManager manager = Manager(settings);
+            manager.LoadData();
+            manager.WriteData();
+            manager.Dispose();
+        }
+
+        private static TransferManager Manager(TransferSettings settings)
+        {
             settings.InConnector = settings.InConnectorDetails.DataConnector;
             settings.InConnectorDetails.ApplyParameters(settings.InConnector, settings.InConnectorArguments);
             settings.OutConnector = settings.OutConnectorDetails.DataConnector;
@@ -34,9 +44,7 @@ namespace zalnomex.DbTransfer.Tests
 
             var manager = (TransferManager)FormatterServices.GetUninitializedObject(typeof(TransferManager));
             typeof(TransferManager).GetField("_Settings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, settings);
-            manager.LoadData();
-            manager.WriteData();
-            manager.Dispose();
+            return manager;
         }
 
         private static TransferSettings Settings(Store source, Store target)
@@ -54,7 +62,7 @@ namespace zalnomex.DbTransfer.Tests
             using (var source = new Store("CSV"))
             using (var target = new Store("PostgreSQL"))
             {
-                File.WriteAllText(Path.Combine(source.Folder, "orders.csv"), "id;name;amount\r\n1;\"Smith; John\";12.50\r\n2;;7\r\n");
+                File.WriteAllText(Path.Combine(source.Folder, "orders.csv"), "id;name;amount\r\n1;\"Smith; John\";12.50\r\n\r\n2;;7\r\n\r\n");
                 string table = target.NewTable();
                 TransferSettings settings = Settings(source, target);
                 var orders = new TableMapping("orders") { TargetName = table };
@@ -94,6 +102,53 @@ namespace zalnomex.DbTransfer.Tests
                 Assert.Equal("export", export.TableName);
                 Assert.Equal(new object[] { 1, "Ärger", 12.50m, new DateTime(2024, 2, 29, 13, 45, 10) }, export.Rows[0].ItemArray);
                 Assert.Equal(new object[] { 2, DBNull.Value, DBNull.Value, DBNull.Value }, export.Rows[1].ItemArray);
+            }
+        }
+
+        // The load and the write run as tasks of their connectors, which end Success; Cancel as the
+        // write starts stops it before its first row and rolls it back; a write that fails leaves its
+        // task Running, for the transfer window to mark it Failed.
+        [Fact]
+        public void StepsRunAsTasksOfTheirConnectors()
+        {
+            using (var source = new Store("CSV"))
+            using (var xml = new Store("XML"))
+            using (var target = new Store("PostgreSQL"))
+            {
+                File.WriteAllText(Path.Combine(source.Folder, "t.csv"), "id;v\r\n1;2\r\n");
+                string table = target.NewTable();
+                target.Execute("CREATE TABLE " + table + " (id int, v int)");
+                TransferSettings toXml = Settings(source, xml), toTable = Settings(source, target);
+                toTable.Mapping.Tables.Add(new TableMapping("t") { TargetName = table });
+                var started = new List<TaskProgress>();
+                TransferManager cancelled = null;
+                EventHandler<TaskProgressEventArgs> handler = (s, e) =>
+                {
+                    started.Add(e.TaskProgress);
+                    if (cancelled != null && e.TaskProgress.Owner == toTable.OutConnector)
+                        cancelled.Cancel();
+                };
+                TransferEvents.Instance.TaskStarted += handler;
+                try
+                {
+                    Run(toXml);
+                    Assert.All(new[] { toXml.InConnector, toXml.OutConnector }, c => Assert.Equal(TaskStatus.Success, Assert.Single(started, t => t.Owner == c).Status));
+
+                    cancelled = Manager(toTable);
+                    cancelled.LoadData();
+                    cancelled.WriteData();
+                    Assert.Equal(TaskStatus.Cancelled, toTable.OutConnector.Task.Status);
+                    Assert.Empty(target.Connector().LoadData(Store.Only(table)).Tables[0].Rows);
+
+                    cancelled = null;
+                    File.WriteAllText(Path.Combine(source.Folder, "t.csv"), "id;v\r\n1;abc\r\n");
+                    Assert.IsType<DataConversionException>(Record.Exception(() => Run(toTable)));
+                    Assert.Equal(TaskStatus.Running, toTable.OutConnector.Task.Status);
+                }
+                finally
+                {
+                    TransferEvents.Instance.TaskStarted -= handler;
+                }
             }
         }
     }

@@ -144,7 +144,13 @@ namespace zalnomex.DbTransfer.Connectors.Default
                 return ReadDatabaseInfo(connection);
         }
 
-        protected virtual IList<string> ReadTableNames(DbConnection connection)
+        /// <summary>False where a DDL statement commits the transaction it runs in (tables are then prepared before it).</summary>
+        protected virtual bool TransactionalDdl
+        {
+            get { return true; }
+        }
+
+        protected virtual IList<string> ReadTableNames(DbConnection connection, DbTransaction transaction)
         {
             var names = new List<string>();
             if (TablesSql == null)
@@ -157,14 +163,14 @@ namespace zalnomex.DbTransfer.Connectors.Default
                         names.Add(Convert.ToString(row[name]));
                 return names;
             }
-            return ReadNames(connection, TablesSql);
+            return ReadNames(connection, transaction, TablesSql);
         }
 
         /// <summary>The first column of a query's rows, as text.</summary>
-        protected static IList<string> ReadNames(DbConnection connection, string sql)
+        protected static IList<string> ReadNames(DbConnection connection, DbTransaction transaction, string sql)
         {
             var names = new List<string>();
-            using (DbCommand command = Command(connection, null, sql, 0))
+            using (DbCommand command = Command(connection, transaction, sql, 0))
             using (DbDataReader reader = command.ExecuteReader())
                 while (reader.Read())
                     names.Add(Convert.ToString(reader.GetValue(0)));
@@ -174,8 +180,8 @@ namespace zalnomex.DbTransfer.Connectors.Default
         private DatabaseInfo ReadDatabaseInfo(DbConnection connection)
         {
             var info = new DatabaseInfo();
-            foreach (string name in ReadTableNames(connection))
-                info.Tables.Add(ReadTableInfo(connection, name));
+            foreach (string name in ReadTableNames(connection, null))
+                info.Tables.Add(ReadTableInfo(connection, null, name));
             if (ForeignKeysSql == null)
                 return info;
 
@@ -205,10 +211,10 @@ namespace zalnomex.DbTransfer.Connectors.Default
             return info;
         }
 
-        private TableInfo ReadTableInfo(DbConnection connection, string name)
+        private TableInfo ReadTableInfo(DbConnection connection, DbTransaction transaction, string name)
         {
             var table = new TableInfo(name);
-            using (DbCommand command = Command(connection, null, "SELECT * FROM " + QuoteIdentifier(name) + " WHERE 1=0", 0))
+            using (DbCommand command = Command(connection, transaction, "SELECT * FROM " + QuoteIdentifier(name) + " WHERE 1=0", 0))
             using (DbDataReader reader = command.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
             {
                 DataTable schema = reader.GetSchemaTable();
@@ -247,6 +253,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
                         result.Columns.Add(new TransferColumn(reader.GetName(i), reader.GetFieldType(i)) { Settings = table.Column(reader.GetName(i)) });
                     while (reader.Read())
                     {
+                        ThrowIfCancelled();
                         var values = new object[reader.FieldCount];
                         for (int i = 0; i < values.Length; i++)
                             values[i] = reader.IsDBNull(i) ? null : reader.GetValue(i);
@@ -266,6 +273,8 @@ namespace zalnomex.DbTransfer.Connectors.Default
         /// Drops (DropTables) and creates (CreateTables) the target tables first, then, in one
         /// transaction (UseTransaction) or in one per BatchSize rows, empties them (DeleteData),
         /// runs the pre script, inserts the rows (TransferData) and runs the post script. With
+        /// UseTransaction the tables are prepared inside the transaction where the database can
+        /// roll DDL back (TransactionalDdl), so a failed write keeps the old tables. With
         /// ContinueOnError and no transaction, a failed table does not stop the others; the first
         /// failure is thrown at the end.
         /// </summary>
@@ -277,13 +286,15 @@ namespace zalnomex.DbTransfer.Connectors.Default
             {
                 DatabaseInfo info = ReadDatabaseInfo(connection);
                 var targets = new Dictionary<TransferTable, TableInfo>();
-                foreach (TransferTable table in set.Tables)
-                    targets[table] = PrepareTable(connection, table, info.Table(table.Name), options);
-
-                DbTransaction transaction = options.UseTransaction ? connection.BeginTransaction() : null;
+                DbTransaction transaction = options.UseTransaction && TransactionalDdl ? connection.BeginTransaction() : null;
                 ExceptionDispatchInfo failure = null;
                 try
                 {
+                    foreach (TransferTable table in set.Tables)
+                        targets[table] = PrepareTable(connection, transaction, table, info.Table(table.Name), options);
+                    if (options.UseTransaction && transaction == null)
+                        transaction = connection.BeginTransaction();
+
                     foreach (TransferTable table in set.Tables)
                     {
                         try
@@ -324,13 +335,13 @@ namespace zalnomex.DbTransfer.Connectors.Default
         }
 
         /// <summary>Drops and creates the target table as the options say; returns its definition.</summary>
-        private TableInfo PrepareTable(DbConnection connection, TransferTable table, TableInfo target, TransferMappingOptions options)
+        private TableInfo PrepareTable(DbConnection connection, DbTransaction transaction, TransferTable table, TableInfo target, TransferMappingOptions options)
         {
             try
             {
                 if (target != null && options.DropTables)
                 {
-                    Execute(connection, null, "DROP TABLE " + Name(target.Name, options), options.CommandTimeout);
+                    Execute(connection, transaction, "DROP TABLE " + Name(target.Name, options), options.CommandTimeout);
                     target = null;
                 }
                 if (target != null)
@@ -339,8 +350,8 @@ namespace zalnomex.DbTransfer.Connectors.Default
                     throw new DataWriteException(string.Format("The table {0} does not exist, and tables are not created.", table.Name), table, ConnectorTools.Rows(table), null);
 
                 string columns = string.Join(", ", table.Columns.Select(c => Name(c.Name, options) + " " + SqlType(c.DataType)));
-                Execute(connection, null, "CREATE TABLE " + Name(table.Name, options) + " (" + columns + ")", options.CommandTimeout);
-                return ReadTableInfo(connection, options.QuoteIdentifiers ? table.Name : ReadTableNames(connection)
+                Execute(connection, transaction, "CREATE TABLE " + Name(table.Name, options) + " (" + columns + ")", options.CommandTimeout);
+                return ReadTableInfo(connection, transaction, options.QuoteIdentifiers ? table.Name : ReadTableNames(connection, transaction)
                     .FirstOrDefault(n => string.Equals(n, table.Name, StringComparison.OrdinalIgnoreCase)) ?? table.Name);
             }
             catch (DbException ex)
@@ -453,6 +464,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
                     {
                         foreach (TransferRow row in table.Rows)
                         {
+                            ThrowIfCancelled();
                             current = row;
                             command.Parameters.Clear();
                             for (int i = 0; i < columns.Length; i++)

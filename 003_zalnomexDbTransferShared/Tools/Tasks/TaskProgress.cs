@@ -69,6 +69,13 @@ namespace zalnomex.DbTransfer.Shared.Tools.Tasks
             StatusMessage = message;
         }
 
+        /// <summary>Ends a running task as Cancelled; its owner stops before the next row.</summary>
+        public void Cancel()
+        {
+            if (Status == TaskStatus.Running)
+                Status = TaskStatus.Cancelled;
+        }
+
         /// <summary>Sets what clicking the step's entry does (e.g. open the error details).</summary>
         public void Click(Action handler)
         {

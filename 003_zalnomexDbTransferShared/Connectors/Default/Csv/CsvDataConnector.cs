@@ -102,6 +102,9 @@ namespace zalnomex.DbTransfer.Connectors.Default.Csv
                 string[] record;
                 while ((record = ReadRecord(reader)) != null)
                 {
+                    ThrowIfCancelled();
+                    if (record.Length == 1 && record[0] == null)
+                        continue; // an empty line is no row
                     var values = new object[header.Length];
                     Array.Copy(record, values, Math.Min(record.Length, values.Length));
                     result.Rows.Add(new TransferRow(values));
@@ -147,6 +150,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Csv
                             continue;
                         foreach (TransferRow row in table.Rows)
                         {
+                            ThrowIfCancelled();
                             current = row;
                             var fields = new string[header.Length];
                             for (int i = 0; i < positions.Length; i++)

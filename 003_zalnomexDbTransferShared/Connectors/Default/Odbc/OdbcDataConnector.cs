@@ -60,11 +60,11 @@ namespace zalnomex.DbTransfer.Connectors.Default.Odbc
             get { return new[] { "SMALLINT", "SMALLINT", "INTEGER", "BIGINT", "DECIMAL(28,10)", "REAL", "DOUBLE PRECISION", "TIMESTAMP", "CHAR(36)", "BLOB", "VARCHAR(4000)" }; }
         }
 
-        protected override IList<string> ReadTableNames(DbConnection connection)
+        protected override IList<string> ReadTableNames(DbConnection connection, DbTransaction transaction)
         {
             try
             {
-                return base.ReadTableNames(connection);
+                return base.ReadTableNames(connection, transaction);
             }
             catch (Exception ex) when (!(ex is DbException))
             {
@@ -72,7 +72,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Odbc
                 {
                     try
                     {
-                        return ReadNames(connection, sql);
+                        return ReadNames(connection, transaction, sql);
                     }
                     catch (DbException)
                     {

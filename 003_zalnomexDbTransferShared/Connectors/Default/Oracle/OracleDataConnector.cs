@@ -33,6 +33,11 @@ namespace zalnomex.DbTransfer.Connectors.Default.Oracle
             return new OracleConnection(builder.ConnectionString);
         }
 
+        protected override bool TransactionalDdl
+        {
+            get { return false; }
+        }
+
         protected override string[] TypeNames
         {
             get { return new[] { "NUMBER(1)", "NUMBER(5)", "NUMBER(10)", "NUMBER(19)", "NUMBER", "FLOAT(63)", "FLOAT(126)", "TIMESTAMP", "RAW(16)", "BLOB", "NCLOB" }; }

@@ -1,7 +1,10 @@
+using System;
 using System.Globalization;
 using System.Data.Common;
 using Npgsql;
+using NpgsqlTypes;
 using zalnomex.DbTransfer.Shared.Connectors;
+using zalnomex.DbTransfer.Shared.Model.Database;
 
 namespace zalnomex.DbTransfer.Connectors.Default.PostgreSQL
 {
@@ -65,6 +68,18 @@ namespace zalnomex.DbTransfer.Connectors.Default.PostgreSQL
                     + " JOIN pg_attribute ra ON ra.attrelid = con.confrelid AND ra.attnum = k.rcol"
                     + " WHERE con.contype = 'f' AND cl.relnamespace = current_schema()::regnamespace ORDER BY con.conname, k.n";
             }
+        }
+
+        /// <summary>The first and last DateTime go as text, so that they are stored as the dates they are (Npgsql sends them as -infinity and infinity).</summary>
+        protected override DbParameter CreateParameter(DbCommand command, int index, object value, ColumnInfo column)
+        {
+            DbParameter parameter = base.CreateParameter(command, index, value, column);
+            if (value is DateTime && ((DateTime)value == DateTime.MinValue || (DateTime)value == DateTime.MaxValue))
+            {
+                ((NpgsqlParameter)parameter).NpgsqlDbType = NpgsqlDbType.Unknown;
+                parameter.Value = ConnectorTools.ConvertValue(value, typeof(string));
+            }
+            return parameter;
         }
 
         protected override string ConstraintName(DbException ex)

@@ -1,12 +1,17 @@
 using System.Data.Common;
 using System.Data.SQLite;
+using System.IO;
 using zalnomex.DbTransfer.Shared.Connectors;
+using zalnomex.DbTransfer.Shared.Mapping;
+using zalnomex.DbTransfer.Shared.Model;
+using zalnomex.DbTransfer.Shared.Model.Database;
 
 namespace zalnomex.DbTransfer.Connectors.Default.SQLite
 {
     /// <summary>
     /// An SQLite database file through System.Data.SQLite (the native library is put in place
-    /// by SQLiteHelper.Initialize at the program's start). Writing creates a missing file.
+    /// by SQLiteHelper.Initialize at the program's start). Writing creates a missing file; a source
+    /// file must exist (as for the XML and Excel files of FileDataConnector).
     /// </summary>
     public class SQLiteDataConnector : AdoNetDataConnector
     {
@@ -21,6 +26,27 @@ namespace zalnomex.DbTransfer.Connectors.Default.SQLite
         public override string ConnectionName
         {
             get { return FilePath; }
+        }
+
+        public override ValidationResult Validate(DataConnectorUsage usage)
+        {
+            ValidationResult result = base.Validate(usage);
+            if (usage == DataConnectorUsage.Source && !string.IsNullOrEmpty(FilePath) && !File.Exists(FilePath))
+                result.Add("FilePath", string.Format("The file {0} does not exist.", FilePath));
+            return result;
+        }
+
+        /// <summary>The file's tables; none while it does not exist (opening it would create it).</summary>
+        public override DatabaseInfo GetDatabaseInfo()
+        {
+            return File.Exists(FilePath) ? base.GetDatabaseInfo() : new DatabaseInfo();
+        }
+
+        public override TransferSet LoadData(TransferMapping mapping)
+        {
+            if (!File.Exists(FilePath))
+                throw new FileNotFoundException(string.Format("The file {0} does not exist.", FilePath), FilePath);
+            return base.LoadData(mapping);
         }
 
         protected override DbConnection CreateConnection()

@@ -15,7 +15,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xls
     /// <summary>
     /// An Excel 97-2003 workbook (.xls, through NPOI): a sheet a table, its first row the column
     /// names. A column's type is that of its cells (number: Double, date: DateTime, Boolean)
-    /// when they all agree, else text.
+    /// when they all agree, else text. A date before 1900, which Excel cannot hold, is written as text.
     /// </summary>
     public class XlsDataConnector : FileDataConnector
     {
@@ -167,6 +167,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xls
                     int next = sheet.PhysicalNumberOfRows == 0 ? 0 : sheet.LastRowNum + 1;
                     foreach (TransferRow row in table.Rows)
                     {
+                        ThrowIfCancelled();
                         current = row;
                         IRow sheetRow = sheet.CreateRow(next++);
                         for (int i = 0; i < positions.Length; i++)
@@ -201,7 +202,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xls
                 return;
             if (value is bool)
                 cell.SetCellValue((bool)value);
-            else if (value is DateTime)
+            else if (value is DateTime && (DateTime)value >= new DateTime(1900, 1, 1))
             {
                 cell.SetCellValue((DateTime)value);
                 cell.CellStyle = dateStyle;

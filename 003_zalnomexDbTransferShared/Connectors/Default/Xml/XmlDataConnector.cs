@@ -66,7 +66,10 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xml
             foreach (DataColumn column in data.Columns)
                 result.Columns.Add(new TransferColumn(column.ColumnName, column.DataType) { Settings = table.Column(column.ColumnName) });
             foreach (DataRow row in data.Rows)
+            {
+                ThrowIfCancelled();
                 result.Rows.Add(new TransferRow(row.ItemArray.Select(v => v is DBNull ? null : v).ToArray()));
+            }
             return result;
         }
 
@@ -114,6 +117,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xml
                 }
                 foreach (TransferRow row in table.Rows)
                 {
+                    ThrowIfCancelled();
                     DataRow newRow = target.NewRow();
                     for (int i = 0; i < columns.Length; i++)
                         newRow[columns[i]] = ConnectorTools.ConvertCell(table, row, i, columns[i].DataType, new ColumnInfo(columns[i].ColumnName, columns[i].DataType))

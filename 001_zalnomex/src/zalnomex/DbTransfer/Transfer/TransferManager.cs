@@ -2,6 +2,7 @@ using System;
 
 using App;
 using zalnomex.DbTransfer.Connectors;
+using zalnomex.DbTransfer.Shared.Connectors;
 using zalnomex.DbTransfer.Shared.Exceptions;
 using zalnomex.DbTransfer.Shared.Model;
 using zalnomex.DbTransfer.Shared.Tools.Tasks;
@@ -46,12 +47,19 @@ namespace zalnomex.DbTransfer.Transfer
 		}
 
 		/// <summary>
-		/// The flag is never reset. A step that is running finishes; LoadData and WriteData do
+		/// The flag is never reset. The running task of either connector is cancelled, so it stops
+		/// before its next row and rolls back what it has not committed; LoadData and WriteData do
 		/// nothing once the flag is set.
 		/// </summary>
 		public void Cancel()
 		{
 			this._Cancelled = true;
+
+			if (this._Settings.InConnector.Task != null)
+				this._Settings.InConnector.Task.Cancel();
+
+			if (this._Settings.OutConnector.Task != null)
+				this._Settings.OutConnector.Task.Cancel();
 		}
 
 		public void LoadData()
@@ -59,7 +67,8 @@ namespace zalnomex.DbTransfer.Transfer
 			if (this._Cancelled) return;
 
 			MainApplication.ShowStatusMessage(string.Format(Messages.UI_Transfer_LoadDataSource, this._Settings.InConnectorDetails.DisplayName));
-			this._TransferSet = this._Settings.InConnector.LoadData(this._Settings.Mapping);
+			this.RunTask(this._Settings.InConnector, string.Format(Messages.UI_Transfer_LoadDataSource, this._Settings.InConnectorDetails.DisplayName),
+				() => this._TransferSet = this._Settings.InConnector.LoadData(this._Settings.Mapping));
 			MainApplication.ShowStatusMessage("");
 		}
 
@@ -99,9 +108,39 @@ namespace zalnomex.DbTransfer.Transfer
 
 			MainApplication.ShowStatusMessage(string.Format(Messages.UI_Transfer_WriteDataDestination, this._Settings.OutConnectorDetails.DisplayName));
 			
-			this._Settings.OutConnector.WriteData(this._TransferSet);
+			this.RunTask(this._Settings.OutConnector, string.Format(Messages.UI_Transfer_WriteDataDestination, this._Settings.OutConnectorDetails.DisplayName),
+				() => this._Settings.OutConnector.WriteData(this._TransferSet));
 			
 			MainApplication.ShowStatusMessage("");
+		}
+
+		/// <summary>
+		/// Runs a step as the task of its connector, which ends Success when the step completes. A
+		/// cancelled task stops the connector and stays Cancelled; a step that throws leaves its task
+		/// Running, for the caller to mark it Failed.
+		/// </summary>
+		void RunTask(DataConnector connector, string title, Action step)
+		{
+			TaskProgress progress = new TaskProgress();
+			progress.Info(title);
+			progress.Title = title;
+			progress.Step = 1;
+			progress.Owner = connector;
+			connector.Task = progress;
+
+			MainApplication.MainWindow.SwitchProgressView(progress);
+
+			try
+			{
+				step();
+			}
+			catch (OperationCanceledException) when (progress.Status == TaskStatus.Cancelled)
+			{
+				return;
+			}
+
+			if (progress.Status == TaskStatus.Running)
+				progress.Status = TaskStatus.Success;
 		}
 
 		/// <summary>

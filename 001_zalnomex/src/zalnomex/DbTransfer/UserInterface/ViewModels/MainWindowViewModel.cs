@@ -285,8 +285,8 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
         }
 
         /// <summary>
-        /// Only flags the manager. The worker notices it at the next IsCancelled check, so the
-        /// status stays Running until the current step returns.
+        /// Flags the manager, which cancels the running step's task: its connector stops before the
+        /// next row, and the status stays Running until that step returns.
         /// </summary>
         public void Cancel()
         {
@@ -356,8 +356,8 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
             sw.Start();
             try
             {
-                // Cancellation is seen only between steps. A Cancel during a step lets that step
-                // return, and the steps after it are skipped.
+                // A Cancel during a step stops it before its next row, and the steps after it are
+                // skipped.
                 if (!_transferManager.IsCancelled)
                 {
                     CurrentAction = "Mapping data schema...";
