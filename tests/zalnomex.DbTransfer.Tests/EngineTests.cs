@@ -5,6 +5,7 @@ using zalnomex.DbTransfer.Shared.Tools.Tasks;
 
 namespace zalnomex.DbTransfer.Tests
 {
+    [Collection("stores")]
     public class EngineTests
     {
         // The transfer window's progress bar: a task that succeeds adds its step times its

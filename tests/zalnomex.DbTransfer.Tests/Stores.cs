@@ -21,7 +21,7 @@ using zalnomex.DbTransfer.Shared.Model;
 
 namespace zalnomex.DbTransfer.Tests
 {
-    /// <summary>Tests that share the servers' databases run one at a time.</summary>
+    /// <summary>Tests that share the servers' databases, or the TransferEvents hub that transfers report to, run one at a time.</summary>
     [CollectionDefinition("stores", DisableParallelization = true)]
     public class StoresCollection
     {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
@@ -15,7 +16,8 @@ namespace zalnomex.DbTransfer.Connectors.Default
 {
     /// <summary>
     /// A connector to a database through an ADO.NET provider. A database connector gives its
-    /// connection, identifier quoting, parameter placeholders, column type names and how it
+    /// connection, identifier quoting, parameter placeholders, column type names, the queries of
+    /// its schema (keys, indexes, defaults, identities), its identity clause and how it
     /// recognises a refused value or a violated constraint; reading and writing are done here.
     /// The tables are those of the connection's default schema (or database).
     /// </summary>
@@ -56,6 +58,44 @@ namespace zalnomex.DbTransfer.Connectors.Default
         protected virtual string ForeignKeysSql
         {
             get { return null; }
+        }
+
+        /// <summary>
+        /// A query listing the primary keys, unique constraints and other indexes, one row a column,
+        /// ordered by table, name and position: table, name, kind ('p' primary key, 'u' unique
+        /// constraint, 'x' unique index, 'i' index), column. Null to ask the provider's "Indexes"
+        /// schema collection.
+        /// </summary>
+        protected virtual string KeysSql
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// A query listing the columns: table, column, default expression (null if none), whether it
+        /// is an identity column. Null to ask the provider's "Columns" schema collection (defaults only).
+        /// </summary>
+        protected virtual string ColumnsSql
+        {
+            get { return null; }
+        }
+
+        /// <summary>The clause that makes a created column the database's identity column; null where there is none.</summary>
+        protected virtual string IdentityClause
+        {
+            get { return null; }
+        }
+
+        /// <summary>False where a created table cannot be given a foreign key afterwards.</summary>
+        protected virtual bool CanAddForeignKeys
+        {
+            get { return true; }
+        }
+
+        /// <summary>The statement that lets the rows of a table bring their identity values (on) and ends that (off); null if none is needed.</summary>
+        protected virtual string IdentityInsertSql(string table, bool on)
+        {
+            return null;
         }
 
         protected virtual string QuoteIdentifier(string name)
@@ -182,33 +222,107 @@ namespace zalnomex.DbTransfer.Connectors.Default
             var info = new DatabaseInfo();
             foreach (string name in ReadTableNames(connection, null))
                 info.Tables.Add(ReadTableInfo(connection, null, name));
-            if (ForeignKeysSql == null)
-                return info;
+            ReadKeys(connection, null, info);
+            return info;
+        }
 
-            using (DbCommand command = Command(connection, null, ForeignKeysSql, 0))
-            using (DbDataReader reader = command.ExecuteReader())
+        /// <summary>The columns' defaults and identities, the keys, indexes and foreign keys of the tables of info.</summary>
+        private void ReadKeys(DbConnection connection, DbTransaction transaction, DatabaseInfo info)
+        {
+            foreach (object[] row in Rows(connection, transaction, ColumnsSql, "Columns"))
             {
-                ForeignKeyConstraintInfo key = null;
-                object keyId = null;
-                while (reader.Read())
+                TableInfo table = info.Table(Convert.ToString(row[0]));
+                ColumnInfo column = table == null ? null : table.Column(Convert.ToString(row[1]));
+                if (column == null)
+                    continue;
+                column.DefaultValue = row[2] as string;
+                column.IsIdentity = row[3] != null && Convert.ToBoolean(row[3], CultureInfo.InvariantCulture);
+            }
+
+            foreach (var group in Rows(connection, transaction, KeysSql, "Indexes")
+                .GroupBy(r => new { Table = Convert.ToString(r[0]), Name = r[1] as string, Kind = Convert.ToString(r[2]) }))
+            {
+                TableInfo table = info.Table(group.Key.Table);
+                List<ColumnInfo> columns = group.Select(r => table == null ? null : table.Column(Convert.ToString(r[3]))).ToList();
+                if (columns.Contains(null))
+                    continue;
+                if (group.Key.Kind == "p" || group.Key.Kind == "u")
                 {
-                    object id = reader.FieldCount > 5 ? reader.GetValue(5) : null;
-                    string name = reader.IsDBNull(0) ? null : Convert.ToString(reader.GetValue(0));
-                    TableInfo table = info.Table(reader.GetString(1));
-                    TableInfo referenced = info.Table(reader.GetString(3)) ?? new TableInfo(reader.GetString(3));
-                    if (table == null)
-                        continue;
-                    if (key == null || key.Name != name || key.Table != table || !Equals(keyId, id))
-                    {
-                        keyId = id;
-                        key = new ForeignKeyConstraintInfo(name, table, referenced);
-                        table.Constraints.Add(key);
-                    }
-                    key.Columns.Add(table.Column(reader.GetString(2)) ?? new ColumnInfo(reader.GetString(2), null));
-                    key.ReferenceColumns.Add(referenced.Column(reader.GetString(4)) ?? new ColumnInfo(reader.GetString(4), null));
+                    var constraint = new ConstraintInfo(group.Key.Name, group.Key.Kind == "p" ? ConstraintType.PrimaryKey : ConstraintType.Unique, table);
+                    constraint.Columns.AddRange(columns);
+                    table.Constraints.Add(constraint);
+                }
+                else
+                {
+                    var index = new IndexInfo(group.Key.Name, group.Key.Kind == "x");
+                    index.Columns.AddRange(columns);
+                    table.Indexes.Add(index);
                 }
             }
-            return info;
+
+            ForeignKeyConstraintInfo key = null;
+            object keyId = null;
+            foreach (object[] row in Rows(connection, transaction, ForeignKeysSql, null))
+            {
+                object id = row.Length > 5 ? row[5] : null;
+                string name = row[0] == null ? null : Convert.ToString(row[0]);
+                TableInfo table = info.Table(Convert.ToString(row[1]));
+                TableInfo referenced = info.Table(Convert.ToString(row[3])) ?? new TableInfo(Convert.ToString(row[3]));
+                if (table == null)
+                    continue;
+                if (key == null || key.Name != name || key.Table != table || !Equals(keyId, id))
+                {
+                    keyId = id;
+                    key = new ForeignKeyConstraintInfo(name, table, referenced);
+                    table.Constraints.Add(key);
+                }
+                key.Columns.Add(table.Column(Convert.ToString(row[2])) ?? new ColumnInfo(Convert.ToString(row[2]), null));
+                key.ReferenceColumns.Add(referenced.Column(Convert.ToString(row[4])) ?? new ColumnInfo(Convert.ToString(row[4]), null));
+            }
+        }
+
+        /// <summary>
+        /// The rows of the query (DBNull as null). Without one, those of the provider's schema
+        /// collection, as the query would give them: "Columns" (ODBC, OLE DB: table, column, default)
+        /// or "Indexes" (table, index, kind, column); none where the provider has no such collection.
+        /// </summary>
+        private static List<object[]> Rows(DbConnection connection, DbTransaction transaction, string sql, string collection)
+        {
+            var rows = new List<object[]>();
+            if (sql != null)
+            {
+                using (DbCommand command = Command(connection, transaction, sql, 0))
+                using (DbDataReader reader = command.ExecuteReader())
+                    while (reader.Read())
+                    {
+                        var values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        rows.Add(values.Select(v => v is DBNull ? null : v).ToArray());
+                    }
+                return rows;
+            }
+            if (collection == null)
+                return rows;
+            DataTable schema;
+            try
+            {
+                schema = connection.GetSchema(collection);
+            }
+            catch (Exception)
+            {
+                return rows; // A provider that cannot give it (Mono's ODBC provider has no schema collections).
+            }
+
+            Func<DataRow, string, object> field = (r, name) => schema.Columns.Contains(name) && !(r[name] is DBNull) ? r[name] : null;
+            Func<DataRow, string, bool> flag = (r, name) => field(r, name) != null && Convert.ToBoolean(field(r, name), CultureInfo.InvariantCulture);
+            IEnumerable<DataRow> all = schema.Rows.Cast<DataRow>();
+            if (collection == "Columns")
+                return all.Select(r => new[] { field(r, "TABLE_NAME"), field(r, "COLUMN_NAME"), field(r, "COLUMN_DEF") ?? field(r, "COLUMN_DEFAULT"), null }).ToList();
+            // OLE DB flags PRIMARY_KEY and UNIQUE, ODBC NON_UNIQUE.
+            return all.Where(r => field(r, "INDEX_NAME") != null).OrderBy(r => Convert.ToInt32(field(r, "ORDINAL_POSITION") ?? 0, CultureInfo.InvariantCulture))
+                .Select(r => new[] { field(r, "TABLE_NAME"), field(r, "INDEX_NAME"),
+                    flag(r, "PRIMARY_KEY") ? "p" : flag(r, "UNIQUE") || field(r, "NON_UNIQUE") != null && !flag(r, "NON_UNIQUE") ? "x" : "i", field(r, "COLUMN_NAME") })
+                .ToList();
         }
 
         private TableInfo ReadTableInfo(DbConnection connection, DbTransaction transaction, string name)
@@ -237,7 +351,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
 
         protected override TransferTable ReadTable(TableInfo table, TransferMapping mapping)
         {
-            var result = new TransferTable(table.Name);
+            var result = new TransferTable(table.Name) { Settings = table };
             int timeout = mapping.Options.CommandTimeout;
             string filter = mapping.GetFilter(DisplayName, table.Name);
             string sql = "SELECT " + (table.Columns.Count == 0 ? "*" : string.Join(", ", table.Columns.Select(c => QuoteIdentifier(c.Name))))
@@ -270,7 +384,10 @@ namespace zalnomex.DbTransfer.Connectors.Default
         // --------------------------
 
         /// <summary>
-        /// Drops (DropTables) and creates (CreateTables) the target tables first, then, in one
+        /// Drops (DropTables) and creates (CreateTables) the target tables first (a created table gets
+        /// the source's primary key, unique constraints and indexes, constant defaults and identity
+        /// columns as the Transfer* options say, and after the rows the foreign keys between the
+        /// transferred tables), then, in one
         /// transaction (UseTransaction) or in one per BatchSize rows, empties them (DeleteData),
         /// runs the pre script, inserts the rows (TransferData) and runs the post script. With
         /// UseTransaction the tables are prepared inside the transaction where the database can
@@ -308,6 +425,9 @@ namespace zalnomex.DbTransfer.Connectors.Default
                                 failure = ExceptionDispatchInfo.Capture(ex);
                         }
                     }
+                    if (options.TransferForeignKeys && CanAddForeignKeys)
+                        foreach (TransferTable table in set.Tables.Where(t => info.Table(t.Name) == null || options.DropTables))
+                            AddForeignKeys(connection, transaction, set, table, options);
                     if (transaction != null)
                         transaction.Commit();
                 }
@@ -349,14 +469,83 @@ namespace zalnomex.DbTransfer.Connectors.Default
                 if (!options.CreateTables)
                     throw new DataWriteException(string.Format("The table {0} does not exist, and tables are not created.", table.Name), table, ConnectorTools.Rows(table), null);
 
-                string columns = string.Join(", ", table.Columns.Select(c => Name(c.Name, options) + " " + SqlType(c.DataType)));
+                var source = table.Settings as TableInfo;
+                string columns = string.Join(", ", table.Columns.Select(c => Name(c.Name, options) + " " + SqlType(c.DataType) + ColumnClauses(c.Settings as ColumnInfo, options)));
+                if (options.TransferIndexes && source != null)
+                    foreach (ConstraintInfo key in source.Constraints.Where(k => k.ConstraintType == ConstraintType.PrimaryKey || k.ConstraintType == ConstraintType.Unique))
+                    {
+                        string keyColumns = TargetColumns(table, key.Columns, options);
+                        if (keyColumns != null)
+                            columns += ", " + (key.ConstraintType == ConstraintType.PrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + keyColumns + ")";
+                    }
                 Execute(connection, transaction, "CREATE TABLE " + Name(table.Name, options) + " (" + columns + ")", options.CommandTimeout);
-                return ReadTableInfo(connection, transaction, options.QuoteIdentifiers ? table.Name : ReadTableNames(connection, transaction)
-                    .FirstOrDefault(n => string.Equals(n, table.Name, StringComparison.OrdinalIgnoreCase)) ?? table.Name);
+                if (options.TransferIndexes && source != null)
+                    foreach (IndexInfo index in source.Indexes)
+                    {
+                        string indexColumns = TargetColumns(table, index.Columns, options);
+                        if (indexColumns != null)
+                            Execute(connection, transaction, "CREATE " + (index.IsUnique ? "UNIQUE " : "") + "INDEX " + Name(index.Name, options)
+                                + " ON " + Name(table.Name, options) + " (" + indexColumns + ")", options.CommandTimeout);
+                    }
+
+                var created = new DatabaseInfo();
+                created.Tables.Add(ReadTableInfo(connection, transaction, options.QuoteIdentifiers ? table.Name : ReadTableNames(connection, transaction)
+                    .FirstOrDefault(n => string.Equals(n, table.Name, StringComparison.OrdinalIgnoreCase)) ?? table.Name));
+                ReadKeys(connection, transaction, created);
+                return created.Tables[0];
             }
             catch (DbException ex)
             {
                 throw new DataWriteException(string.Format("The table {0} cannot be prepared: {1}", table.Name, ex.Message), table, ConnectorTools.Rows(table), ex);
+            }
+        }
+
+        /// <summary>The DEFAULT (a constant only) and identity clauses of a created column, as the options say.</summary>
+        private string ColumnClauses(ColumnInfo source, TransferMappingOptions options)
+        {
+            if (source == null)
+                return "";
+            string constant = options.TransferDefaults ? ConstantDefault(source.DefaultValue) : null;
+            return (constant == null ? "" : " DEFAULT " + constant) + (options.TransferIdentity && source.IsIdentity && IdentityClause != null ? " " + IdentityClause : "");
+        }
+
+        /// <summary>A default that is a number or a quoted text (without enclosing parentheses or a PostgreSQL cast); null for any other expression.</summary>
+        private static string ConstantDefault(string expression)
+        {
+            string value = (expression ?? "").Trim();
+            while (value.StartsWith("(") && value.EndsWith(")"))
+                value = value.Substring(1, value.Length - 2).Trim();
+            value = Regex.Replace(value, "::[\\w\\s]+$", "");
+            return Regex.IsMatch(value, "^(-?\\d+(\\.\\d+)?|N?'([^']|'')*')$") ? value : null;
+        }
+
+        /// <summary>The target names of the source's columns in the table, joined; null when one of them is not transferred.</summary>
+        private string TargetColumns(TransferTable table, IEnumerable<ColumnInfo> columns, TransferMappingOptions options)
+        {
+            List<TransferColumn> found = columns.Select(c => table.Columns.FirstOrDefault(t => t.Settings == c)).ToList();
+            return found.Count == 0 || found.Contains(null) ? null : string.Join(", ", found.Select(c => Name(c.Name, options)));
+        }
+
+        /// <summary>Adds the source's foreign keys of a created table that reference a transferred table.</summary>
+        private void AddForeignKeys(DbConnection connection, DbTransaction transaction, TransferSet set, TransferTable table, TransferMappingOptions options)
+        {
+            var source = table.Settings as TableInfo;
+            foreach (ForeignKeyConstraintInfo key in source == null ? new ForeignKeyConstraintInfo[0] : source.Constraints.OfType<ForeignKeyConstraintInfo>())
+            {
+                TransferTable referenced = set.Tables.FirstOrDefault(t => t.Settings == key.ReferenceTable);
+                string columns = TargetColumns(table, key.Columns, options);
+                string referencedColumns = referenced == null ? null : TargetColumns(referenced, key.ReferenceColumns, options);
+                if (columns == null || referencedColumns == null)
+                    continue;
+                try
+                {
+                    Execute(connection, transaction, "ALTER TABLE " + Name(table.Name, options) + " ADD " + (key.Name == null ? "" : "CONSTRAINT " + Name(key.Name, options) + " ")
+                        + "FOREIGN KEY (" + columns + ") REFERENCES " + Name(referenced.Name, options) + " (" + referencedColumns + ")", options.CommandTimeout);
+                }
+                catch (DbException ex)
+                {
+                    throw new DataWriteException(string.Format("The foreign key {0} of table {1} cannot be added: {2}", key.Name, table.Name, ex.Message), table, ConnectorTools.Rows(table), ex);
+                }
             }
         }
 
@@ -458,6 +647,9 @@ namespace zalnomex.DbTransfer.Connectors.Default
                 if (options.DeleteData)
                     Execute(connection, batch, "DELETE FROM " + Name(target.Name, options), options.CommandTimeout);
                 Execute(connection, batch, mapping.GetPreScript(DisplayName, source), options.CommandTimeout);
+                bool identity = options.TransferIdentity && columns.Any(c => c.IsIdentity);
+                if (identity)
+                    Execute(connection, batch, IdentityInsertSql(Name(target.Name, options), true), options.CommandTimeout);
                 if (options.TransferData)
                 {
                     using (DbCommand command = Command(connection, batch, table.TargetInsertSql, options.CommandTimeout))
@@ -486,6 +678,8 @@ namespace zalnomex.DbTransfer.Connectors.Default
                     }
                 }
                 current = null;
+                if (identity)
+                    Execute(connection, batch, IdentityInsertSql(Name(target.Name, options), false), options.CommandTimeout);
                 Execute(connection, batch, mapping.GetPostScript(DisplayName, source), options.CommandTimeout);
                 if (transaction == null)
                     batch.Commit();

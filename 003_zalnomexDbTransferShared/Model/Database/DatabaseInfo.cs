@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace zalnomex.DbTransfer.Shared.Model.Database
 {
-    /// <summary>The schema a connector reads: its tables with their columns and constraints.</summary>
+    /// <summary>The schema a connector reads: its tables with their columns, constraints and indexes.</summary>
     public class DatabaseInfo
     {
         public DatabaseInfo()
@@ -29,13 +29,18 @@ namespace zalnomex.DbTransfer.Shared.Model.Database
             Name = name;
             Columns = new List<ColumnInfo>();
             Constraints = new List<ConstraintInfo>();
+            Indexes = new List<IndexInfo>();
         }
 
         public string Name { get; set; }
 
         public List<ColumnInfo> Columns { get; }
 
+        /// <summary>The primary key, unique constraints and foreign keys.</summary>
         public List<ConstraintInfo> Constraints { get; }
+
+        /// <summary>The indexes that are no primary key or unique constraint.</summary>
+        public List<IndexInfo> Indexes { get; }
 
         /// <summary>The column of that name (exact match first, then ignoring case), or null.</summary>
         public ColumnInfo Column(string name)
@@ -60,5 +65,27 @@ namespace zalnomex.DbTransfer.Shared.Model.Database
 
         /// <summary>The type as the data source names it (e.g. "varchar(50)"), if known.</summary>
         public string TypeName { get; set; }
+
+        /// <summary>The default as the data source writes it (e.g. "5", "'text'::character varying"), if any.</summary>
+        public string DefaultValue { get; set; }
+
+        /// <summary>Whether the data source fills in the column's values itself (identity, auto-increment).</summary>
+        public bool IsIdentity { get; set; }
+    }
+
+    public class IndexInfo
+    {
+        public IndexInfo(string name, bool isUnique)
+        {
+            Name = name;
+            IsUnique = isUnique;
+            Columns = new List<ColumnInfo>();
+        }
+
+        public string Name { get; set; }
+
+        public bool IsUnique { get; set; }
+
+        public List<ColumnInfo> Columns { get; }
     }
 }

@@ -75,6 +75,30 @@ namespace zalnomex.DbTransfer.Connectors.Default.SQLite
             }
         }
 
+        /// <summary>The primary key from the columns (an INTEGER PRIMARY KEY has no index), then the other indexes.</summary>
+        protected override string KeysSql
+        {
+            get
+            {
+                return "SELECT m.name, NULL, 'p', p.name, p.pk FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0"
+                    + " UNION ALL SELECT m.name, l.name, CASE WHEN l.origin = 'u' THEN 'u' WHEN l.\"unique\" THEN 'x' ELSE 'i' END, i.name, i.seqno"
+                    + " FROM sqlite_master m JOIN pragma_index_list(m.name) l JOIN pragma_index_info(l.name) i"
+                    + " WHERE m.type = 'table' AND l.origin <> 'pk' AND l.partial = 0 ORDER BY 1, 2, 5";
+            }
+        }
+
+        /// <summary>An AUTOINCREMENT primary key is the identity column. (A created INTEGER primary key counts up by itself.)</summary>
+        protected override string ColumnsSql
+        {
+            get { return "SELECT m.name, p.name, p.dflt_value, p.pk = 1 AND m.sql LIKE '%AUTOINCREMENT%' FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table'"; }
+        }
+
+        /// <summary>SQLite gives a table its foreign keys only when it is created.</summary>
+        protected override bool CanAddForeignKeys
+        {
+            get { return false; }
+        }
+
         protected override FailureKind Classify(DbException ex)
         {
             var sqliteException = ex as SQLiteException;
