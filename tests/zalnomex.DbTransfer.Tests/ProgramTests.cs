@@ -173,6 +173,22 @@ namespace zalnomex.DbTransfer.Tests
             Assert.False(orders.IncludeInTransfer);
         }
 
+        // The wizard's Formats step edits the mapping's Options; StartTransfer saves the mapping
+        // for the run only when it HasChanges.
+        [Fact]
+        public void OptionsChangeIsMappingChange()
+        {
+            var mapping = new TransferMappingModel();
+            mapping.ResetHasChanges();
+
+            mapping.Options.DropTables = true;
+            Assert.True(mapping.HasChanges);
+            mapping.ResetHasChanges();
+            Assert.False(mapping.HasChanges);
+            mapping.Options.BatchSize = 50;
+            Assert.True(mapping.HasChanges);
+        }
+
         // The mapping editor offers the column and table names of both databases, each once.
         [Fact]
         public void EditMappingsOffersNamesOfBothDatabases()

@@ -29,6 +29,8 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
 
 		private bool _hasChanges;
 
+		private string _resetOptions;
+
 		#endregion
 
 		#region Public Events
@@ -45,6 +47,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
 			_availableDestinationNames = new List<string>();
 
 			DataFormatSettings = new DataFormatSettingsModel();
+			_resetOptions = OptionsText();
 
 			_tables.CollectionChanged += OnTablesCollectionChanged;
 		}
@@ -92,9 +95,10 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
 		{
 			get
 			{
-				// Checks the object's own flag, then the format settings, then each table. Any one
-				// of them set means there are changes. DataFormatSettings must not be null here.
-				if (!_hasChanges)
+				// Checks the object's own flag and the Options against their values at the last reset,
+				// then the format settings, then each table. Any one of them set means there are
+				// changes. DataFormatSettings must not be null here.
+				if (!_hasChanges && OptionsText() == _resetOptions)
 				{
 					if (!_dataFormatSettings.HasChanges)
 					{
@@ -215,6 +219,15 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
 			}
 			_dataFormatSettings.ResetHasChanges();
 			_hasChanges = false;
+			_resetOptions = OptionsText();
+		}
+
+		/// <summary>
+		/// The values of Options as one text, to tell whether they changed since the last reset.
+		/// </summary>
+		private string OptionsText()
+		{
+			return String.Join(";", Options.GetType().GetProperties().Select(p => p.GetValue(Options, null)));
 		}
 		#endregion
 
