@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using Xunit;
 using zalnomex.DbTransfer.Connectors.Default.Csv;
 using zalnomex.DbTransfer.Shared.Connectors;
@@ -187,6 +189,32 @@ namespace zalnomex.DbTransfer.Tests
             Assert.False(mapping.HasChanges);
             mapping.Options.BatchSize = 50;
             Assert.True(mapping.HasChanges);
+        }
+
+        // The command line carries no RawSqlMode pattern, so the wizard saves its pattern in the
+        // mapping file that ApplicationManager loads. (The wizard's setters notify WPF's
+        // CommandManager, which does not load here: the fields are set directly.)
+        [Fact]
+        public void WizardSavesPatternInMappingFile()
+        {
+            var wizard = new SettingsWindowViewModel();
+            string file = Path.GetTempFileName();
+            void Set(string field, object value) => typeof(SettingsWindowViewModel).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wizard, value);
+            Set("_pattern", "^ord");
+            Set("_patternMode", PatternMode.RawSqlMode);
+            Set("_mappingPath", file);
+            try
+            {
+                wizard.SaveMapping();
+                TransferMapping read = TransferMapping.Deserialize(XElement.Load(file));
+
+                Assert.Equal(PatternMode.RawSqlMode, read.PatternMode);
+                Assert.Equal("^ord", read.Pattern);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         // The mapping editor offers the column and table names of both databases, each once.

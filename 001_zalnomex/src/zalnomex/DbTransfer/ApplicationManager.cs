@@ -387,8 +387,15 @@ namespace zalnomex.DbTransfer
                 return _application.Run(new SettingsWindow());
             }
 
+            // The file's pattern and mode go into the settings before Mapping, whose setter pushes
+            // the settings' pattern into the mapping; a pattern on the command line replaces them.
             if (!string.IsNullOrEmpty(parameters.MappingFilePath))
-                _transferSettings.Mapping = TransferMapping.Deserialize(XElement.Load(parameters.MappingFilePath));
+            {
+                var mapping = TransferMapping.Deserialize(XElement.Load(parameters.MappingFilePath));
+                _transferSettings.PatternMode = mapping.PatternMode;
+                _transferSettings.Pattern = mapping.Pattern;
+                _transferSettings.Mapping = mapping;
+            }
 
             if (parameters.Pattern != null)
             {

@@ -750,12 +750,13 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
 
         /// <summary>
         /// Saves the mapping first because this step may default _mappingPath, and both the saved
-        /// settings and the MappingFilePath argument read that path afterwards. A relative path such as "New
-        /// Mapping.xml" resolves against the current working directory. Process.Start returns
-        /// without waiting for the transfer tool to exit.
+        /// settings and the MappingFilePath argument read that path afterwards. A RawSqlMode pattern
+        /// reaches the run only through the mapping file, so it is saved then as well. A relative
+        /// path such as "New Mapping.xml" resolves against the current working directory.
+        /// Process.Start returns without waiting for the transfer tool to exit.
         /// </summary>
         private void StartTransfer() {
-            if (this._mapping.HasChanges) {
+            if (this._mapping.HasChanges || this._patternMode == PatternMode.RawSqlMode) {
                 if (String.IsNullOrEmpty(this._mappingPath)) {
                     this._mappingPath = "New Mapping.xml";
                 }

@@ -7,12 +7,16 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
 
     public partial class SettingsWindowViewModel {
         /// <summary>
-        /// The mapping the wizard's model stands for. Scripts and filters are keyed by the source
-        /// and the destination connector's display name, as CreateMappingModel reads them.
+        /// The mapping the wizard's model stands for, with the wizard's pattern and mode (the
+        /// command line carries no RawSqlMode pattern, the mapping file does). Scripts and filters
+        /// are keyed by the source and the destination connector's display name, as
+        /// CreateMappingModel reads them.
         /// </summary>
         private TransferMapping CreateTransferMapping(TransferMappingModel mappingModel) {
             TransferMapping transferMapping = new TransferMapping();
             transferMapping.Options = mappingModel.Options;
+            transferMapping.ApplyPattern(this._pattern);
+            transferMapping.ApplyPatternMode(this._patternMode);
             foreach (TableMappingModel tableModel in mappingModel.Tables) {
                 TableMapping tableMapping = new TableMapping(tableModel.SourceName);
                 tableMapping.IsSelected = tableModel.IncludeInTransfer;
