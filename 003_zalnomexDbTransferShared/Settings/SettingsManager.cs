@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace zalnomex.DbTransfer.Shared.Settings
@@ -44,8 +45,10 @@ namespace zalnomex.DbTransfer.Shared.Settings
 
             try
             {
+                // Through a reader that keeps white space: a value of white space only (a tab as
+                // the CSV delimiter) is read back as it was saved, not as empty.
                 using (FileStream stream = File.OpenRead(path))
-                    return (ApplicationSettings)_serializer.Deserialize(stream);
+                    return (ApplicationSettings)_serializer.Deserialize(XmlReader.Create(stream));
             }
             catch (InvalidOperationException ex)
             {

@@ -217,6 +217,34 @@ namespace zalnomex.DbTransfer.Tests
             }
         }
 
+        // The wizard's history is saved to the settings file and read back at the next start
+        // (the cached settings are dropped for that): a tab as the CSV delimiter stays a tab.
+        [Fact]
+        public void SettingsHistoryKeepsWhiteSpaceValue()
+        {
+            string file = Shared.Settings.SettingsManager.SettingsFilePath;
+            byte[] kept = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            FieldInfo active = typeof(Shared.Settings.SettingsManager).GetField("_activeApplicationSettings", BindingFlags.Static | BindingFlags.NonPublic);
+            try
+            {
+                var entry = new Shared.Settings.TransferSettings();
+                entry.InParameterValues.Add(new Shared.Settings.DataConnectorParameterValue { Name = "Delimiter", Value = "\t" });
+                Shared.Settings.SettingsManager.ActiveApplicationSettings.TransferHistory.Add(entry);
+                Shared.Settings.SettingsManager.ActiveApplicationSettings.Save();
+                active.SetValue(null, null);
+
+                Assert.Equal("\t", Shared.Settings.SettingsManager.ActiveApplicationSettings.TransferHistory.Last().InParameterValues.Single().Value);
+            }
+            finally
+            {
+                active.SetValue(null, null);
+                if (kept == null)
+                    File.Delete(file);
+                else
+                    File.WriteAllBytes(file, kept);
+            }
+        }
+
         // The mapping editor offers the column and table names of both databases, each once.
         [Fact]
         public void EditMappingsOffersNamesOfBothDatabases()
