@@ -34,6 +34,14 @@ namespace zalnomex.DbTransfer.Executors
                 ApplicationManager.Current.Application.Shutdown();
             };
 
+            // The main window's close has already begun the shutdown with code 0 when Closed is
+            // raised, so the code of a transfer that ended in error is set at the Exit.
+            ApplicationManager.Current.Application.Exit += (e, s) =>
+            {
+                if (mw.ViewModel.HasError)
+                    s.ApplicationExitCode = 1;
+            };
+
             // Run blocks until shutdown. Only exit code 0 counts as success.
             int result = ApplicationManager.Current.Application.Run(mw);
             return result == 0;
