@@ -9,6 +9,7 @@ using System.Xml.Linq;
 using App;
 using zalnomex.DbTransfer.Executors;
 using zalnomex.DbTransfer.Tools;
+using zalnomex.DbTransfer.UserInterface;
 using zalnomex.DbTransfer.UserInterface.Views;
 using zalnomex.DbTransfer.Shared.Connectors;
 using zalnomex.DbTransfer.Shared.Localization;
@@ -301,6 +302,11 @@ namespace zalnomex.DbTransfer
                     ExceptionHelper.Initialize();
                     SplashScreenWindow.ShowSplashScreen();
                 }
+
+                // The settings file marks the first run as past. It is written here, after the
+                // licence check (and the trial it started) and after the splash read the mark.
+                if (FirstRunHelper.IsFirstRunInApplicationDataFolder(KnownStorages.Settings))
+                    SaveCurrentApplicationSettings();
 
                 // Before anything loads the native SQLite engine.
                 SQLiteHelper.Initialize();

@@ -1,8 +1,8 @@
 using System;
 using System.Windows;
 using App;
-using zalnomex.DbTransfer.Shared.Settings;
 using zalnomex.DbTransfer.UserInterface;
+using zalnomex.DbTransfer.UserInterface.Views;
 
 namespace zalnomex.DbTransfer
 {
@@ -24,8 +24,9 @@ namespace zalnomex.DbTransfer
             try
             {
                 // A licensed run goes on; otherwise the stored trial record is read back (the
-                // trial is started only on the first run, whose settings file is then written)
-                // and the run needs days left on it.
+                // trial is started only on the first run, in the GUI once the licence agreement is
+                // accepted, and then read back; ApplicationManager.Run writes the settings file
+                // that marks the first run as past) and the run needs days left on it.
                 if (LicenseChecker.TryActivateLicense())
                     refusal = null;
                 else
@@ -33,8 +34,10 @@ namespace zalnomex.DbTransfer
                     LicenseChecker.GetLicenseStatus();
                     if (LicenseChecker.RemainingDays <= 0 && FirstRunHelper.IsFirstRunInApplicationDataFolder(KnownStorages.Settings))
                     {
+                        if (useGui && !AcceptLicenseAgreement())
+                            return 3;
                         LicenseChecker.InitializeTrial();
-                        SettingsManager.ActiveApplicationSettings.Save();
+                        LicenseChecker.GetLicenseStatus();
                     }
                     if (LicenseChecker.RemainingDays > 0)
                         refusal = null;
@@ -57,10 +60,16 @@ namespace zalnomex.DbTransfer
             return Run(args, useGui);
         }
 
-        // These two are kept apart so that the check itself runs without loading WPF.
+        // These three are kept apart so that the check itself runs without loading WPF.
         private static void ShowRefusal(string refusal)
         {
             MessageBox.Show(refusal);
+        }
+
+        // Declining (Cancel or closing the window) starts no trial.
+        private static bool AcceptLicenseAgreement()
+        {
+            return new LicenseAgreementWindow().ShowDialog() == true;
         }
 
         private static int Run(string[] args, bool useGui)
