@@ -288,9 +288,10 @@ namespace zalnomex.DbTransfer
 
         /// <summary>
         /// The one entry: runs the start steps in order, acts on the start parameters and returns
-        /// the exit code (0 success, 1 failed transfer or error, 2 argument error).
+        /// the exit code (0 success, 1 failed transfer or error, 2 argument error). Internal: only
+        /// Program.Start calls it, after the licence check.
         /// </summary>
-        public int Run(string[] args, bool useGui)
+        internal int Run(string[] args, bool useGui)
         {
             _startParameters.UseGui = useGui;
             try
