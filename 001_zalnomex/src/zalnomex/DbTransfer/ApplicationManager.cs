@@ -45,7 +45,9 @@ namespace zalnomex.DbTransfer
                 return;
 
             _application = new Application();
-            _application.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri("Resources/ResourceDictionary.xaml", UriKind.Relative)) as ResourceDictionary);
+            // By the component URI: a bare relative one resolves against the entry assembly, which
+            // is Execute.exe in the console.
+            _application.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri("/zalnomex.DbTransfer;component/Resources/ResourceDictionary.xaml", UriKind.Relative)) as ResourceDictionary);
             _application.ShutdownMode = ShutdownMode.OnMainWindowClose;
         }
 
