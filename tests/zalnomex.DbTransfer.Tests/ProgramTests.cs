@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using Xunit;
 using zalnomex.DbTransfer.Connectors.Default.Csv;
 using zalnomex.DbTransfer.Shared.Connectors;
@@ -171,6 +173,76 @@ namespace zalnomex.DbTransfer.Tests
             mapping.IncludeAllTables = false;
             Assert.Equal(false, mapping.IncludeAllTables);
             Assert.False(orders.IncludeInTransfer);
+        }
+
+        // The wizard's Formats step edits the mapping's Options; StartTransfer saves the mapping
+        // for the run only when it HasChanges.
+        [Fact]
+        public void OptionsChangeIsMappingChange()
+        {
+            var mapping = new TransferMappingModel();
+            mapping.ResetHasChanges();
+
+            mapping.Options.DropTables = true;
+            Assert.True(mapping.HasChanges);
+            mapping.ResetHasChanges();
+            Assert.False(mapping.HasChanges);
+            mapping.Options.BatchSize = 50;
+            Assert.True(mapping.HasChanges);
+        }
+
+        // The command line carries no RawSqlMode pattern, so the wizard saves its pattern in the
+        // mapping file that ApplicationManager loads. (The wizard's setters notify WPF's
+        // CommandManager, which does not load here: the fields are set directly.)
+        [Fact]
+        public void WizardSavesPatternInMappingFile()
+        {
+            var wizard = new SettingsWindowViewModel();
+            string file = Path.GetTempFileName();
+            void Set(string field, object value) => typeof(SettingsWindowViewModel).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wizard, value);
+            Set("_pattern", "^ord");
+            Set("_patternMode", PatternMode.RawSqlMode);
+            Set("_mappingPath", file);
+            try
+            {
+                wizard.SaveMapping();
+                TransferMapping read = TransferMapping.Deserialize(XElement.Load(file));
+
+                Assert.Equal(PatternMode.RawSqlMode, read.PatternMode);
+                Assert.Equal("^ord", read.Pattern);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        // The wizard's history is saved to the settings file and read back at the next start
+        // (the cached settings are dropped for that): a tab as the CSV delimiter stays a tab.
+        [Fact]
+        public void SettingsHistoryKeepsWhiteSpaceValue()
+        {
+            string file = Shared.Settings.SettingsManager.SettingsFilePath;
+            byte[] kept = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            FieldInfo active = typeof(Shared.Settings.SettingsManager).GetField("_activeApplicationSettings", BindingFlags.Static | BindingFlags.NonPublic);
+            try
+            {
+                var entry = new Shared.Settings.TransferSettings();
+                entry.InParameterValues.Add(new Shared.Settings.DataConnectorParameterValue { Name = "Delimiter", Value = "\t" });
+                Shared.Settings.SettingsManager.ActiveApplicationSettings.TransferHistory.Add(entry);
+                Shared.Settings.SettingsManager.ActiveApplicationSettings.Save();
+                active.SetValue(null, null);
+
+                Assert.Equal("\t", Shared.Settings.SettingsManager.ActiveApplicationSettings.TransferHistory.Last().InParameterValues.Single().Value);
+            }
+            finally
+            {
+                active.SetValue(null, null);
+                if (kept == null)
+                    File.Delete(file);
+                else
+                    File.WriteAllBytes(file, kept);
+            }
         }
 
         // The mapping editor offers the column and table names of both databases, each once.

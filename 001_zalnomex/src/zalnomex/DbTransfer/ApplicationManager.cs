@@ -9,6 +9,7 @@ using System.Xml.Linq;
 using App;
 using zalnomex.DbTransfer.Executors;
 using zalnomex.DbTransfer.Tools;
+using zalnomex.DbTransfer.UserInterface;
 using zalnomex.DbTransfer.UserInterface.Views;
 using zalnomex.DbTransfer.Shared.Connectors;
 using zalnomex.DbTransfer.Shared.Localization;
@@ -44,7 +45,9 @@ namespace zalnomex.DbTransfer
                 return;
 
             _application = new Application();
-            _application.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri("Resources/ResourceDictionary.xaml", UriKind.Relative)) as ResourceDictionary);
+            // By the component URI: a bare relative one resolves against the entry assembly, which
+            // is Execute.exe in the console.
+            _application.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri("/zalnomex.DbTransfer;component/Resources/ResourceDictionary.xaml", UriKind.Relative)) as ResourceDictionary);
             _application.ShutdownMode = ShutdownMode.OnMainWindowClose;
         }
 
@@ -287,9 +290,10 @@ namespace zalnomex.DbTransfer
 
         /// <summary>
         /// The one entry: runs the start steps in order, acts on the start parameters and returns
-        /// the exit code (0 success, 1 failed transfer or error, 2 argument error).
+        /// the exit code (0 success, 1 failed transfer or error, 2 argument error). Internal: only
+        /// Program.Start calls it, after the licence check.
         /// </summary>
-        public int Run(string[] args, bool useGui)
+        internal int Run(string[] args, bool useGui)
         {
             _startParameters.UseGui = useGui;
             try
@@ -301,6 +305,11 @@ namespace zalnomex.DbTransfer
                     ExceptionHelper.Initialize();
                     SplashScreenWindow.ShowSplashScreen();
                 }
+
+                // The settings file marks the first run as past. It is written here, after the
+                // licence check (and the trial it started) and after the splash read the mark.
+                if (FirstRunHelper.IsFirstRunInApplicationDataFolder(KnownStorages.Settings))
+                    SaveCurrentApplicationSettings();
 
                 // Before anything loads the native SQLite engine.
                 SQLiteHelper.Initialize();
@@ -387,8 +396,15 @@ namespace zalnomex.DbTransfer
                 return _application.Run(new SettingsWindow());
             }
 
+            // The file's pattern and mode go into the settings before Mapping, whose setter pushes
+            // the settings' pattern into the mapping; a pattern on the command line replaces them.
             if (!string.IsNullOrEmpty(parameters.MappingFilePath))
-                _transferSettings.Mapping = TransferMapping.Deserialize(XElement.Load(parameters.MappingFilePath));
+            {
+                var mapping = TransferMapping.Deserialize(XElement.Load(parameters.MappingFilePath));
+                _transferSettings.PatternMode = mapping.PatternMode;
+                _transferSettings.Pattern = mapping.Pattern;
+                _transferSettings.Mapping = mapping;
+            }
 
             if (parameters.Pattern != null)
             {
