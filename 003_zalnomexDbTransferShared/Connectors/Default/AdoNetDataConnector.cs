@@ -86,6 +86,12 @@ namespace zalnomex.DbTransfer.Connectors.Default
             get { return null; }
         }
 
+        /// <summary>False where a DDL statement commits the transaction it runs in (tables are then prepared before it).</summary>
+        protected virtual bool TransactionalDdl
+        {
+            get { return true; }
+        }
+
         /// <summary>False where a created table cannot be given a foreign key afterwards.</summary>
         protected virtual bool CanAddForeignKeys
         {
@@ -184,12 +190,6 @@ namespace zalnomex.DbTransfer.Connectors.Default
                 return ReadDatabaseInfo(connection);
         }
 
-        /// <summary>False where a DDL statement commits the transaction it runs in (tables are then prepared before it).</summary>
-        protected virtual bool TransactionalDdl
-        {
-            get { return true; }
-        }
-
         protected virtual IList<string> ReadTableNames(DbConnection connection, DbTransaction transaction)
         {
             var names = new List<string>();
@@ -209,12 +209,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
         /// <summary>The first column of a query's rows, as text.</summary>
         protected static IList<string> ReadNames(DbConnection connection, DbTransaction transaction, string sql)
         {
-            var names = new List<string>();
-            using (DbCommand command = Command(connection, transaction, sql, 0))
-            using (DbDataReader reader = command.ExecuteReader())
-                while (reader.Read())
-                    names.Add(Convert.ToString(reader.GetValue(0)));
-            return names;
+            return Rows(connection, transaction, sql, null).Select(r => Convert.ToString(r[0])).ToList();
         }
 
         private DatabaseInfo ReadDatabaseInfo(DbConnection connection)

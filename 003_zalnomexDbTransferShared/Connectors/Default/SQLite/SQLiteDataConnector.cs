@@ -31,8 +31,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.SQLite
         public override ValidationResult Validate(DataConnectorUsage usage)
         {
             ValidationResult result = base.Validate(usage);
-            if (usage == DataConnectorUsage.Source && !string.IsNullOrEmpty(FilePath) && !File.Exists(FilePath))
-                result.Add("FilePath", string.Format("The file {0} does not exist.", FilePath));
+            FileDataConnector.CheckSourceFile(result, usage, FilePath);
             return result;
         }
 
@@ -44,8 +43,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.SQLite
 
         public override TransferSet LoadData(TransferMapping mapping)
         {
-            if (!File.Exists(FilePath))
-                throw new FileNotFoundException(string.Format("The file {0} does not exist.", FilePath), FilePath);
+            FileDataConnector.RequireFile(FilePath);
             return base.LoadData(mapping);
         }
 

@@ -47,13 +47,6 @@ namespace zalnomex.DbTransfer.Connectors.Default.Xls
             return info;
         }
 
-        public override TransferSet LoadData(TransferMapping mapping)
-        {
-            if (!File.Exists(FilePath))
-                throw new FileNotFoundException(string.Format("The file {0} does not exist.", FilePath), FilePath);
-            return base.LoadData(mapping);
-        }
-
         protected override TransferTable ReadTable(TableInfo table, TransferMapping mapping)
         {
             TransferTable result = ReadSheet(ReadWorkbook().GetSheet(table.Name));
