@@ -99,10 +99,10 @@ namespace zalnomex.DbTransfer.Tests
             return connector;
         }
 
-        /// <summary>A new table name, dropped again by Dispose.</summary>
-        public string NewTable()
+        /// <summary>A new table name (or the one given), dropped again by Dispose, the last one first.</summary>
+        public string NewTable(string name = null)
         {
-            string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            name = name ?? "t" + Guid.NewGuid().ToString("N").Substring(0, 12);
             _tables.Add(name);
             return name;
         }

@@ -40,7 +40,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
         /// <summary>
         /// The column types of created tables, for: Boolean, Int16 (and Byte, SByte), Int32
         /// (and UInt16), Int64 (and UInt32, UInt64), Decimal, Single, Double, DateTime, Guid,
-        /// byte[], and anything else (text).
+        /// byte[], and anything else (text); last, the text of a column in a key or index, of the length {0}.
         /// </summary>
         protected abstract string[] TypeNames { get; }
 
@@ -98,10 +98,24 @@ namespace zalnomex.DbTransfer.Connectors.Default
             get { return true; }
         }
 
+        /// <summary>True where an identity column must begin a key (it gets one of its own where no created key does).</summary>
+        protected virtual bool IdentityKeyRequired
+        {
+            get { return false; }
+        }
+
         /// <summary>The statement that lets the rows of a table bring their identity values (on) and ends that (off); null if none is needed.</summary>
         protected virtual string IdentityInsertSql(string table, bool on)
         {
             return null;
+        }
+
+        /// <summary>
+        /// Makes the next generated value of the identity column follow the highest one in the table
+        /// (an empty table keeps its start); nothing where the database does that itself.
+        /// </summary>
+        protected virtual void RestartIdentity(DbConnection connection, DbTransaction transaction, string table, string column, int timeout)
+        {
         }
 
         protected virtual string QuoteIdentifier(string name)
@@ -162,7 +176,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
             return connection;
         }
 
-        private static DbCommand Command(DbConnection connection, DbTransaction transaction, string sql, int timeout)
+        protected static DbCommand Command(DbConnection connection, DbTransaction transaction, string sql, int timeout)
         {
             DbCommand command = connection.CreateCommand();
             command.CommandText = sql;
@@ -172,7 +186,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
             return command;
         }
 
-        private static void Execute(DbConnection connection, DbTransaction transaction, string sql, int timeout)
+        protected static void Execute(DbConnection connection, DbTransaction transaction, string sql, int timeout)
         {
             if (string.IsNullOrWhiteSpace(sql))
                 return;
@@ -334,6 +348,8 @@ namespace zalnomex.DbTransfer.Connectors.Default
                         continue;
                     var column = new ColumnInfo((string)row["ColumnName"], row["DataType"] as Type ?? reader.GetFieldType(i));
                     column.TypeName = reader.GetDataTypeName(i);
+                    if (schema.Columns.Contains("ColumnSize") && row["ColumnSize"] is int && (int)row["ColumnSize"] > 0)
+                        column.Length = (int)row["ColumnSize"];
                     table.Columns.Add(column);
                 }
             }
@@ -382,9 +398,11 @@ namespace zalnomex.DbTransfer.Connectors.Default
         /// Drops (DropTables) and creates (CreateTables) the target tables first (a created table gets
         /// the source's primary key, unique constraints and indexes, constant defaults and identity
         /// columns as the Transfer* options say, and after the rows the foreign keys between the
-        /// transferred tables), then, in one
-        /// transaction (UseTransaction) or in one per BatchSize rows, empties them (DeleteData),
-        /// runs the pre script, inserts the rows (TransferData) and runs the post script. With
+        /// transferred tables), and empties them all (DeleteData); then, in one
+        /// transaction (UseTransaction) or in one per BatchSize rows, runs each table's pre script,
+        /// inserts the rows (TransferData) and runs the post script; then the identity columns go on
+        /// after the written values. Tables are dropped and emptied referencing tables first and
+        /// written referenced tables first, by the source's foreign keys. With
         /// UseTransaction the tables are prepared inside the transaction where the database can
         /// roll DDL back (TransactionalDdl), so a failed write keeps the old tables. With
         /// ContinueOnError and no transaction, a failed table does not stop the others; the first
@@ -394,32 +412,49 @@ namespace zalnomex.DbTransfer.Connectors.Default
         {
             TransferMapping mapping = set.Mapping ?? new TransferMapping();
             TransferMappingOptions options = mapping.Options;
+            List<TransferTable> tables = ByForeignKeys(set);
             using (DbConnection connection = Open())
             {
                 DatabaseInfo info = ReadDatabaseInfo(connection);
                 var targets = new Dictionary<TransferTable, TableInfo>();
+                var indexNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 DbTransaction transaction = options.UseTransaction && TransactionalDdl ? connection.BeginTransaction() : null;
                 ExceptionDispatchInfo failure = null;
+                var failed = new HashSet<TransferTable>();
+                Action<TransferTable, Action> step = (table, action) =>
+                {
+                    if (failed.Contains(table))
+                        return;
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception ex) when (transaction == null && options.ContinueOnError
+                        && (ex is DataWriteException || ex is DataConversionException || ex is ConstraintConflictException))
+                    {
+                        failed.Add(table);
+                        if (failure == null)
+                            failure = ExceptionDispatchInfo.Capture(ex);
+                    }
+                };
                 try
                 {
-                    foreach (TransferTable table in set.Tables)
-                        targets[table] = PrepareTable(connection, transaction, table, info.Table(table.Name), options);
+                    foreach (TransferTable table in Enumerable.Reverse(tables).Where(t => options.DropTables && info.Table(t.Name) != null))
+                        DropTable(connection, transaction, table, info.Table(table.Name), options);
+                    foreach (TransferTable table in tables)
+                        targets[table] = PrepareTable(connection, transaction, table, options.DropTables ? null : info.Table(table.Name), options, indexNames);
                     if (options.UseTransaction && transaction == null)
                         transaction = connection.BeginTransaction();
 
-                    foreach (TransferTable table in set.Tables)
-                    {
-                        try
-                        {
-                            WriteTable(connection, transaction, table, targets[table], mapping);
-                        }
-                        catch (Exception ex) when (transaction == null && options.ContinueOnError
-                            && (ex is DataWriteException || ex is DataConversionException || ex is ConstraintConflictException))
-                        {
-                            if (failure == null)
-                                failure = ExceptionDispatchInfo.Capture(ex);
-                        }
-                    }
+                    if (options.DeleteData)
+                        foreach (TransferTable table in Enumerable.Reverse(tables))
+                            step(table, () => Run(table, targets[table], () => Execute(connection, transaction, "DELETE FROM " + Name(targets[table].Name, options), options.CommandTimeout)));
+                    foreach (TransferTable table in tables)
+                        step(table, () => WriteTable(connection, transaction, table, targets[table], mapping));
+                    if (options.TransferIdentity && options.TransferData)
+                        foreach (TransferTable table in tables.Where(t => t.Rows.Count > 0))
+                            foreach (ColumnInfo column in targets[table].Columns.Where(c => c.IsIdentity))
+                                step(table, () => Run(table, targets[table], () => RestartIdentity(connection, transaction, targets[table].Name, column.Name, options.CommandTimeout)));
                     if (options.TransferForeignKeys && CanAddForeignKeys)
                         foreach (TransferTable table in set.Tables.Where(t => info.Table(t.Name) == null || options.DropTables))
                             AddForeignKeys(connection, transaction, set, table, options);
@@ -449,39 +484,87 @@ namespace zalnomex.DbTransfer.Connectors.Default
             }
         }
 
-        /// <summary>Drops and creates the target table as the options say; returns its definition.</summary>
-        private TableInfo PrepareTable(DbConnection connection, DbTransaction transaction, TransferTable table, TableInfo target, TransferMappingOptions options)
+        /// <summary>The tables of the set, each after the ones it references by the source's foreign keys; the tables of a cycle keep their order.</summary>
+        private static List<TransferTable> ByForeignKeys(TransferSet set)
+        {
+            var left = set.Tables.ToList();
+            var ordered = new List<TransferTable>();
+            Func<TransferTable, TransferTable, bool> references = (t, r) => t.Settings is TableInfo
+                && ((TableInfo)t.Settings).Constraints.OfType<ForeignKeyConstraintInfo>().Any(k => k.ReferenceTable == r.Settings);
+            // The tables left that t references, directly or through others (t too, in a cycle).
+            Func<TransferTable, List<TransferTable>> reached = t =>
+            {
+                var found = new List<TransferTable>();
+                for (var next = new List<TransferTable> { t }; next.Count > 0; found.AddRange(next))
+                    next = left.Where(r => !found.Contains(r) && next.Any(n => references(n, r))).ToList();
+                return found;
+            };
+            while (left.Count > 0)
+            {
+                // The first table whose references all lead back to it: it references none left, or its cycle references no other table.
+                TransferTable first = left.First(t => reached(t).All(r => reached(r).Contains(t)));
+                List<TransferTable> cycle = reached(first);
+                ordered.AddRange(left.Where(t => t == first || cycle.Contains(t)));
+                left.RemoveAll(t => t == first || cycle.Contains(t));
+            }
+            return ordered;
+        }
+
+        /// <summary>Runs a statement on the target table, its database error reported as a failed write of the table.</summary>
+        private void Run(TransferTable table, TableInfo target, Action statement)
         {
             try
             {
-                if (target != null && options.DropTables)
-                {
-                    Execute(connection, transaction, "DROP TABLE " + Name(target.Name, options), options.CommandTimeout);
-                    target = null;
-                }
+                statement();
+            }
+            catch (DbException ex)
+            {
+                throw Failure(ex, table, target, null);
+            }
+        }
+
+        private void DropTable(DbConnection connection, DbTransaction transaction, TransferTable table, TableInfo target, TransferMappingOptions options)
+        {
+            try
+            {
+                Execute(connection, transaction, "DROP TABLE " + Name(target.Name, options), options.CommandTimeout);
+            }
+            catch (DbException ex)
+            {
+                throw new DataWriteException(string.Format("The table {0} cannot be prepared: {1}", table.Name, ex.Message), table, ConnectorTools.Rows(table), ex);
+            }
+        }
+
+        /// <summary>
+        /// Creates the missing target table as the options say (an index name the write took already is
+        /// joined to the table's name); returns its definition.
+        /// </summary>
+        private TableInfo PrepareTable(DbConnection connection, DbTransaction transaction, TransferTable table, TableInfo target, TransferMappingOptions options, ISet<string> indexNames)
+        {
+            try
+            {
                 if (target != null)
                     return target;
                 if (!options.CreateTables)
                     throw new DataWriteException(string.Format("The table {0} does not exist, and tables are not created.", table.Name), table, ConnectorTools.Rows(table), null);
 
                 var source = table.Settings as TableInfo;
-                string columns = string.Join(", ", table.Columns.Select(c => Name(c.Name, options) + " " + SqlType(c.DataType) + ColumnClauses(c.Settings as ColumnInfo, options)));
-                if (options.TransferIndexes && source != null)
-                    foreach (ConstraintInfo key in source.Constraints.Where(k => k.ConstraintType == ConstraintType.PrimaryKey || k.ConstraintType == ConstraintType.Unique))
-                    {
-                        string keyColumns = TargetColumns(table, key.Columns, options);
-                        if (keyColumns != null)
-                            columns += ", " + (key.ConstraintType == ConstraintType.PrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + keyColumns + ")";
-                    }
+                bool transferIndexes = options.TransferIndexes && source != null;
+                List<ConstraintInfo> keys = (transferIndexes ? source.Constraints : new List<ConstraintInfo>())
+                    .Where(k => (k.ConstraintType == ConstraintType.PrimaryKey || k.ConstraintType == ConstraintType.Unique) && TargetColumns(table, k.Columns, options) != null).ToList();
+                List<IndexInfo> indexes = (transferIndexes ? source.Indexes : new List<IndexInfo>()).Where(i => TargetColumns(table, i.Columns, options) != null).ToList();
+                List<ColumnInfo> keyed = keys.SelectMany(k => k.Columns).Concat(indexes.SelectMany(i => i.Columns)).ToList();
+                string columns = string.Join(", ", table.Columns.Select(c => Name(c.Name, options) + " "
+                    + SqlType(c.DataType, keyed.Contains(c.Settings as ColumnInfo) ? ((ColumnInfo)c.Settings).Length ?? 255 : (int?)null) + ColumnClauses(c.Settings as ColumnInfo, options)));
+                foreach (ConstraintInfo key in keys)
+                    columns += ", " + (key.ConstraintType == ConstraintType.PrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + TargetColumns(table, key.Columns, options) + ")";
+                TransferColumn identity = options.TransferIdentity && IdentityKeyRequired ? table.Columns.FirstOrDefault(c => c.Settings is ColumnInfo && ((ColumnInfo)c.Settings).IsIdentity) : null;
+                if (identity != null && !keys.Any(k => Equals(k.Columns[0], identity.Settings)))
+                    columns += ", KEY (" + Name(identity.Name, options) + ")";
                 Execute(connection, transaction, "CREATE TABLE " + Name(table.Name, options) + " (" + columns + ")", options.CommandTimeout);
-                if (options.TransferIndexes && source != null)
-                    foreach (IndexInfo index in source.Indexes)
-                    {
-                        string indexColumns = TargetColumns(table, index.Columns, options);
-                        if (indexColumns != null)
-                            Execute(connection, transaction, "CREATE " + (index.IsUnique ? "UNIQUE " : "") + "INDEX " + Name(index.Name, options)
-                                + " ON " + Name(table.Name, options) + " (" + indexColumns + ")", options.CommandTimeout);
-                    }
+                foreach (IndexInfo index in indexes)
+                    Execute(connection, transaction, "CREATE " + (index.IsUnique ? "UNIQUE " : "") + "INDEX " + Name(indexNames.Add(index.Name) ? index.Name : table.Name + "_" + index.Name, options)
+                        + " ON " + Name(table.Name, options) + " (" + TargetColumns(table, index.Columns, options) + ")", options.CommandTimeout);
 
                 var created = new DatabaseInfo();
                 created.Tables.Add(ReadTableInfo(connection, transaction, options.QuoteIdentifiers ? table.Name : ReadTableNames(connection, transaction)
@@ -549,7 +632,8 @@ namespace zalnomex.DbTransfer.Connectors.Default
             return options.QuoteIdentifiers ? QuoteIdentifier(name) : name;
         }
 
-        private string SqlType(Type type)
+        /// <summary>The type of a created column; text in a key or index of the length given, bounded.</summary>
+        private string SqlType(Type type, int? keyLength)
         {
             type = type == null ? typeof(string) : Nullable.GetUnderlyingType(type) ?? type;
             int index;
@@ -575,7 +659,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
                 index = 9;
             else
                 index = 10;
-            return TypeNames[index];
+            return index == 10 && keyLength.HasValue ? string.Format(CultureInfo.InvariantCulture, TypeNames[11], keyLength) : TypeNames[index];
         }
 
         private static DbType? DbTypeOf(Type type)
@@ -639,8 +723,6 @@ namespace zalnomex.DbTransfer.Connectors.Default
             TransferRow current = null;
             try
             {
-                if (options.DeleteData)
-                    Execute(connection, batch, "DELETE FROM " + Name(target.Name, options), options.CommandTimeout);
                 Execute(connection, batch, mapping.GetPreScript(DisplayName, source), options.CommandTimeout);
                 bool identity = options.TransferIdentity && columns.Any(c => c.IsIdentity);
                 if (identity)

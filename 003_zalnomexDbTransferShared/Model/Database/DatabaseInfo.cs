@@ -71,6 +71,9 @@ namespace zalnomex.DbTransfer.Shared.Model.Database
 
         /// <summary>Whether the data source fills in the column's values itself (identity, auto-increment).</summary>
         public bool IsIdentity { get; set; }
+
+        /// <summary>The length the data source declares for the column (e.g. 50 for "varchar(50)"), if any.</summary>
+        public int? Length { get; set; }
     }
 
     public class IndexInfo

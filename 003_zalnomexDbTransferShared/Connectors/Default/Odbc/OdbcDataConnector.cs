@@ -57,7 +57,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.Odbc
 
         protected override string[] TypeNames
         {
-            get { return new[] { "SMALLINT", "SMALLINT", "INTEGER", "BIGINT", "DECIMAL(28,10)", "REAL", "DOUBLE PRECISION", "TIMESTAMP", "CHAR(36)", "BLOB", "VARCHAR(4000)" }; }
+            get { return new[] { "SMALLINT", "SMALLINT", "INTEGER", "BIGINT", "DECIMAL(28,10)", "REAL", "DOUBLE PRECISION", "TIMESTAMP", "CHAR(36)", "BLOB", "VARCHAR(4000)", "VARCHAR({0})" }; }
         }
 
         protected override IList<string> ReadTableNames(DbConnection connection, DbTransaction transaction)

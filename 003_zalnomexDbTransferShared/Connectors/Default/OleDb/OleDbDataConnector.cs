@@ -39,7 +39,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.OleDb
 
         protected override string[] TypeNames
         {
-            get { return new[] { "BIT", "SMALLINT", "INTEGER", "DECIMAL(19,0)", "DECIMAL(28,10)", "REAL", "FLOAT", "DATETIME", "UNIQUEIDENTIFIER", "IMAGE", "NTEXT" }; }
+            get { return new[] { "BIT", "SMALLINT", "INTEGER", "DECIMAL(19,0)", "DECIMAL(28,10)", "REAL", "FLOAT", "DATETIME", "UNIQUEIDENTIFIER", "IMAGE", "NTEXT", "NVARCHAR({0})" }; }
         }
 
         protected override string QuoteIdentifier(string name)

@@ -55,7 +55,7 @@ namespace zalnomex.DbTransfer.Connectors.Default.SQLite
 
         protected override string[] TypeNames
         {
-            get { return new[] { "BOOLEAN", "SMALLINT", "INTEGER", "BIGINT", "NUMERIC", "REAL", "DOUBLE", "DATETIME", "GUID", "BLOB", "TEXT" }; }
+            get { return new[] { "BOOLEAN", "SMALLINT", "INTEGER", "BIGINT", "NUMERIC", "REAL", "DOUBLE", "DATETIME", "GUID", "BLOB", "TEXT", "TEXT" }; }
         }
 
         protected override string TablesSql
