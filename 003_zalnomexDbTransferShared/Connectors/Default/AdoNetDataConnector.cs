@@ -487,25 +487,30 @@ namespace zalnomex.DbTransfer.Connectors.Default
         /// <summary>The tables of the set, each after the ones it references by the source's foreign keys; the tables of a cycle keep their order.</summary>
         private static List<TransferTable> ByForeignKeys(TransferSet set)
         {
+            Dictionary<TransferTable, List<TransferTable>> references = set.Tables.ToDictionary(t => t, t => set.Tables.Where(r => t.Settings is TableInfo
+                && ((TableInfo)t.Settings).Constraints.OfType<ForeignKeyConstraintInfo>().Any(k => k.ReferenceTable == r.Settings)).ToList());
+            // The tables each one references, directly or through others (itself too, in a cycle).
+            var reached = new Dictionary<TransferTable, HashSet<TransferTable>>();
+            foreach (TransferTable table in set.Tables)
+            {
+                var found = new HashSet<TransferTable>();
+                for (var next = new Stack<TransferTable>(references[table]); next.Count > 0; )
+                {
+                    TransferTable referenced = next.Pop();
+                    if (found.Add(referenced))
+                        references[referenced].ForEach(next.Push);
+                }
+                reached[table] = found;
+            }
             var left = set.Tables.ToList();
             var ordered = new List<TransferTable>();
-            Func<TransferTable, TransferTable, bool> references = (t, r) => t.Settings is TableInfo
-                && ((TableInfo)t.Settings).Constraints.OfType<ForeignKeyConstraintInfo>().Any(k => k.ReferenceTable == r.Settings);
-            // The tables left that t references, directly or through others (t too, in a cycle).
-            Func<TransferTable, List<TransferTable>> reached = t =>
-            {
-                var found = new List<TransferTable>();
-                for (var next = new List<TransferTable> { t }; next.Count > 0; found.AddRange(next))
-                    next = left.Where(r => !found.Contains(r) && next.Any(n => references(n, r))).ToList();
-                return found;
-            };
             while (left.Count > 0)
             {
-                // The first table whose references all lead back to it: it references none left, or its cycle references no other table.
-                TransferTable first = left.First(t => reached(t).All(r => reached(r).Contains(t)));
-                List<TransferTable> cycle = reached(first);
-                ordered.AddRange(left.Where(t => t == first || cycle.Contains(t)));
-                left.RemoveAll(t => t == first || cycle.Contains(t));
+                // The first table whose references left all lead back to it (it references none left, or only its own cycle), with its cycle.
+                TransferTable first = left.First(t => left.All(r => !reached[t].Contains(r) || reached[r].Contains(t)));
+                List<TransferTable> group = left.Where(t => t == first || reached[first].Contains(t)).ToList();
+                ordered.AddRange(group);
+                left.RemoveAll(group.Contains);
             }
             return ordered;
         }
