@@ -110,6 +110,12 @@ namespace zalnomex.DbTransfer.Connectors.Default
             return null;
         }
 
+        /// <summary>The statement that turns the connection's foreign key checks off (while the tables are dropped and emptied) and on again; null if none is needed.</summary>
+        protected virtual string ForeignKeyChecksSql(bool on)
+        {
+            return null;
+        }
+
         /// <summary>
         /// Makes the next generated value of the identity column follow the highest one in the table
         /// (an empty table keeps its start); nothing where the database does that itself.
@@ -402,7 +408,8 @@ namespace zalnomex.DbTransfer.Connectors.Default
         /// transaction (UseTransaction) or in one per BatchSize rows, runs each table's pre script,
         /// inserts the rows (TransferData) and runs the post script; then the identity columns go on
         /// after the written values. Tables are dropped and emptied referencing tables first and
-        /// written referenced tables first, by the source's foreign keys. With
+        /// written referenced tables first, by the source's foreign keys (dropped and emptied with the
+        /// connection's foreign key checks off where ForeignKeyChecksSql says). With
         /// UseTransaction the tables are prepared inside the transaction where the database can
         /// roll DDL back (TransactionalDdl), so a failed write keeps the old tables. With
         /// ContinueOnError and no transaction, a failed table does not stop the others; the first
@@ -439,6 +446,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
                 };
                 try
                 {
+                    Execute(connection, transaction, ForeignKeyChecksSql(false), options.CommandTimeout);
                     foreach (TransferTable table in Enumerable.Reverse(tables).Where(t => options.DropTables && info.Table(t.Name) != null))
                         DropTable(connection, transaction, table, info.Table(table.Name), options);
                     foreach (TransferTable table in tables)
@@ -449,6 +457,7 @@ namespace zalnomex.DbTransfer.Connectors.Default
                     if (options.DeleteData)
                         foreach (TransferTable table in Enumerable.Reverse(tables))
                             step(table, () => Run(table, targets[table], () => Execute(connection, transaction, "DELETE FROM " + Name(targets[table].Name, options), options.CommandTimeout)));
+                    Execute(connection, transaction, ForeignKeyChecksSql(true), options.CommandTimeout);
                     foreach (TransferTable table in tables)
                         step(table, () => WriteTable(connection, transaction, table, targets[table], mapping));
                     if (options.TransferIdentity && options.TransferData)
