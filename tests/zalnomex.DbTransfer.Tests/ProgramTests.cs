@@ -11,6 +11,7 @@ using zalnomex.DbTransfer.Shared.Localization;
 using zalnomex.DbTransfer.Shared.Mapping;
 using zalnomex.DbTransfer.Shared.Model;
 using zalnomex.DbTransfer.Shared.Model.Database;
+using zalnomex.DbTransfer.Shared.Tools.Tasks;
 using zalnomex.DbTransfer.Tools;
 using zalnomex.DbTransfer.Transfer;
 using zalnomex.DbTransfer.UserInterface.ViewModels;
@@ -214,6 +215,29 @@ namespace zalnomex.DbTransfer.Tests
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        // Entering the wizard's Mapping step loads the mapping on a worker thread: a source that
+        // cannot be connected to ends that load as failed, with the reason, not the program.
+        [Fact]
+        public void WizardMappingLoadFailsOnUnreachableSource()
+        {
+            var wizard = new SettingsWindowViewModel();
+            void Set(string field, object value) => typeof(SettingsWindowViewModel).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wizard, value);
+            using (var source = new Store("PostgreSQL"))
+            using (var target = new Store("CSV"))
+            {
+                DataConnectorDetails details = source.Details;
+                DataConnector unreachable = details.DataConnector;
+                details.ApplyParameters(unreachable, new Dictionary<string, string>(source.Arguments) { ["Database"] = "dbtransfer_missing" });
+                Set("_currentInDataConnector", unreachable);
+                Set("_currentOutDataConnector", target.Connector());
+
+                typeof(SettingsWindowViewModel).GetMethod("BackgroundLoadMapping", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(wizard, new object[] { null });
+
+                Assert.Equal(TaskStatus.Failed, TaskProgressManager.TaskProgress.Value.Status);
+                Assert.Contains("dbtransfer_missing", TaskProgressManager.TaskProgress.Value.StatusMessage);
             }
         }
 

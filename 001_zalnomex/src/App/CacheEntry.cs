@@ -67,7 +67,7 @@ namespace App
             {
                 if (Values != null)
                 {
-                    return Values.Count > 1;
+                    return Values.Count > 0;
                 }
                 return false;
             }

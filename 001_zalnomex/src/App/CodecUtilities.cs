@@ -179,7 +179,7 @@ namespace App
         {
             ProcessStartInfo processStartInfo = new ProcessStartInfo(fileName, string.Empty);
             processStartInfo.UseShellExecute = true;
-            processStartInfo.WorkingDirectory = @"C:\Users\user\Documents\Repos\Sample\src\DbTransfer\DbTransfer";
+            processStartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             processStartInfo.WindowStyle = ProcessWindowStyle.Maximized;
             Process.Start(processStartInfo);
         }

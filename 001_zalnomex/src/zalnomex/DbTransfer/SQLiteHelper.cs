@@ -135,6 +135,13 @@ namespace zalnomex.DbTransfer
                 Debug.DebugException(ex);
                 throw;
             }
+            finally
+            {
+                if (streamResource != null)
+                {
+                    streamResource.Dispose();
+                }
+            }
         }
 
         private static bool Is64BitProcess

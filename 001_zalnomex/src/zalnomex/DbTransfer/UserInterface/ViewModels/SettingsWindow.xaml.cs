@@ -25,6 +25,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
     using zalnomex.DbTransfer.Shared.Tools;
     using zalnomex.DbTransfer.Shared.Tools.Tasks;
     using zalnomex.DbTransfer.Shared.UI.Editors;
+    using zalnomex.DbTransfer.UserInterface.Mvvm;
     using Telerik.Windows.Controls;
 
 
@@ -70,6 +71,8 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         private PatternMode _patternMode;
 
         private DatabaseInfo _currentInDatabase;
+
+        private readonly Object _mappingLoadLock = new Object();
 
         private SettingsWindowStep _step;
 
@@ -512,36 +515,44 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
                 progress.Status = TaskStatus.Running;
                 progress.StatusMessage = String.Format(Resources.InitializingR);
                 TaskProgressManager.TaskProgress.Value = progress;
-                TransferMappingResult result = this._currentOutDataConnector.CreateMapping(this._currentInDataConnector);
-                if (result.IsRecommended) {
-                    this.IsUseOfMappingRecommended = result.IsRecommended;
-                    this.MappingHint = result.Hint;
-                }
-                else {
-                    this.IsUseOfMappingRecommended = false;
-                    this.MappingHint = null;
-                }
-                this._currentInDatabase = this._currentInDataConnector.GetDatabaseInfo();
-                // A failure to read the destination database is ignored, and _currentOutDatabase
-                // keeps its earlier value, which is null on the first entry.
                 try {
-                    this._currentOutDatabase = this._currentOutDataConnector.GetDatabaseInfo();
+                    TransferMappingResult result = this._currentOutDataConnector.CreateMapping(this._currentInDataConnector);
+                    if (result.IsRecommended) {
+                        this.IsUseOfMappingRecommended = result.IsRecommended;
+                        this.MappingHint = result.Hint;
+                    }
+                    else {
+                        this.IsUseOfMappingRecommended = false;
+                        this.MappingHint = null;
+                    }
+                    this._currentInDatabase = this._currentInDataConnector.GetDatabaseInfo();
+                    // A failure to read the destination database is ignored, and _currentOutDatabase
+                    // keeps its earlier value, which is null on the first entry.
+                    try {
+                        this._currentOutDatabase = this._currentOutDataConnector.GetDatabaseInfo();
+                    }
+                    catch (Exception) {
+                    }
+                    TransferMappingModel mapping = this.CreateMappingModel(this._currentInDatabase, result.Mapping);
+                    // Keeps the user's Options over the ones CreateMappingModel copied from the
+                    // proposal.
+                    mapping.Options = this._mapping.Options;
+                    this.Mapping = mapping;
+                    // A recommended mapping keeps pending changes, so StartTransfer writes it to a
+                    // file. Any other proposal is marked unchanged and is only saved if it has changes
+                    // by then.
+                    if (!result.IsRecommended) {
+                        this._mapping.ResetHasChanges();
+                    }
+                    // Only reached when nothing above throws.
+                    progress.Status = TaskStatus.Success;
                 }
-                catch (Exception) {
+                catch (Exception ex) {
+                    // A source or destination that cannot be read ends the load as failed, with
+                    // its message, and the previous mapping stays.
+                    progress.Status = TaskStatus.Failed;
+                    progress.StatusMessage = ex.Message;
                 }
-                TransferMappingModel mapping = this.CreateMappingModel(this._currentInDatabase, result.Mapping);
-                // Keeps the user's Options over the ones CreateMappingModel copied from the
-                // proposal.
-                mapping.Options = this._mapping.Options;
-                this.Mapping = mapping;
-                // A recommended mapping keeps pending changes, so StartTransfer writes it to a
-                // file. Any other proposal is marked unchanged and is only saved if it has changes
-                // by then.
-                if (!result.IsRecommended) {
-                    this._mapping.ResetHasChanges();
-                }
-                // Only reached when nothing above throws.
-                progress.Status = TaskStatus.Success;
             }
         }
 
@@ -800,7 +811,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         /// entered so far.
         /// </summary>
         private void OnInConnectorDetailsChanged() {
-            this._currentInDataConnector = this._inConnectorDetails.DataConnector;
+            this._currentInDataConnector = this._inConnectorDetails == null ? null : this._inConnectorDetails.DataConnector;
             this.OnColumnsChanged();
         }
 
@@ -810,13 +821,16 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         /// the converted mapping.
         /// </summary>
         private void OnMappingChange() {
-            this.MappingValidationErrors.Clear();
             ValidationResult validationResult = this._currentOutDataConnector.ValidateMapping(this.CreateTransferMapping(this.Mapping));
-            this.MappingValidationErrors.AddRange(validationResult.Errors);
+            // The mapping is loaded on a worker thread; the bound list changes on the UI thread.
+            UITools.InvokeOnUiThread(() => {
+                this.MappingValidationErrors.Clear();
+                this.MappingValidationErrors.AddRange(validationResult.Errors);
+            });
         }
 
         private void OnOutConnectorDetailsChanged() {
-            this._currentOutDataConnector = this._outConnectorDetails.DataConnector;
+            this._currentOutDataConnector = this._outConnectorDetails == null ? null : this._outConnectorDetails.DataConnector;
             this.OnOutColumnsChanged();
         }
 
@@ -844,8 +858,9 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
 
         private void OnColumnsChanged() {
             this.InConnectorParameterValues.Clear();
-            // Only parameters usable as a source are included, in their declared Order.
-            IEnumerable<DataConnectorParameterDetails> connectorParameters = this._inConnectorDetails.Parameters.Where(p => p.Attribute.Usage.IsSet(DataConnectorUsage.Source)).OrderBy(p => p.Attribute.Order);
+            // Only parameters usable as a source are included, in their declared Order. A saved
+            // entry whose connector is no longer installed selects none, which has no parameters.
+            IEnumerable<DataConnectorParameterDetails> connectorParameters = this._inConnectorDetails == null ? Enumerable.Empty<DataConnectorParameterDetails>() : this._inConnectorDetails.Parameters.Where(p => p.Attribute.Usage.IsSet(DataConnectorUsage.Source)).OrderBy(p => p.Attribute.Order);
             foreach (DataConnectorParameterDetails connectorParameter in connectorParameters) {
                 ParameterValue inParameterValue = this._currentInDataConnector.CreateParameterValue(DataConnectorUsage.Source, connectorParameter);
                 inParameterValue.PropertyChanged += new PropertyChangedEventHandler(InParameterValuePropertyChanged);
@@ -861,7 +876,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         private void OnOutColumnsChanged() {
             this._outConnectorParameterValues.Clear();
             // Only parameters usable as a destination are included, in their declared Order.
-            IEnumerable<DataConnectorParameterDetails> connectorParameters = this._outConnectorDetails.Parameters.Where(p => p.Attribute.Usage.IsSet(DataConnectorUsage.Destination)).OrderBy(p => p.Attribute.Order);
+            IEnumerable<DataConnectorParameterDetails> connectorParameters = this._outConnectorDetails == null ? Enumerable.Empty<DataConnectorParameterDetails>() : this._outConnectorDetails.Parameters.Where(p => p.Attribute.Usage.IsSet(DataConnectorUsage.Destination)).OrderBy(p => p.Attribute.Order);
             foreach (DataConnectorParameterDetails connectorParameter in connectorParameters) {
                 ParameterValue outParameterValue = this._currentOutDataConnector.CreateParameterValue(DataConnectorUsage.Destination, connectorParameter);
                 outParameterValue.PropertyChanged += new PropertyChangedEventHandler(OutParameterValuePropertyChanged);
@@ -897,7 +912,9 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         }
 
         private void OnMappingHintUpdate() {
-            ThreadPool.QueueUserWorkItem(new WaitCallback(this.BackgroundLoadMapping));
+            // One load at a time, so a load queued by entering the step again waits for the one
+            // before it instead of writing the same fields at once.
+            ThreadPool.QueueUserWorkItem(state => { lock (this._mappingLoadLock) { this.BackgroundLoadMapping(state); } });
         }
 
         private void OnOutConnectorValidating() {
@@ -916,7 +933,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         /// </summary>
         protected override void OnPropertyChanged(String propertyName) {
             base.OnPropertyChanged(propertyName);
-            CommandManager.InvalidateRequerySuggested();
+            UITools.InvokeOnUiThread(CommandManager.InvalidateRequerySuggested);
         }
 
         /// <summary>

@@ -72,12 +72,12 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
 			}
 			set
 			{
-				if (null != _dataFormatSettings)
-				{
-					_dataFormatSettings.PropertyChanged -= OnDataFormatSettingsPropertyChanged;
-				}
 				if (_dataFormatSettings != value)
 				{
+					if (null != _dataFormatSettings)
+					{
+						_dataFormatSettings.PropertyChanged -= OnDataFormatSettingsPropertyChanged;
+					}
 					_dataFormatSettings = value;
 
 					OnPropertyChanged("DataFormatSettings");

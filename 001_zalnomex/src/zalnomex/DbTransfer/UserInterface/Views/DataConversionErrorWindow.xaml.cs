@@ -100,7 +100,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
          if (sourceType == typeof(DateTime))
          {
             // Built from the current UTC time, so the example text differs on each load.
-            string dateToConvert = String.Format("{0}-{1}", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fff0", System.Globalization.CultureInfo.InvariantCulture), DateTime.UtcNow.ToString("K"));
+            string dateToConvert = String.Format("{0}-{1}", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fff0", System.Globalization.CultureInfo.InvariantCulture), DateTime.UtcNow.ToString("%K"));
             return String.Format("xas:XmlDateTimeConvert('{0}')", dateToConvert);
          }
 

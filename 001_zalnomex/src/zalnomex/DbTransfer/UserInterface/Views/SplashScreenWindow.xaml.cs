@@ -35,9 +35,11 @@ namespace zalnomex.DbTransfer.UserInterface.Views
 
         public static void CloseSplashScreen()
         {
-            if (welcomeScreen != null)
+            // Read once: another caller may clear the field between the check and the read.
+            SplashScreenWindow screen = welcomeScreen;
+            if (screen != null)
             {
-                Dispatcher dispatcher = welcomeScreen.Dispatcher;
+                Dispatcher dispatcher = screen.Dispatcher;
                 dispatcher.Invoke(new Action(delegate
                                   {
                                       // Checked again on the splash thread: two callers can both

@@ -77,11 +77,11 @@ namespace zalnomex.DbTransfer.UserInterface.Views
                     AssemblyBuildInfo.GetBuildInfo(typeof(ApplicationManager)).BuildVersion);
 
                 // Configure buttons
-                this.OpenWebsiteButton.Visibility = Visibility.Collapsed;
-                this.UpdateButton.Visibility = Visibility.Collapsed;
+                this.OpenWebsiteButton.Visibility = Visibility.Visible;
+                this.UpdateButton.Visibility = Visibility.Visible;
 
                 // If the version is already ignored, Ignore stays Collapsed as declared in the
-                // XAML, leaving only Okay.
+                // XAML, leaving Go to Website, Update and Okay.
                 if (!UpdateManager.Current.IsUpdateIgnored(UpdateCheckResult.OfficialVersion))
                 {
                     this.IgnoreUpdateButton.Visibility = Visibility.Visible;
