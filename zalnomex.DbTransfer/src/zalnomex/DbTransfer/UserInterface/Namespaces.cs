@@ -1,4 +1,4 @@
-// Namespaces that UpdateWindow.xaml.cs and SettingsWindow.xaml.cs import and that hold no type.
+// Namespaces that UpdateWindow.xaml.cs and SettingsWindowViewModel.cs import and that hold no type.
 namespace zalnomex.DbTransfer.UserInterface.Models { }
 namespace zalnomex.DbTransfer.UserInterface.Services { }
 namespace zalnomex.DbTransfer.UserInterface.Topology { }

@@ -1,0 +1,163 @@
+using System;
+using App;
+using zalnomex.DbTransfer.UserInterface.Views;
+
+namespace zalnomex.DbTransfer.Tools
+{
+	public static class ExceptionHelper
+	{
+		private sealed class ExceptionDialogState
+		{
+			public string Message;
+
+			public string Details;
+
+			public ExceptionDialogState()
+			{
+			}
+
+			public void ShowDialog()
+			{
+				ExceptionDialog exceptionDialog = null;
+				try
+				{
+					exceptionDialog = ChartHolder.InvokeStatic(this.Message, this.Details);
+					bool? dialogResult = DialogResultGetter.Invoke(exceptionDialog);
+				}
+				catch (System.Exception e)
+				{
+					ExceptionLogger.ReportWith2(e, this, exceptionDialog);
+					throw;
+				}
+			}
+		}
+
+		public static void HandleException(object exception)
+		{
+			System.Text.StringBuilder sb = null;
+			string text = null;
+			try
+			{
+				sb = SingletonHolder58.InvokeStatic();
+				SingletonHolder100.Invoke(sb, StaticHolder47.InvokeStatic(exception));
+				LabelHolder.Invoke(sb);
+				LabelHolder.Invoke(sb);
+				// This default text is kept when the argument is not an Exception, for example
+				// null or a plain object.
+				text = StringResources.ReadString(2012);
+				if (exception is System.Exception)
+				{
+					text = StaticHolder0882.Invoke((System.Exception)exception);
+				}
+				ExceptionHelper.ShowExceptionDialog(text, SharedHolder03.Invoke(sb));
+			}
+			catch (System.Exception e)
+			{
+				ExceptionLogger.ReportWith3(e, exception, sb, text);
+				throw;
+			}
+		}
+
+		private static void ShowExceptionDialog(string errorMessage, string record)
+		{
+			try
+			{
+				// Message and details travel in this object because the action marshalled to the
+				// user-interface thread takes no arguments.
+				ExceptionHelper.ExceptionDialogState state = new ExceptionHelper.ExceptionDialogState();
+				state.Message = errorMessage;
+				state.Details = record;
+				UiDispatcher.InvokeStatic(new System.Action(state.ShowDialog));
+			}
+			catch (System.Exception e)
+			{
+				ExceptionLogger.ReportWith2(e, errorMessage, record);
+				throw;
+			}
+		}
+
+		public static void Initialize()
+		{
+			try
+			{
+				ExceptionLogger.ExceptionThrown += new StatusChangedHandler(ExceptionHelper.ExceptionHandlerOnExceptionThrown);
+			}
+			catch (System.Exception e)
+			{
+				ExceptionLogger.Report(e);
+				throw;
+			}
+		}
+
+		public static void ExceptionHandlerOnExceptionThrown(object sender, ExceptionThrownEventArgs args)
+		{
+			try
+			{
+				// Set before the exception is passed on, so whatever runs next already sees the
+				// per-event log and display choice.
+				args.ShouldLog = (BlobReader.ReadInt32(256) != 0);
+				args.ShouldDisplay = (BlobReader.ReadInt32(260) != 0);
+				SharedHolder73.InvokeStatic(args.Exception);
+			}
+			catch (System.Exception e)
+			{
+				ExceptionLogger.ReportWith2(e, sender, args);
+				throw;
+			}
+		}
+
+		public static string GetExceptionDetails(object exceptionObject)
+		{
+			System.Text.StringBuilder stringBuilder = null;
+			AssemblyBuildInfo assemblyBuildInfo = null;
+			System.Exception exception = null;
+			int level = 0;
+			string result;
+			try
+			{
+				stringBuilder = SingletonHolder58.InvokeStatic();
+				assemblyBuildInfo = TranslatorHolder.InvokeStatic(TypeResolver.InvokeStatic(typeof(Program).TypeHandle));
+				// The build version heads the report, ahead of any error text.
+				SingletonHolder76.Invoke(stringBuilder, StringResources.ReadString(2041), SingletonHolder048.InvokeStatic(), SharedHolder03.Invoke(assemblyBuildInfo));
+				LabelHolder.Invoke(stringBuilder);
+				LabelHolder.Invoke(stringBuilder);
+				// Three cases: null gives a fixed text, an Exception gives its whole chain,
+				// anything else gives its string form.
+				if (exceptionObject == null)
+				{
+					SingletonHolder100.Invoke(stringBuilder, StringResources.ReadString(2132));
+				}
+				else if (exceptionObject is System.Exception)
+				{
+					exception = (exceptionObject as System.Exception);
+					// The level starts from a stored value and grows by a stored step per nested
+					// error, so the outermost error is listed first and each inner one follows
+					// with the next number.
+					level = BlobReader.ReadInt32(264);
+					while (exception != null)
+					{
+						SingletonHolder100.Invoke(stringBuilder, MessageFormatter.InvokeStatic(StringResources.ReadString(2185), level));
+						SingletonHolder100.Invoke(stringBuilder, StringResources.ReadString(2240));
+						SingletonHolder100.Invoke(stringBuilder, SharedHolder03.Invoke(exception));
+						SingletonHolder100.Invoke(stringBuilder, StringResources.ReadString(2240));
+						// The loop ends when this returns null, so one pass is made per nested
+						// error.
+						exception = SingletonHolder014.Invoke(exception);
+						level += BlobReader.ReadInt32(268);
+					}
+				}
+				else
+				{
+					SingletonHolder100.Invoke(stringBuilder, SharedHolder03.Invoke(exceptionObject));
+				}
+				result = SharedHolder03.Invoke(stringBuilder);
+			}
+			catch (System.Exception exception2)
+			{
+				ExceptionLogger.ReportWith5(exception2, exceptionObject, stringBuilder, assemblyBuildInfo, exception, level);
+				throw;
+			}
+			return result;
+		}
+	}
+}
