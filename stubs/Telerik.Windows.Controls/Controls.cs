@@ -2,10 +2,10 @@
 namespace Telerik.Windows.Controls
 {
     /// <summary>A plain WPF <see cref="System.Windows.Controls.Button" />.</summary>
-    public class ZalnomexButton : System.Windows.Controls.Button { }
+    public class RadButton : System.Windows.Controls.Button { }
 
     /// <summary>A plain WPF <see cref="System.Windows.Controls.ListBox" />.</summary>
-    public class ZalnomexListBox : System.Windows.Controls.ListBox { }
+    public class RadListBox : System.Windows.Controls.ListBox { }
 
     /// <summary>A plain WPF <see cref="System.Windows.Controls.GroupBox" />.</summary>
     public class GroupBox : System.Windows.Controls.GroupBox { }

@@ -6,7 +6,7 @@ using System.Windows.Markup;
 
 namespace Telerik.Windows.Controls.Navigation
 {
-    // EditMappingsWindow.g.cs and TransferValidationErrorsWindow.g.cs only import this namespace.
+    // EditMappingsWindow.xaml.cs and TransferValidationErrorsWindow.xaml.cs only import this namespace.
     internal static class NamespaceMarker { }
 }
 

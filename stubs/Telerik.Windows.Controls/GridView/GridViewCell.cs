@@ -3,6 +3,6 @@ using System.Windows.Controls;
 
 namespace Telerik.Windows.Controls.GridView
 {
-    /// <summary>The cell of a <see cref="ZalnomexGridView" />; XAML styles target it (Background, MouseDoubleClick).</summary>
+    /// <summary>The cell of a <see cref="RadGridView" />; XAML styles target it (Background, MouseDoubleClick).</summary>
     public class GridViewCell : DataGridCell { }
 }

@@ -35,7 +35,7 @@ namespace zalnomex.DbTransfer.Transfer
 			MainApplication.MainWindow.RegisterProgress(this._Settings.InConnector, BlobReader.ReadDouble(1128));
 			MainApplication.MainWindow.RegisterProgress(this._Settings.OutConnector, BlobReader.ReadDouble(1136));
 
-			Telerik.Windows.Controls.ZalnomexWindow.Alert(this._Settings.Mapping.Notice);
+			Telerik.Windows.Controls.RadWindow.Alert(this._Settings.Mapping.Notice);
 		}
 
 		public bool IsCancelled

@@ -11,7 +11,7 @@ namespace zalnomex.DbTransfer.UserInterface.Controls
     /// column, in the table's column order, so Columns[i] is the table's column i. Each column is
     /// announced through GeneratingColumn as it is made; SelectedItem is a TransferRow.
     /// </summary>
-    public class TransferTableGridView : ZalnomexGridView
+    public class TransferTableGridView : RadGridView
     {
         public TransferTableGridView()
         {

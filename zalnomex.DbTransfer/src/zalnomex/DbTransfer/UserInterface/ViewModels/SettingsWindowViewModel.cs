@@ -473,7 +473,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         public void SaveSettings() {
             DialogParameters dialogParameters = new DialogParameters {Header = String.Format(Resources.SettingsHaveBeenSaved), Content = null, OkButtonContent = String.Format(Resources.StartR), CancelButtonContent = String.Format(Resources.AbortANoClose), Closed = new EventHandler<WindowClosedEventArgs>(this.OnSettingsDialogClosed)
             };
-            ZalnomexWindow.Prompt(dialogParameters);
+            RadWindow.Prompt(dialogParameters);
         }
 
         public Boolean ValidateStep(SettingsWindowStep step) {

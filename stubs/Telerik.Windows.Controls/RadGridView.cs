@@ -12,9 +12,9 @@ namespace Telerik.Windows.Controls
     ///     A plain WPF <see cref="DataGrid" />. Its rows hold <see cref="GridViewCell" />s, so a column's
     ///     CellStyle may target telerik:GridViewCell.
     /// </summary>
-    public class ZalnomexGridView : DataGrid
+    public class RadGridView : DataGrid
     {
-        public ZalnomexGridView()
+        public RadGridView()
         {
             // The row template below has no row header.
             HeadersVisibility = DataGridHeadersVisibility.Column;
