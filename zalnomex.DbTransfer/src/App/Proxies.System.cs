@@ -5,17 +5,12 @@ using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using zalnomex.DbTransfer.Tools;
-using zalnomex.DbTransfer.UserInterface;
-using zalnomex.DbTransfer.UserInterface.Controls;
-using zalnomex.DbTransfer.UserInterface.Mvvm;
-using zalnomex.DbTransfer.UserInterface.Views;
 
 namespace App
 {
     // One-line forwards to registry, reflection, AppDomain, environment, screen, threading and
-    // exception members, and to the project members the App code calls. A ref parameter stands
-    // for the instance a member of a value type is called on.
+    // exception members. A ref parameter stands for the instance a member of a value type is
+    // called on.
 
     internal static class ProfileHolder
     {
@@ -157,11 +152,6 @@ namespace App
         internal static void Invoke(AppDomain domain, ResolveEventHandler handler) { domain.AssemblyResolve += handler; }
     }
 
-    internal static class TypeResolver
-    {
-        internal static Type InvokeStatic(RuntimeTypeHandle handle) { return Type.GetTypeFromHandle(handle); }
-    }
-
     internal static class CalendarHolder
     {
         internal static int Invoke(ref Rectangle value) { return value.Height; }
@@ -172,19 +162,9 @@ namespace App
         internal static string Invoke() { return Environment.MachineName; }
     }
 
-    internal static class DialogResultGetter
-    {
-        internal static bool? Invoke(ExceptionDialog dialog) { return dialog.ShowDialog(); }
-    }
-
     internal static class IntervalMath
     {
         internal static int Invoke(Random random, int minValue, int maxValue) { return random.Next(minValue, maxValue); }
-    }
-
-    internal static class SharedHolder138
-    {
-        internal static Uri InvokeStatic(string uriString) { return new Uri(uriString); }
     }
 
     internal static class SharedHolder98
@@ -222,16 +202,6 @@ namespace App
         internal static Exception Invoke(string message) { return new ArgumentException(message); }
     }
 
-    internal static class SingletonHolder014
-    {
-        internal static Exception Invoke(Exception exception) { return exception.InnerException; }
-    }
-
-    internal static class StaticHolder0882
-    {
-        internal static string Invoke(Exception exception) { return exception.Message; }
-    }
-
     internal static class StaticHolder1062
     {
         internal static Exception CreateException(string message) { return new Exception(message); }
@@ -244,19 +214,9 @@ namespace App
         internal static Exception Invoke(string message) { return new InvalidOperationException(message); }
     }
 
-    internal static class ChartHolder
-    {
-        internal static ExceptionDialog InvokeStatic(string message, string details) { return new ExceptionDialog(message, details); }
-    }
-
     internal static class LicenseAccessor
     {
         internal static string Invoke(License license) { return license.ProductName; }
-    }
-
-    internal static class SharedHolder73
-    {
-        internal static void InvokeStatic(Exception exception) { ExceptionHelper.HandleException(exception); }
     }
 
     internal static class StaticHolder064
@@ -267,20 +227,5 @@ namespace App
     internal static class StaticHolder1163
     {
         internal static string Invoke(License license) { return license.ProductVersion; }
-    }
-
-    internal static class StaticHolder47
-    {
-        internal static string InvokeStatic(object exceptionObject) { return ExceptionHelper.GetExceptionDetails(exceptionObject); }
-    }
-
-    internal static class TranslatorHolder
-    {
-        internal static AssemblyBuildInfo InvokeStatic(Type type) { return AssemblyBuildInfo.GetBuildInfo(type); }
-    }
-
-    internal static class UiDispatcher
-    {
-        internal static void InvokeStatic(Action action) { UITools.InvokeOnUiThread(action); }
     }
 }

@@ -82,11 +82,6 @@ namespace App
         internal static string Invoke(ref int value, IFormatProvider provider) { return value.ToString(provider); }
     }
 
-    internal static class MessageFormatter
-    {
-        internal static string InvokeStatic(string format, object arg0) { return string.Format(format, arg0); }
-    }
-
     internal static class Sentinel040
     {
         internal static int Invoke(string value, char c) { return value.IndexOf(c); }
@@ -104,7 +99,6 @@ namespace App
 
     internal static class SharedHolder03
     {
-        internal static string Invoke(object value) { return value.ToString(); }
         internal static string Call(object value) { return value.ToString(); }
     }
 
@@ -209,34 +203,13 @@ namespace App
         internal static CultureInfo Invoke() { return CultureInfo.InvariantCulture; }
     }
 
-    internal static class ValueConverter2
-    {
-        internal static uint ToUInt32(object value) { return Convert.ToUInt32(value); }
-    }
-
     internal static class ZoneHolder
     {
         internal static string Invoke(string str0, string str1, string str2) { return string.Concat(str0, str1, str2); }
     }
 
-    internal static class LabelHolder
-    {
-        internal static StringBuilder Invoke(StringBuilder builder) { return builder.AppendLine(); }
-    }
-
-    internal static class SingletonHolder100
-    {
-        internal static StringBuilder Invoke(StringBuilder builder, string value) { return builder.Append(value); }
-    }
-
     internal static class SingletonHolder58
     {
-        internal static StringBuilder InvokeStatic() { return new StringBuilder(); }
         internal static StringBuilder Invoke() { return new StringBuilder(); }
-    }
-
-    internal static class SingletonHolder76
-    {
-        internal static StringBuilder Invoke(StringBuilder builder, string format, object arg0, object arg1) { return builder.AppendFormat(format, arg0, arg1); }
     }
 }

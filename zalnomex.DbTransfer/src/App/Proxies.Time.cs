@@ -47,7 +47,6 @@ namespace App
     {
         internal static DateTime Invoke() { return DateTime.Now; }
         internal static DateTime Call() { return DateTime.Now; }
-        internal static DateTime InvokeStatic() { return DateTime.Now; }
     }
 
     internal static class SingletonHolder62

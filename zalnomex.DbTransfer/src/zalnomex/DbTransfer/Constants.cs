@@ -4,19 +4,19 @@ namespace zalnomex.DbTransfer
 {
 	public static class Constants
 	{
-		public static readonly System.Uri Url_Purchase = SharedHolder138.InvokeStatic(StringResources.ReadString(1457));
+		public static readonly System.Uri Url_Purchase = new System.Uri(StringResources.ReadString(1457));
 
-		public static readonly System.Uri Url_Company = SharedHolder138.InvokeStatic(StringResources.ReadString(1546));
+		public static readonly System.Uri Url_Company = new System.Uri(StringResources.ReadString(1546));
 
-		public static readonly System.Uri Url_CompanyEmail = SharedHolder138.InvokeStatic(StringResources.ReadString(1613));
+		public static readonly System.Uri Url_CompanyEmail = new System.Uri(StringResources.ReadString(1613));
 
-		public static readonly System.Uri Url_SupportCenter = SharedHolder138.InvokeStatic(StringResources.ReadString(1676));
+		public static readonly System.Uri Url_SupportCenter = new System.Uri(StringResources.ReadString(1676));
 
-		public static readonly System.Uri Url_UpdateCheck = SharedHolder138.InvokeStatic(StringResources.ReadString(1751));
+		public static readonly System.Uri Url_UpdateCheck = new System.Uri(StringResources.ReadString(1751));
 
-		public static readonly System.Uri Url_Update = SharedHolder138.InvokeStatic(StringResources.ReadString(1842));
+		public static readonly System.Uri Url_Update = new System.Uri(StringResources.ReadString(1842));
 
-		public static readonly System.Uri Url_Contact = SharedHolder138.InvokeStatic(StringResources.ReadString(1937));
+		public static readonly System.Uri Url_Contact = new System.Uri(StringResources.ReadString(1937));
 
 		/// <summary>
 		/// A const is copied into every assembly that reads it, so changing it needs those callers

@@ -9,7 +9,7 @@ namespace zalnomex.DbTransfer.Extensions
         {
             try
             {
-                return ((int)(ValueConverter2.ToUInt32(input) & ValueConverter2.ToUInt32(matchTo)) == BlobReader.ReadInt32(560) ? 1 : 0) == BlobReader.ReadInt32(564);
+                return ((int)(Convert.ToUInt32(input) & Convert.ToUInt32(matchTo)) == BlobReader.ReadInt32(560) ? 1 : 0) == BlobReader.ReadInt32(564);
             }
             catch (Exception e)
             {

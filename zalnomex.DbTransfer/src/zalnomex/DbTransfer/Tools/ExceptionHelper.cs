@@ -1,5 +1,6 @@
 using System;
 using App;
+using zalnomex.DbTransfer.UserInterface.Mvvm;
 using zalnomex.DbTransfer.UserInterface.Views;
 
 namespace zalnomex.DbTransfer.Tools
@@ -21,8 +22,8 @@ namespace zalnomex.DbTransfer.Tools
 				ExceptionDialog exceptionDialog = null;
 				try
 				{
-					exceptionDialog = ChartHolder.InvokeStatic(this.Message, this.Details);
-					bool? dialogResult = DialogResultGetter.Invoke(exceptionDialog);
+					exceptionDialog = new ExceptionDialog(this.Message, this.Details);
+					exceptionDialog.ShowDialog();
 				}
 				catch (System.Exception e)
 				{
@@ -38,18 +39,18 @@ namespace zalnomex.DbTransfer.Tools
 			string text = null;
 			try
 			{
-				sb = SingletonHolder58.InvokeStatic();
-				SingletonHolder100.Invoke(sb, StaticHolder47.InvokeStatic(exception));
-				LabelHolder.Invoke(sb);
-				LabelHolder.Invoke(sb);
+				sb = new System.Text.StringBuilder();
+				sb.Append(ExceptionHelper.GetExceptionDetails(exception));
+				sb.AppendLine();
+				sb.AppendLine();
 				// This default text is kept when the argument is not an Exception, for example
 				// null or a plain object.
 				text = StringResources.ReadString(2012);
 				if (exception is System.Exception)
 				{
-					text = StaticHolder0882.Invoke((System.Exception)exception);
+					text = ((System.Exception)exception).Message;
 				}
-				ExceptionHelper.ShowExceptionDialog(text, SharedHolder03.Invoke(sb));
+				ExceptionHelper.ShowExceptionDialog(text, sb.ToString());
 			}
 			catch (System.Exception e)
 			{
@@ -67,7 +68,7 @@ namespace zalnomex.DbTransfer.Tools
 				ExceptionHelper.ExceptionDialogState state = new ExceptionHelper.ExceptionDialogState();
 				state.Message = errorMessage;
 				state.Details = record;
-				UiDispatcher.InvokeStatic(new System.Action(state.ShowDialog));
+				UITools.InvokeOnUiThread(new System.Action(state.ShowDialog));
 			}
 			catch (System.Exception e)
 			{
@@ -97,7 +98,7 @@ namespace zalnomex.DbTransfer.Tools
 				// per-event log and display choice.
 				args.ShouldLog = (BlobReader.ReadInt32(256) != 0);
 				args.ShouldDisplay = (BlobReader.ReadInt32(260) != 0);
-				SharedHolder73.InvokeStatic(args.Exception);
+				ExceptionHelper.HandleException(args.Exception);
 			}
 			catch (System.Exception e)
 			{
@@ -115,17 +116,17 @@ namespace zalnomex.DbTransfer.Tools
 			string result;
 			try
 			{
-				stringBuilder = SingletonHolder58.InvokeStatic();
-				assemblyBuildInfo = TranslatorHolder.InvokeStatic(TypeResolver.InvokeStatic(typeof(Program).TypeHandle));
+				stringBuilder = new System.Text.StringBuilder();
+				assemblyBuildInfo = AssemblyBuildInfo.GetBuildInfo(typeof(Program));
 				// The build version heads the report, ahead of any error text.
-				SingletonHolder76.Invoke(stringBuilder, StringResources.ReadString(2041), SingletonHolder048.InvokeStatic(), SharedHolder03.Invoke(assemblyBuildInfo));
-				LabelHolder.Invoke(stringBuilder);
-				LabelHolder.Invoke(stringBuilder);
+				stringBuilder.AppendFormat(StringResources.ReadString(2041), System.DateTime.Now, assemblyBuildInfo.ToString());
+				stringBuilder.AppendLine();
+				stringBuilder.AppendLine();
 				// Three cases: null gives a fixed text, an Exception gives its whole chain,
 				// anything else gives its string form.
 				if (exceptionObject == null)
 				{
-					SingletonHolder100.Invoke(stringBuilder, StringResources.ReadString(2132));
+					stringBuilder.Append(StringResources.ReadString(2132));
 				}
 				else if (exceptionObject is System.Exception)
 				{
@@ -136,21 +137,21 @@ namespace zalnomex.DbTransfer.Tools
 					level = BlobReader.ReadInt32(264);
 					while (exception != null)
 					{
-						SingletonHolder100.Invoke(stringBuilder, MessageFormatter.InvokeStatic(StringResources.ReadString(2185), level));
-						SingletonHolder100.Invoke(stringBuilder, StringResources.ReadString(2240));
-						SingletonHolder100.Invoke(stringBuilder, SharedHolder03.Invoke(exception));
-						SingletonHolder100.Invoke(stringBuilder, StringResources.ReadString(2240));
+						stringBuilder.Append(string.Format(StringResources.ReadString(2185), level));
+						stringBuilder.Append(StringResources.ReadString(2240));
+						stringBuilder.Append(exception.ToString());
+						stringBuilder.Append(StringResources.ReadString(2240));
 						// The loop ends when this returns null, so one pass is made per nested
 						// error.
-						exception = SingletonHolder014.Invoke(exception);
+						exception = exception.InnerException;
 						level += BlobReader.ReadInt32(268);
 					}
 				}
 				else
 				{
-					SingletonHolder100.Invoke(stringBuilder, SharedHolder03.Invoke(exceptionObject));
+					stringBuilder.Append(exceptionObject.ToString());
 				}
-				result = SharedHolder03.Invoke(stringBuilder);
+				result = stringBuilder.ToString();
 			}
 			catch (System.Exception exception2)
 			{
