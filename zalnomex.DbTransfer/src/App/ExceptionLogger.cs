@@ -12,9 +12,9 @@ namespace App
     internal static class ExceptionLogger
     {
         /// <summary>
-        /// Internal because its delegate type StatusChangedHandler is internal.
+        /// Internal because its delegate type ExceptionThrownEventHandler is internal.
         /// </summary>
-        internal static event StatusChangedHandler ExceptionThrown;
+        internal static event ExceptionThrownEventHandler ExceptionThrown;
 
         [ThreadStatic]
         private static Exception lastRaised;
@@ -114,7 +114,7 @@ namespace App
             }
             // The rethrown exception passes through every enclosing catch; only the first one
             // raises the event, and a handler that fails (and is logged) does not raise it again.
-            StatusChangedHandler handler = ExceptionThrown;
+            ExceptionThrownEventHandler handler = ExceptionThrown;
             if (handler == null || e == null || raising || ReferenceEquals(e, lastRaised))
             {
                 return;

@@ -15,7 +15,7 @@ namespace App
     /// </summary>
     internal sealed class MemberInvoker
     {
-        public void SetValue(object target, object parameter)
+        public void Execute(object target, object parameter)
         {
             this.ValidateTarget(target);
             try
@@ -24,11 +24,11 @@ namespace App
                 // ignored.
                 if (this.executeHasParameter)
                 {
-                    object result = this.executeMethod.Invoke(target, new object[] { parameter });
+                    this.executeMethod.Invoke(target, new object[] { parameter });
                 }
                 else
                 {
-                    object result = this.executeMethod.Invoke(target, null);
+                    this.executeMethod.Invoke(target, null);
                 }
             }
             catch (TargetInvocationException ex)
@@ -37,13 +37,13 @@ namespace App
                 // wrapper, and keeps it as the inner exception.
                 throw new InvalidOperationException(string.Format(StringResources.ReadString(12134), ex.InnerException.Message, this.methodName, this.targetType.Name), ex.InnerException);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                throw new InvalidOperationException(string.Format(StringResources.ReadString(12134), ex2.Message, this.methodName, this.targetType.Name), ex2);
+                throw new InvalidOperationException(string.Format(StringResources.ReadString(12134), ex.Message, this.methodName, this.targetType.Name), ex);
             }
         }
 
-        public bool Evaluate(object target, object parameter)
+        public bool CanExecute(object target, object parameter)
         {
             // With no check method the action is always allowed, and the target is not validated.
             if (this.canExecuteMethod == null)
@@ -65,9 +65,9 @@ namespace App
             {
                 throw new InvalidOperationException(string.Format(StringResources.ReadString(12257), this.methodName, this.targetType.Name), ex.InnerException);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                throw new InvalidOperationException(string.Format(StringResources.ReadString(12257), this.methodName, this.targetType.Name), ex2);
+                throw new InvalidOperationException(string.Format(StringResources.ReadString(12257), this.methodName, this.targetType.Name), ex);
             }
         }
 

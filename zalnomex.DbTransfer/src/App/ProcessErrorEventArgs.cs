@@ -12,12 +12,12 @@ namespace App
 
         internal bool IsHandled;
 
-        internal ProcessErrorEventArgs(Process e, System.Exception j)
+        internal ProcessErrorEventArgs(Process process, System.Exception error)
         {
             // Handled starts true, so a subscriber must clear it to mark the error unhandled.
             this.IsHandled = true;
-            this.Process = e;
-            this.Error = j;
+            this.Process = process;
+            this.Error = error;
         }
 
         public Process RunningProcess

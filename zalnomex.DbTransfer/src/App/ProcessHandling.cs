@@ -1,1 +1,1 @@
-namespace App{internal delegate void WaitOrTimerHandler(nint lpParameter,int TimerOrWaitFired);internal delegate void StatusChangedHandler(object sender,ExceptionThrownEventArgs e);internal enum ProcessState{Idle=0,Running=1,Finished=2,}}
+namespace App{internal delegate void WaitOrTimerHandler(nint lpParameter,int TimerOrWaitFired);internal delegate void ExceptionThrownEventHandler(object sender,ExceptionThrownEventArgs e);internal enum ProcessState{Idle=0,Running=1,Finished=2,}}

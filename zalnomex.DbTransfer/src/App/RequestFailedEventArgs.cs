@@ -11,10 +11,10 @@ namespace App
 
         internal System.Exception Failure;
 
-        internal RequestFailedEventArgs(System.Net.HttpWebRequest e, System.Exception j)
+        internal RequestFailedEventArgs(System.Net.HttpWebRequest request, System.Exception failure)
         {
-            Request = e;
-            Failure = j;
+            Request = request;
+            Failure = failure;
         }
 
         public System.Net.HttpWebRequest WebRequest

@@ -87,11 +87,11 @@ namespace zalnomex.DbTransfer
 
         private void InitializeLocalization()
         {
-            var xlst = new XlsTranslationsProvider(
+            var translationsProvider = new XlsTranslationsProvider(
                             typeof(Program).Assembly.GetManifestResourceStream(
                             "data/translations/translations-en-US.xls"));
             Translator.Instance.Initialize(
-                xlst,
+                translationsProvider,
                 "DbTransfer.Shared.Resources.Strings.lbls-{0}.resx;DbTransfer.Infrastructure.Resources.Strings.lbls-{0}.resx;DbTransfer.Libs.Resources.Strings.lbls-{0}.resx;DbTransfer.Libs.SemWeb.Resources.Strings.lbls-{0}.resx;DbTransfer.Light.Resources.Strings.lbls-{0}.resx");
         }
 
@@ -125,9 +125,9 @@ namespace zalnomex.DbTransfer
                 return;
             }
 
-            // Despite its name, this list collects every key that was recognised and consumed. The
-            // final check compares it with all supplied keys.
-            var errors = new List<string>();
+            // Every key that was recognised and consumed; the final check compares it with all
+            // supplied keys.
+            var consumedKeys = new List<string>();
 
             if (!settings.ContainsKey("SourceProvider"))
                 throw new ArgumentException("SourceProvider parameter is required");
@@ -136,51 +136,51 @@ namespace zalnomex.DbTransfer
                 throw new ArgumentException("TargetProvider parameter is required");
 
             if (settings.ContainsKey(StringResources.ReadString(672)))
-                errors.Add(StringResources.ReadString(672));
+                consumedKeys.Add(StringResources.ReadString(672));
 
             if (settings.ContainsKey("Verbose"))
             {
                 _startParameters.Verbose = true;
-                errors.Add("Verbose");
+                consumedKeys.Add("Verbose");
             }
 
             if (settings.ContainsKey("Debug"))
             {
                 _startParameters.Debug = true;
-                errors.Add("Debug");
+                consumedKeys.Add("Debug");
             }
 
             if (settings.ContainsKey("Quiet"))
-                errors.Add("Quiet");
+                consumedKeys.Add("Quiet");
 
             if (settings.ContainsKey("AutoCloseGui"))
             {
                 _startParameters.AutoCloseGui = true;
-                errors.Add("AutoCloseGui");
+                consumedKeys.Add("AutoCloseGui");
             }
 
             if (settings.ContainsKey("MappingFilePath"))
             {
                 _startParameters.MappingFilePath = settings["MappingFilePath"];
-                errors.Add("MappingFilePath");
+                consumedKeys.Add("MappingFilePath");
             }
 
             if (settings.ContainsKey("LogFilePath"))
             {
                 _startParameters.LogFilePath = settings["LogFilePath"];
-                errors.Add("LogFilePath");
+                consumedKeys.Add("LogFilePath");
             }
 
             if (settings.ContainsKey("SourceTable"))
             {
                 _startParameters.SourceObject = settings["SourceTable"];
-                errors.Add("SourceTable");
+                consumedKeys.Add("SourceTable");
             }
 
             if (settings.ContainsKey("TargetTable"))
             {
                 _startParameters.TargetTable = settings["TargetTable"];
-                errors.Add("TargetTable");
+                consumedKeys.Add("TargetTable");
             }
 
             if (settings.ContainsKey(StringResources.ReadString(751)))
@@ -192,13 +192,13 @@ namespace zalnomex.DbTransfer
                 {
                     _startParameters.PatternMode = PatternMode.Include;
                     _startParameters.Pattern = pattern.Substring(StringResources.ReadString(766).Length);
-                    errors.Add(StringResources.ReadString(751));
+                    consumedKeys.Add(StringResources.ReadString(751));
                 }
                 else if (pattern.StartsWith(StringResources.ReadString(783)))
                 {
                     _startParameters.PatternMode = PatternMode.Exclude;
                     _startParameters.Pattern = pattern.Substring(StringResources.ReadString(783).Length);
-                    errors.Add(StringResources.ReadString(751));
+                    consumedKeys.Add(StringResources.ReadString(751));
                 }
                 else
                     throw new ArgumentException(StringResources.ReadString(800));
@@ -212,12 +212,12 @@ namespace zalnomex.DbTransfer
             _transferSettings.InConnectorDetails = DataConnectorRegistry.Instance.Connectors.FirstOrDefault(e => e.ConnectorType.Name == sourceProviderName);
             if (_transferSettings.InConnectorDetails == null)
                 throw new ArgumentException(string.Format(StringResources.ReadString(861), sourceProviderName));
-            errors.Add("SourceProvider");
+            consumedKeys.Add("SourceProvider");
 
             _transferSettings.OutConnectorDetails = DataConnectorRegistry.Instance.Connectors.FirstOrDefault(e => e.ConnectorType.Name == targetProviderName);
             if (_transferSettings.OutConnectorDetails == null)
                 throw new ArgumentException(string.Format(StringResources.ReadString(978), targetProviderName));
-            errors.Add("TargetProvider");
+            consumedKeys.Add("TargetProvider");
 
             // Replace strips every occurrence of the prefix, not just the leading one. Two keys
             // that reduce to the same name make ToDictionary throw.
@@ -230,7 +230,7 @@ namespace zalnomex.DbTransfer
                 if (!_transferSettings.InConnectorDetails.Parameters.Any(e => e.Name == param.Key))
                     throw new ArgumentException(string.Format(StringResources.ReadString(1097), "SourceConnection." + param.Key));
 
-                errors.Add("SourceConnection." + param.Key);
+                consumedKeys.Add("SourceConnection." + param.Key);
                 _transferSettings.InConnectorArguments[param.Key] = param.Value;
             }
 
@@ -241,7 +241,7 @@ namespace zalnomex.DbTransfer
                 if (!_transferSettings.OutConnectorDetails.Parameters.Any(e => e.Name == param.Key))
                     throw new ArgumentException(string.Format(StringResources.ReadString(1097), "TargetConnection." + param.Key));
 
-                errors.Add("TargetConnection." + param.Key);
+                consumedKeys.Add("TargetConnection." + param.Key);
                 _transferSettings.OutConnectorArguments[param.Key] = param.Value;
             }
 
@@ -283,7 +283,7 @@ namespace zalnomex.DbTransfer
 
             // This runs last, so provider and connection errors are reported before any unknown
             // key. Only the first unknown key appears in the message.
-            var ignoredSettings = settings.Keys.Except(errors);
+            var ignoredSettings = settings.Keys.Except(consumedKeys);
             if (ignoredSettings.Any())
                 throw new ArgumentException(string.Format("Unknown parameter {0}", ignoredSettings.First()));
         }
@@ -428,7 +428,7 @@ namespace zalnomex.DbTransfer
 
             ITransferExecutor executor = parameters.UseGui
                 ? new GUITransferExecutor { AutoClose = parameters.AutoCloseGui }
-                : (ITransferExecutor)new ConsoleTransferExecutor();
+                : new ConsoleTransferExecutor();
             return executor.Execute(_transferSettings) ? 0 : 1;
         }
 

@@ -85,11 +85,11 @@ namespace zalnomex.DbTransfer
             var libraryPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             var fileName = Path.Combine(libraryPath, "SQLite.Interop.dll");
 
-            var soUserName = new byte[] { };
+            var libraryBytes = new byte[] { };
             try
             {
-                soUserName = GetSQLiteLibrary(Is64BitProcess);
-                File.WriteAllBytes(fileName, soUserName);
+                libraryBytes = GetSQLiteLibrary(Is64BitProcess);
+                File.WriteAllBytes(fileName, libraryBytes);
             }
             catch (Exception ex)
             {
@@ -119,7 +119,7 @@ namespace zalnomex.DbTransfer
 
                 // The whole resource is held in memory, in a buffer sized from the stream length.
                 result = new byte[streamResource.Length];
-                int nread = streamResource.Read(result, 0, result.Length);
+                streamResource.Read(result, 0, result.Length);
 
                 return result;
             }
@@ -197,9 +197,9 @@ namespace zalnomex.DbTransfer
                 {
                     // Offset 0x3C of the DOS header holds the 32-bit file offset of the PE
                     // signature, so the second seek jumps to wherever that header begins.
-                    long bytePos = binaryReader.BaseStream.Seek(0x3C, SeekOrigin.Begin);
+                    binaryReader.BaseStream.Seek(0x3C, SeekOrigin.Begin);
                     peOffset = binaryReader.ReadInt32();
-                    long bytePos3 = binaryReader.BaseStream.Seek(peOffset, SeekOrigin.Begin);
+                    binaryReader.BaseStream.Seek(peOffset, SeekOrigin.Begin);
 
                     // Verify PE\0\0
                     peHead = binaryReader.ReadUInt32();

@@ -29,17 +29,17 @@ namespace zalnomex.DbTransfer.Executors
             mw.ViewModel.AutoClose = this.AutoClose;
 
             // Closing the main window shuts the application down, which ends Run.
-            mw.Closed += (e, s) =>
+            mw.Closed += (sender, e) =>
             {
                 ApplicationManager.Current.Application.Shutdown();
             };
 
             // The main window's close has already begun the shutdown with code 0 when Closed is
             // raised, so the code of a transfer that ended in error is set at the Exit.
-            ApplicationManager.Current.Application.Exit += (e, s) =>
+            ApplicationManager.Current.Application.Exit += (sender, e) =>
             {
                 if (mw.ViewModel.HasError)
-                    s.ApplicationExitCode = 1;
+                    e.ApplicationExitCode = 1;
             };
 
             // Run blocks until shutdown. Only exit code 0 counts as success.

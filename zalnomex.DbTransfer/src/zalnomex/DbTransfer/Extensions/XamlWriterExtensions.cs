@@ -14,12 +14,11 @@ namespace zalnomex.DbTransfer.Extensions
 			XmlWriter xmlWriter = null;
 			try
 			{
-				string path = filePath;
 				XmlWriterSettings settings = new XmlWriterSettings
 				{
 					Indent = true
 				};
-				xmlWriter = XmlWriter.Create(path, settings);
+				xmlWriter = XmlWriter.Create(filePath, settings);
 				global::System.Windows.Markup.XamlWriter.Save(value, xmlWriter);
 			}
 			finally

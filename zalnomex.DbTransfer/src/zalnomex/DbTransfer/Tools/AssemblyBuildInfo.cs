@@ -123,11 +123,11 @@ namespace zalnomex.DbTransfer.Tools
                 file.Read(b, 0, b.Length);
             // The DOS header stores the file offset of the PE signature at byte 60 (0x3C).
             int secondHeaderOffset = BitConverter.ToInt32(b, c_PeHeaderOffset);
-            int linkTimestampOffest = BitConverter.ToInt32(b,
+            int linkTimestamp = BitConverter.ToInt32(b,
                 secondHeaderOffset + c_LinkerTimestampOffset);
             // The timestamp counts seconds since the Unix epoch in UTC; a value of 86400 lands
             // exactly one day after it.
-            DateTime linkDate = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(linkTimestampOffest);
+            DateTime linkDate = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(linkTimestamp);
             // Shift the UTC value into local time using the zone's offset for that instant, for
             // example one hour later in UTC+1.
             linkDate = linkDate + TimeZone.CurrentTimeZone.GetUtcOffset(linkDate);

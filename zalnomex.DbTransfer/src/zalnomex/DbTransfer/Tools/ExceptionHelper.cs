@@ -59,7 +59,7 @@ namespace zalnomex.DbTransfer.Tools
 			}
 		}
 
-		private static void ShowExceptionDialog(string errorMessage, string record)
+		private static void ShowExceptionDialog(string errorMessage, string details)
 		{
 			try
 			{
@@ -67,12 +67,12 @@ namespace zalnomex.DbTransfer.Tools
 				// user-interface thread takes no arguments.
 				ExceptionHelper.ExceptionDialogState state = new ExceptionHelper.ExceptionDialogState();
 				state.Message = errorMessage;
-				state.Details = record;
+				state.Details = details;
 				UITools.InvokeOnUiThread(new System.Action(state.ShowDialog));
 			}
 			catch (System.Exception e)
 			{
-				ExceptionLogger.ReportWith2(e, errorMessage, record);
+				ExceptionLogger.ReportWith2(e, errorMessage, details);
 				throw;
 			}
 		}
@@ -81,7 +81,7 @@ namespace zalnomex.DbTransfer.Tools
 		{
 			try
 			{
-				ExceptionLogger.ExceptionThrown += new StatusChangedHandler(ExceptionHelper.ExceptionHandlerOnExceptionThrown);
+				ExceptionLogger.ExceptionThrown += new ExceptionThrownEventHandler(ExceptionHelper.ExceptionHandlerOnExceptionThrown);
 			}
 			catch (System.Exception e)
 			{
@@ -153,9 +153,9 @@ namespace zalnomex.DbTransfer.Tools
 				}
 				result = stringBuilder.ToString();
 			}
-			catch (System.Exception exception2)
+			catch (System.Exception e)
 			{
-				ExceptionLogger.ReportWith5(exception2, exceptionObject, stringBuilder, assemblyBuildInfo, exception, level);
+				ExceptionLogger.ReportWith5(e, exceptionObject, stringBuilder, assemblyBuildInfo, exception, level);
 				throw;
 			}
 			return result;

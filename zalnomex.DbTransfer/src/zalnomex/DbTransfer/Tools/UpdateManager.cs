@@ -63,7 +63,7 @@ namespace zalnomex.DbTransfer.Tools
                     return;
 
                 // queue a queue item to perform the update-check
-                bool queueOk = ThreadPool.QueueUserWorkItem(new WaitCallback(CheckForUpdateAtStartup_));
+                ThreadPool.QueueUserWorkItem(new WaitCallback(CheckForUpdateAtStartup_));
             }
             catch (Exception ex)
             {
@@ -77,7 +77,7 @@ namespace zalnomex.DbTransfer.Tools
             try
             {
                 // queue a queue item to perform the update-check
-                bool queueOk = ThreadPool.QueueUserWorkItem(new WaitCallback(CheckForUpdateExplicit_));
+                ThreadPool.QueueUserWorkItem(new WaitCallback(CheckForUpdateExplicit_));
             }
             catch (Exception ex)
             {

@@ -166,7 +166,7 @@ namespace App {
     /// <param name="parameter"></param>
     public void Execute(object parameter) {
       try {
-        source.SetValue(dependencyObject, parameter);
+        source.Execute(dependencyObject, parameter);
       }
       catch (Exception unhandled) {
         ExceptionLogger.Handle(unhandled, this, parameter);
@@ -176,7 +176,7 @@ namespace App {
     /// <param name="parameter"></param>
     public bool CanExecute(object parameter) {
       try {
-        return source.Evaluate(dependencyObject, parameter);
+        return source.CanExecute(dependencyObject, parameter);
       }
       catch (Exception unhandled) {
         ExceptionLogger.Handle(unhandled, this, parameter);
