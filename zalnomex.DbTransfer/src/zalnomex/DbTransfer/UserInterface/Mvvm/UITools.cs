@@ -44,7 +44,7 @@ namespace zalnomex.DbTransfer.UserInterface.Mvvm
                 return;
             }
             // Queued; this returns before the action runs.
-            DispatcherOperation operation = Application.Current.Dispatcher.BeginInvoke(action, dispatcherPriority, new object[0]);
+            Application.Current.Dispatcher.BeginInvoke(action, dispatcherPriority, new object[0]);
         }
 
         public static void InvokeOnUiThread(Action action, DispatcherPriority dispatcherPriority)
@@ -59,7 +59,7 @@ namespace zalnomex.DbTransfer.UserInterface.Mvvm
                 return;
             }
             // Blocks the calling thread until the action has run.
-            object result = Application.Current.Dispatcher.Invoke(action, dispatcherPriority, new object[0]);
+            Application.Current.Dispatcher.Invoke(action, dispatcherPriority, new object[0]);
         }
 
         private static readonly bool isInDesignMode;

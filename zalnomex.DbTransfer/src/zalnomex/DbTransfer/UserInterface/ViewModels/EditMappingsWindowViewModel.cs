@@ -27,7 +27,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
         {
             get
             {
-                List<string> left = new List<string>();
+                List<string> names = new List<string>();
                 TableInfo destinationTable = null;
                 TableInfo sourceTable = null;
 
@@ -36,18 +36,18 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                     if (DestinationDatabaseInfo != null)
                     {
                         destinationTable = DestinationDatabaseInfo.Table(_selectedTable.DestinationName);
-                        if (destinationTable != null) (left).AddRange(destinationTable.Columns.Select(e => e.Name));
+                        if (destinationTable != null) names.AddRange(destinationTable.Columns.Select(e => e.Name));
                     }
                     if (SourceDatabaseInfo != null)
                     {
                         sourceTable = SourceDatabaseInfo.Table(_selectedTable.SourceName);
-                        if (sourceTable != null) (left).AddRange(sourceTable.Columns.Select(e => e.Name));
+                        if (sourceTable != null) names.AddRange(sourceTable.Columns.Select(e => e.Name));
                     }
                 }
                 // Names found in both tables appear once, and OrderBy uses the current culture's
                 // string comparison. With no selected table, or no matching table in either
                 // database, the list is empty.
-                return left.Distinct().OrderBy(e => e).ToList();
+                return names.Distinct().OrderBy(e => e).ToList();
             }
         }
 
@@ -55,19 +55,19 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
         {
             get
             {
-                List<string> left = new List<string>();
+                List<string> names = new List<string>();
 
                 if (DestinationDatabaseInfo != null)
                 {
-                    (left).AddRange(DestinationDatabaseInfo.Tables.Select(e => e.Name));
+                    names.AddRange(DestinationDatabaseInfo.Tables.Select(e => e.Name));
                 }
                 if (SourceDatabaseInfo != null)
                 {
-                    (left).AddRange(SourceDatabaseInfo.Tables.Select(e => e.Name));
+                    names.AddRange(SourceDatabaseInfo.Tables.Select(e => e.Name));
                 }
                 // Every read builds a new list, so callers never share one. With neither database
                 // info set, it is empty.
-                return left.Distinct().OrderBy(e => e).ToList();
+                return names.Distinct().OrderBy(e => e).ToList();
             }
         }
 

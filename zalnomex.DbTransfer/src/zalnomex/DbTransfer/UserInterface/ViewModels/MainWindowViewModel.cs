@@ -322,12 +322,12 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
             // Thread-pool threads in .NET Framework 4.0 do not take the caller's culture, so both
             // cultures are captured here and reapplied on the worker. This keeps formatting and
             // resource lookup the same as on the UI thread.
-            var cultureInfo = Thread.CurrentThread.CurrentCulture;
-            var culInfo = Thread.CurrentThread.CurrentUICulture;
+            var culture = Thread.CurrentThread.CurrentCulture;
+            var uiCulture = Thread.CurrentThread.CurrentUICulture;
             ThreadPool.QueueUserWorkItem(s =>
             {
-                Thread.CurrentThread.CurrentCulture = cultureInfo;
-                Thread.CurrentThread.CurrentUICulture = culInfo;
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
                 Transfer();
             });
             
@@ -409,14 +409,12 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 {
                     lastTaskProgress.Status = TaskStatus.Failed;
                     lastTaskProgress.StatusMessage = "Task failed the validation checks.";
-                    TaskProgress taskProgress = lastTaskProgress;
-                    Action action = delegate
-                    {
-                        ExceptionHandler.Show(ex.ValidationResult);
-                    };
                     // Hands the step a handler that shows the validation errors. ex is captured,
                     // so that failure stays reachable from the entry after the run ends.
-                    taskProgress.Click(action);
+                    lastTaskProgress.Click(delegate
+                    {
+                        ExceptionHandler.Show(ex.ValidationResult);
+                    });
                 }
                 this.Error = ex;
                 Trace.WriteLine("Task failed the validation checks before executing any action. No data has been modified in the destination.");
@@ -428,7 +426,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 }
                 Trace.WriteLine(string.Empty);
             }
-            catch (DataConversionException ex2)
+            catch (DataConversionException conversionException)
             {
                 HasError = true;
                 Status = TaskStatus.Failed;
@@ -439,26 +437,22 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 {
                     lastTaskProgress.Status = TaskStatus.Failed;
                     lastTaskProgress.StatusMessage = "Task failed to convert data from input format to output format.";
-                    TaskProgress taskProgress2 = lastTaskProgress;
-                    Action action2 = delegate
+                    lastTaskProgress.Click(delegate
                     {
-                        ExceptionHandler.Show(ex2, Settings);
-                    };
-                    taskProgress2.Click(action2);
+                        ExceptionHandler.Show(conversionException, Settings);
+                    });
                 }
-                this.Error = ex2;
+                this.Error = conversionException;
                 Trace.WriteLine(string.Empty);
-                string message = "Error: {0}";
-                object[] args = new object[1] { ex2.RowsInError };
-                Trace.WriteLine(string.Format(message, args));
+                Trace.WriteLine(string.Format("Error: {0}", conversionException.RowsInError));
                 Trace.WriteLine(string.Empty);
                 Trace.WriteLine("Message:");
-                Trace.WriteLine(ex2.Message);
+                Trace.WriteLine(conversionException.Message);
                 Trace.WriteLine(string.Empty);
                 Trace.WriteLine("Details:");
-                Trace.WriteLine(ex2.ToString());
+                Trace.WriteLine(conversionException.ToString());
             }
-            catch (DataWriteException ex3)
+            catch (DataWriteException writeException)
             {
                 HasError = true;
                 _showError = true;
@@ -470,26 +464,22 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 {
                     lastTaskProgress.Status = TaskStatus.Failed;
                     lastTaskProgress.StatusMessage = "Task failed.";
-                    TaskProgress taskProgress3 = lastTaskProgress;
-                    Action action3 = delegate
+                    lastTaskProgress.Click(delegate
                     {
-                        ExceptionHandler.Show(ex3, Settings);
-                    };
-                    taskProgress3.Click(action3);
+                        ExceptionHandler.Show(writeException, Settings);
+                    });
                 }
-                this.Error = ex3;
+                this.Error = writeException;
                 Trace.WriteLine(string.Empty);
-                string message2 = "Error: {0}";
-                object[] args = new object[1] { ex3.Table };
-                Trace.WriteLine(string.Format(message2, args));
+                Trace.WriteLine(string.Format("Error: {0}", writeException.Table));
                 Trace.WriteLine(string.Empty);
                 Trace.WriteLine("Message:");
-                Trace.WriteLine(ex3.Message);
+                Trace.WriteLine(writeException.Message);
                 Trace.WriteLine(string.Empty);
                 Trace.WriteLine("Details:");
-                Trace.WriteLine(ex3.ToString());
+                Trace.WriteLine(writeException.ToString());
             }
-            catch (ConstraintConflictException ex4)
+            catch (ConstraintConflictException conflictException)
             {
                 HasError = true;
                 this.Status = TaskStatus.Failed;
@@ -498,11 +488,11 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 Trace.WriteLine("Task failed to because destination constraint was violated. Starting data synchronization.");
                 // Conflicts are numbered from 1 in the log, as in "Conflict #1...", "Conflict
                 // #2...".
-                int num = 1;
+                int conflictNumber = 1;
 
-                foreach (var conflict in ex4.Conflicts)
+                foreach (var conflict in conflictException.Conflicts)
                 {
-                    Trace.WriteLine(string.Format("Conflict #{0}...", num));
+                    Trace.WriteLine(string.Format("Conflict #{0}...", conflictNumber));
                     Trace.WriteLine(string.Format("Error Constraint: {0}", conflict.Constraint.Name));
                     Trace.WriteLine(string.Format("Error Message: {0}", conflict.Message));
                     // ConstraintType decides which subtype the `as` cast expects. Constraint types
@@ -526,7 +516,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                     }
                     Trace.WriteLine(string.Empty);
                     Trace.WriteLine(string.Empty);
-                    num++;
+                    conflictNumber++;
                 }
                 // Unlike the other handlers, this one marks the step only after every conflict has
                 // been logged.
@@ -535,16 +525,14 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 {
                     lastTaskProgress.Status = TaskStatus.Failed;
                     lastTaskProgress.StatusMessage = "Destination constraint was violated.";
-                    TaskProgress taskProgress4 = lastTaskProgress;
-                    Action action4 = delegate
+                    lastTaskProgress.Click(delegate
                     {
-                        ExceptionHandler.Show(ex4.Conflicts, Settings);
-                    };
-                    taskProgress4.Click(action4);
+                        ExceptionHandler.Show(conflictException.Conflicts, Settings);
+                    });
                 }
-                Error = ex4;
+                Error = conflictException;
             }
-            catch (Exception ex5)
+            catch (Exception exception)
             {
                 HasError = true;
                 _showError = true;
@@ -552,21 +540,19 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
                 CurrentAction = "Task failed.";
                 Trace.WriteLine(string.Empty);
                 Trace.WriteLine("An unexpected error occurred:");
-                Trace.WriteLine(ex5.ToString());
+                Trace.WriteLine(exception.ToString());
 
                 lastTaskProgress = TaskProgresses.LastOrDefault(t => t.Status == TaskStatus.Running);
                 if (lastTaskProgress != null)
                 {
                     lastTaskProgress.Status = TaskStatus.Failed;
                     lastTaskProgress.StatusMessage = "Task failed.";
-                    TaskProgress taskProgress5 = lastTaskProgress;
-                    Action action5 = delegate
+                    lastTaskProgress.Click(delegate
                     {
-                        ExceptionHandler.Show(ex5, Settings);
-                    };
-                    taskProgress5.Click(action5);
+                        ExceptionHandler.Show(exception, Settings);
+                    });
                 }
-                this.Error = ex5;
+                this.Error = exception;
             }
             // Every exception from the steps is caught above, so Dispose, the timing line and the
             // notifications run after success, cancellation and failure alike. They are skipped

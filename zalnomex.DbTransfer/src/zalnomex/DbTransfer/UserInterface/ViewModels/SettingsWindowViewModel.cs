@@ -50,7 +50,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         private DataConnector _currentInDataConnector;
 
         private DataConnectorDetails _inConnectorDetails;
-        private bool _isOnlyRecommendedMappingUsed;
+        private bool _isUseOfMappingRecommended;
 
         private string _logFilePath;
 
@@ -202,11 +202,11 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         /// </summary>
         public Boolean IsUseOfMappingRecommended {
             get {
-                return this._isOnlyRecommendedMappingUsed;
+                return this._isUseOfMappingRecommended;
             }
             set {
-                if (value != this._isOnlyRecommendedMappingUsed) {
-                    this._isOnlyRecommendedMappingUsed = value;
+                if (value != this._isUseOfMappingRecommended) {
+                    this._isUseOfMappingRecommended = value;
                     this.OnPropertyChanged("IsUseOfMappingRecommended");
                 }
             }
@@ -812,7 +812,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
         /// </summary>
         private void OnInConnectorDetailsChanged() {
             this._currentInDataConnector = this._inConnectorDetails == null ? null : this._inConnectorDetails.DataConnector;
-            this.OnColumnsChanged();
+            this.RebuildInConnectorParameterValues();
         }
 
         /// <summary>
@@ -831,7 +831,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
 
         private void OnOutConnectorDetailsChanged() {
             this._currentOutDataConnector = this._outConnectorDetails == null ? null : this._outConnectorDetails.DataConnector;
-            this.OnOutColumnsChanged();
+            this.RebuildOutConnectorParameterValues();
         }
 
         private void OnStepChanged() {
@@ -856,7 +856,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
             this.OnPropertyChanged("HasValidationErrors");
         }
 
-        private void OnColumnsChanged() {
+        private void RebuildInConnectorParameterValues() {
             this.InConnectorParameterValues.Clear();
             // Only parameters usable as a source are included, in their declared Order. A saved
             // entry whose connector is no longer installed selects none, which has no parameters.
@@ -864,7 +864,6 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
             foreach (DataConnectorParameterDetails connectorParameter in connectorParameters) {
                 ParameterValue inParameterValue = this._currentInDataConnector.CreateParameterValue(DataConnectorUsage.Source, connectorParameter);
                 inParameterValue.PropertyChanged += new PropertyChangedEventHandler(InParameterValuePropertyChanged);
-                Boolean _ = inParameterValue.IsVisible;
 
                 this.InConnectorParameterValues.Add(inParameterValue);
             }
@@ -873,14 +872,13 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
             this.OnInConnectorValidating();
         }
 
-        private void OnOutColumnsChanged() {
+        private void RebuildOutConnectorParameterValues() {
             this._outConnectorParameterValues.Clear();
             // Only parameters usable as a destination are included, in their declared Order.
             IEnumerable<DataConnectorParameterDetails> connectorParameters = this._outConnectorDetails == null ? Enumerable.Empty<DataConnectorParameterDetails>() : this._outConnectorDetails.Parameters.Where(p => p.Attribute.Usage.IsSet(DataConnectorUsage.Destination)).OrderBy(p => p.Attribute.Order);
             foreach (DataConnectorParameterDetails connectorParameter in connectorParameters) {
                 ParameterValue outParameterValue = this._currentOutDataConnector.CreateParameterValue(DataConnectorUsage.Destination, connectorParameter);
                 outParameterValue.PropertyChanged += new PropertyChangedEventHandler(OutParameterValuePropertyChanged);
-                Boolean _ = outParameterValue.IsVisible;
 
                 this._outConnectorParameterValues.Add(outParameterValue);
             }
@@ -955,21 +953,21 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
             this.OutConnectorDetails = this.Connectors.FirstOrDefault(d => d.DisplayName == transferSettings.OutDataConnector);
             // Rebuilds both parameter lists even when the connector setters saw no change, so
             // every value starts from its default before the stored values are applied.
-            this.OnColumnsChanged();
-            this.OnOutColumnsChanged();
-            Func<ParameterValue, DataConnectorParameterValue, Object> setComplexValues = delegate(ParameterValue parameterValue, DataConnectorParameterValue parameter) {
+            this.RebuildInConnectorParameterValues();
+            this.RebuildOutConnectorParameterValues();
+            Func<ParameterValue, DataConnectorParameterValue, Object> toParameterValue = delegate(ParameterValue parameterValue, DataConnectorParameterValue parameter) {
                 Object result = null;
 
                 switch (parameterValue.Type) {
                     case DataConnectorParameterType.String:
-                        result = parameter.Value as String;
+                        result = parameter.Value;
                         break;
                     case DataConnectorParameterType.Boolean:
                         // Throws for a null string or one that is not a boolean.
-                        result = Boolean.Parse(parameter.Value as String);
+                        result = Boolean.Parse(parameter.Value);
                         break;
                     case DataConnectorParameterType.Enum:
-                        result = Enum.Parse(parameterValue.ComplexValueType, (String)parameter.Value, true);
+                        result = Enum.Parse(parameterValue.ComplexValueType, parameter.Value, true);
                         break;
                     default:
                         throw new NotSupportedException();
@@ -981,13 +979,13 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels {
             foreach (DataConnectorParameterValue parameter in transferSettings.InParameterValues) {
                 ParameterValue inParameterValue = this.InConnectorParameterValues.FirstOrDefault(v => v.Name == parameter.Name);
                 if (inParameterValue != null) {
-                    inParameterValue.Value = setComplexValues(inParameterValue, parameter);
+                    inParameterValue.Value = toParameterValue(inParameterValue, parameter);
                 }
             }
             foreach (DataConnectorParameterValue parameter in transferSettings.OutParameterValues) {
                 ParameterValue outParameterValue = this.OutConnectorParameterValues.FirstOrDefault(v => v.Name == parameter.Name);
                 if (outParameterValue != null) {
-                    outParameterValue.Value = setComplexValues(outParameterValue, parameter);
+                    outParameterValue.Value = toParameterValue(outParameterValue, parameter);
                 }
             }
             this.Pattern = transferSettings.Pattern;

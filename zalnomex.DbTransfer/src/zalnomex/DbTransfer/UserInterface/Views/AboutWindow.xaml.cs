@@ -48,13 +48,13 @@ namespace zalnomex.DbTransfer.UserInterface.Views
     {
       var dlg  = new AboutWindow();
       // Blocks until closed; IsCancel on the Close button also lets Escape dismiss it.
-      var test = dlg.ShowDialog();
+      dlg.ShowDialog();
     }
 
     private void Hyperlink_OnRequestNavigate(object sender, RequestNavigateEventArgs e)
     {
       // Process.Start with a URL opens it in the default browser.
-      var url = Process.Start(e.Uri.ToString());
+      Process.Start(e.Uri.ToString());
     }
   }
 }

@@ -153,21 +153,21 @@ namespace zalnomex.DbTransfer.UserInterface.Views
         /// <param name="e">
         /// The <see cref="GridViewColumnEventArgs" /> instance containing the event data.
         /// </param>
-        private void RowsInConflictDataGrid_OnGeneratingColumn(object sender, GridViewColumnEventArgs e)
+        private void TransferTableView_OnGeneratingColumn(object sender, GridViewColumnEventArgs e)
         {
             // Styling follows whichever conflict is selected while the columns are generated.
             // Header text is matched to column names with a case-sensitive ordinal comparison.
-            var constraint = RowsInConflictDataGrid.SelectedItem as ConstraintConflict;
-            if (constraint == null)
+            var conflict = RowsInConflictDataGrid.SelectedItem as ConstraintConflict;
+            if (conflict == null)
                 return;
 
-            if (constraint.Constraint.ConstraintType != zalnomex.DbTransfer.Shared.Model.Database.ConstraintType.ForeignKey)
+            if (conflict.Constraint.ConstraintType != zalnomex.DbTransfer.Shared.Model.Database.ConstraintType.ForeignKey)
             {
                 return;
             }
 
-            var keyConstraint = constraint.Constraint as ForeignKeyConstraintInfo;
-            if (string.Equals(keyConstraint.Table.Name, constraint.FailingSqlQuery.FullName) &&
+            var keyConstraint = conflict.Constraint as ForeignKeyConstraintInfo;
+            if (string.Equals(keyConstraint.Table.Name, conflict.FailingSqlQuery.FullName) &&
                 keyConstraint.Columns.Any(q => string.Equals(q.Name, e.Column.Header.ToString())))
             {
                 // TryFindResource returns null for a missing key, which leaves the default cell
@@ -176,7 +176,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
                 return;
             }
 
-            if (string.Equals(keyConstraint.ReferenceTable.Name, constraint.FailingSqlQuery.FullName) &&
+            if (string.Equals(keyConstraint.ReferenceTable.Name, conflict.FailingSqlQuery.FullName) &&
                 keyConstraint.ReferenceColumns.Any(q => string.Equals(q.Name, e.Column.Header.ToString())))
                 e.Column.CellStyle = (Style)TryFindResource("Gruvbox.GridViewCell.IntegrityDependant");
         }

@@ -29,7 +29,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
          window.Owner = System.Windows.Application.Current.MainWindow;
          window._exception = exception;
          window._transferSettings = transferSettings;
-         bool? result = window.ShowDialog();
+         window.ShowDialog();
       }
 
       private void DataConversionErrorWindow_OnLoaded(object sender, System.Windows.RoutedEventArgs e)
@@ -38,13 +38,13 @@ namespace zalnomex.DbTransfer.UserInterface.Views
          // destination column's definition is unknown.
          DetailsPanel.Visibility = _exception.DestinationTableDefinition != null ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
 
-         MessageTextBox.Text = _exception.SourceValue;
+         SourceValueTextBox.Text = _exception.SourceValue;
          SourceTextBox.Text = _exception.SourceTableDefinition.Name;
          ColumnNameTextBox.Text = _exception.ColumnName;
 
          // The destination definition may be null, and "unknown" is shown then.
-         InnerExceptionTextBox.Text = _exception.DestinationTableDefinition == null ? "unknown" : _exception.DestinationTableDefinition.Name;
-         ValueTextBox.Text = GetSourceColumnTypeDescription();
+         DestinationTableTextBox.Text = _exception.DestinationTableDefinition == null ? "unknown" : _exception.DestinationTableDefinition.Name;
+         ExpectedFormatTextBox.Text = GetSourceColumnTypeDescription();
 
          if (_exception.RowsInError != null)
          {
@@ -159,10 +159,10 @@ namespace zalnomex.DbTransfer.UserInterface.Views
       {
          // Reached only through the ErrorCellStyle event setter, so only double-clicks on
          // highlighted cells trigger a retry.
-         DestinationValueTextBox_GotFocus();
+         RetryConversionOfSelectedRow();
       }
 
-      private void DestinationValueTextBox_GotFocus()
+      private void RetryConversionOfSelectedRow()
       {
          // Retrying applies only when the destination column's definition is known; otherwise a
          // double-click does nothing.
@@ -175,7 +175,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
          // Nothing happens when no row is selected or the selection is not a TransferRow.
          if (selectedRow != null)
          {
-            bool result = Conversion.RetryConversion(_exception.DestinationTableDefinition, _exception.RowsInError, selectedRow, _exception.RowsInError.Columns[_exception.ColumnName]);
+            Conversion.RetryConversion(_exception.DestinationTableDefinition, _exception.RowsInError, selectedRow, _exception.RowsInError.Columns[_exception.ColumnName]);
             RowsInErrorGrid.Items.Refresh();
          }
       }

@@ -24,25 +24,25 @@ namespace zalnomex.DbTransfer.UserInterface.Views
 
     /// <summary>
     /// Owner is set so CenterOwner places the dialog over the main window. Any failure is logged
-    /// with the original exception and settings, then rethrown; w is still null if construction
-    /// failed.
+    /// with the original exception and settings, then rethrown; window is still null if
+    /// construction failed.
     /// </summary>
     public static void ShowDialog(Exception exception, TransferSettings transferSettings)
     {
-      GeneralErrorWindow w = null;
+      GeneralErrorWindow window = null;
       try
       {
-        w = new GeneralErrorWindow
+        window = new GeneralErrorWindow
         {
           Owner         = Application.Current.MainWindow,
           m_exception   = exception,
           m_transferSettings = transferSettings
         };
-        w.ShowDialog();
+        window.ShowDialog();
       }
       catch (Exception e)
       {
-        LoggingService.LogException(e, exception, transferSettings, w);
+        LoggingService.LogException(e, exception, transferSettings, window);
         throw;
       }
     }
@@ -71,7 +71,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
         if (m_transferTable != null)
         {
           rowsInErrorGrid.ItemsSource = m_transferTable;
-          tableNameTextBox.Text = m_transferTable.TargetInsertSql;
+          insertStatementTextBox.Text = m_transferTable.TargetInsertSql;
         }
       }
       catch (Exception ex)

@@ -82,7 +82,7 @@ namespace zalnomex.DbTransfer.UserInterface.Views
             // Starts unsignalled. The caller blocks on it below until the window exists, so a
             // later CloseSplashScreen finds welcomeScreen set.
             ManualResetEvent splashScreenHasBeenShown = new ManualResetEvent(false);
-            Thread m_thread = new Thread(delegate()
+            Thread splashThread = new Thread(delegate()
                                   {
                                       // Queued before Dispatcher.Run so the window is created on
                                       // this thread once its message loop starts.
@@ -97,11 +97,11 @@ namespace zalnomex.DbTransfer.UserInterface.Views
                                   });
 
             // WPF windows require an STA thread.
-            m_thread.SetApartmentState(ApartmentState.STA);
+            splashThread.SetApartmentState(ApartmentState.STA);
             // A background thread does not keep the process alive if the splash is never closed.
-            m_thread.IsBackground = true;
-            m_thread.Name = "Splash Screen";
-            m_thread.Start();
+            splashThread.IsBackground = true;
+            splashThread.Name = "Splash Screen";
+            splashThread.Start();
             splashScreenHasBeenShown.WaitOne();
         }
 

@@ -65,12 +65,10 @@ namespace zalnomex.DbTransfer.UserInterface.Views
             }
             else if (UpdateCheckResult.IsNewVersionAvailable)
             {
-                var text = this.StatusText;
-
                 // The placeholders are out of order: {1} is the current version and {0} is the
                 // latest, for example "You are running version 1.2. An update is available
                 // (version 1.3)!"
-                text.Text = string.Format(
+                this.StatusText.Text = string.Format(
                     "You are running version {1}.\r\n\r\n" +
                     "An update is available (version {0})!",
                     UpdateCheckResult.OfficialVersion,

@@ -114,30 +114,30 @@ namespace zalnomex.Wpf.Components.Mvvm {
         throw;
       }
     }
-    private BoundCommand ResolveCommand(object dependencyObject, string commandName) {
+    private BoundCommand ResolveCommand(object target, string commandName) {
       // Declared before the try so the logger receives whatever was resolved before a failure.
-      Type commandType = default;
+      Type targetType = default;
       string key = default;
-      MemberInvoker command = default;
+      MemberInvoker invoker = default;
       try {
-        if (dependencyObject == null) {
+        if (target == null) {
           // A null bound object gives a null command instead of an error.
           return null;
         }
-        commandType = dependencyObject.GetType();
+        targetType = target.GetType();
         // Key is the type's full name, a dot, then the command name, e.g. "Shop.CartViewModel" and
         // "Save" give "Shop.CartViewModel.Save", so every instance of a type shares one invoker.
-        key = String.Concat(commandType.FullName, ".", commandName);
-        if (!commandRegistry.TryGetValue(key, out command)) {
+        key = String.Concat(targetType.FullName, ".", commandName);
+        if (!commandRegistry.TryGetValue(key, out invoker)) {
           // If Create throws, nothing is added, so the next conversion tries again.
-          command = MemberInvoker.Create(commandType, commandName);
-          commandRegistry.Add(key, command);
+          invoker = MemberInvoker.Create(targetType, commandName);
+          commandRegistry.Add(key, invoker);
         }
         // A new command is built on every conversion; only the invoker is cached.
-        return new BoundCommand(dependencyObject, command);
+        return new BoundCommand(target, invoker);
       }
       catch (Exception unhandled) {
-        ExceptionLogger.Handle(unhandled, this, dependencyObject, commandName, commandType, key, command);
+        ExceptionLogger.Handle(unhandled, this, target, commandName, targetType, key, invoker);
         throw;
       }
     }
@@ -145,14 +145,14 @@ namespace zalnomex.Wpf.Components.Mvvm {
 }
 namespace App {
   internal sealed class BoundCommand : ICommand {
-    private readonly object dependencyObject;
-    private readonly MemberInvoker source;
+    private readonly object target;
+    private readonly MemberInvoker invoker;
     private readonly Dispatcher commandDispatcher;
-    /// <param name="dependencyObject"></param>
-    /// <param name="source"></param>
-    public BoundCommand(object dependencyObject, MemberInvoker source) {
-      this.dependencyObject = dependencyObject;
-      this.source = source;
+    /// <param name="target"></param>
+    /// <param name="invoker"></param>
+    public BoundCommand(object target, MemberInvoker invoker) {
+      this.target = target;
+      this.invoker = invoker;
       Dispatcher dispatcher;
       // Without a WPF Application object, the dispatcher of the constructing thread is used.
       if (Application.Current == null) {
@@ -166,7 +166,7 @@ namespace App {
     /// <param name="parameter"></param>
     public void Execute(object parameter) {
       try {
-        source.Execute(dependencyObject, parameter);
+        invoker.Execute(target, parameter);
       }
       catch (Exception unhandled) {
         ExceptionLogger.Handle(unhandled, this, parameter);
@@ -176,7 +176,7 @@ namespace App {
     /// <param name="parameter"></param>
     public bool CanExecute(object parameter) {
       try {
-        return source.CanExecute(dependencyObject, parameter);
+        return invoker.CanExecute(target, parameter);
       }
       catch (Exception unhandled) {
         ExceptionLogger.Handle(unhandled, this, parameter);
