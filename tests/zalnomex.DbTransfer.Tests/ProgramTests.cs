@@ -18,7 +18,7 @@ using zalnomex.DbTransfer.UserInterface.ViewModels;
 
 namespace zalnomex.DbTransfer.Tests
 {
-    /// <summary>The first commit's classes that load without WPF.</summary>
+    /// <summary>The program's classes that load without WPF.</summary>
     public class ProgramTests
     {
         // ApplicationManager loads the mapping file into Mapping and sets the pattern after it

@@ -43,9 +43,9 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
             _taskProgresses = new ObservableCollection<TaskProgress>();
 
             _redirectTraceListener = new RedirectTraceListener();
-            _redirectTraceListener.TraceWritten += _redirectTraceListener_Trace;
+            _redirectTraceListener.TraceWritten += _redirectTraceListener_TraceWritten;
             // Debug.Listeners and Trace.Listeners are the same collection, so every
-            // Trace.WriteLine in Transfer reaches _redirectTraceListener_Trace and ends up in
+            // Trace.WriteLine in Transfer reaches _redirectTraceListener_TraceWritten and ends up in
             // Logs.
             Debug.Listeners.Add(_redirectTraceListener);
             TransferEvents.Instance.TaskStarted += TransferEvents_TaskStarted;
@@ -610,7 +610,7 @@ namespace zalnomex.DbTransfer.UserInterface.ViewModels
             
         }
 
-        private void _redirectTraceListener_Trace(object sender, TraceEventArgs e)
+        private void _redirectTraceListener_TraceWritten(object sender, TraceEventArgs e)
         {
 
             // Adds no separator, so line breaks come from the content the listener passes in. Runs
